@@ -1,0 +1,7 @@
+namespace ServerlessBackend
+{
+	public enum Mode {
+		Online,
+		Offline
+	}
+}

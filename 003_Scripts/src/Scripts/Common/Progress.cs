@@ -1,0 +1,10 @@
+using System;
+
+namespace ServerlessBackend.Common {
+	[Serializable]
+	public enum Progress {
+		InProgress,
+		ResponseReceived,
+		Done
+	}
+}

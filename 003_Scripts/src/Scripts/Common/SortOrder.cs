@@ -1,0 +1,7 @@
+namespace ServerlessBackend.Search
+{
+	public enum SortOrder {
+		Ascending,
+		Descending
+	}
+}
