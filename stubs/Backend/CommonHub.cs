@@ -98,7 +98,7 @@ namespace Backend
         public object SetUserProperties(string properties)
         {
             lock (world.Lock)
-                Me.Properties = JObject.Parse(properties);
+                Me.Properties = World.Parse(properties);
             return Answer(true);
         }
 
@@ -205,7 +205,7 @@ namespace Backend
 
         public async Task<object> CreateRoom(string roomInfo)
         {
-            var info = JObject.Parse(roomInfo);
+            var info = World.Parse(roomInfo);
             Func<Task> joined;
             lock (world.Lock)
             {
@@ -291,7 +291,7 @@ namespace Backend
 
         public Task<object> SetRoomPrivateProperties(string roomInfo)
         {
-            var info = JObject.Parse(roomInfo);
+            var info = World.Parse(roomInfo);
             var properties = info["PrivateProperties"] as JObject ?? new JObject();
             return ToRoom((string)info["Name"], RoomPrivatePropertiesSet, r => r.PrivateProperties = properties, new JArray(properties));
         }
@@ -312,7 +312,7 @@ namespace Backend
         /// <summary>Stores the item, replacing the stored one of the same type and key; Result is the item's _id.</summary>
         public object StoreData(string type, string key, string item, bool keepOnExpire, long expirationSeconds)
         {
-            var obj = JObject.Parse(item);
+            var obj = World.Parse(item);
             lock (world.Lock)
             {
                 var items = world.Items(type);

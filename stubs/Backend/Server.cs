@@ -10,6 +10,8 @@ using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace Backend
 {
@@ -43,7 +45,11 @@ namespace Backend
         {
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args });
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
-            builder.Services.AddSignalR().AddNewtonsoftJsonProtocol();
+            builder.Services.AddSignalR().AddNewtonsoftJsonProtocol(o =>
+            {
+                o.PayloadSerializerSettings.ContractResolver = new DefaultContractResolver();
+                o.PayloadSerializerSettings.DateParseHandling = DateParseHandling.None;
+            });
             builder.Services.AddSingleton<World>();
             builder.Services.AddHostedService(sp => new Pinger(sp.GetRequiredService<IHubContext<CommonHub>>(), TimeSpan.FromSeconds(pingSeconds)));
             var app = builder.Build();

@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Backend
@@ -54,10 +56,16 @@ namespace Backend
             return items;
         }
 
+        /// <summary>Parses JSON text, keeping date-like strings as text.</summary>
+        public static JObject Parse(string json)
+        {
+            return JObject.Load(new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None });
+        }
+
         /// <summary>True when the value found for every criterion of the serialized query builder matches it.</summary>
         public static bool Matches(string query, Func<string, JToken> field)
         {
-            var criteria = string.IsNullOrEmpty(query) ? null : JObject.Parse(query)["Criteria"];
+            var criteria = string.IsNullOrEmpty(query) ? null : Parse(query)["Criteria"];
             return criteria == null || criteria.All(c => Matches(field((string)c["Key"]), (int)c["Op"], c["Value"]));
         }
 
