@@ -1,0 +1,101 @@
+// Stand-in for Unity's Application: data folder setting, level loading, quitting and the player's facts.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum SystemLanguage { English = 10, Unknown = 42 }
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
+	public static class Application
+	{
+		static readonly List<string> levels = new List<string>();
+		static bool quitSent;
+
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		public static event LogCallback logMessageReceived;
+		internal static void SendLog(string condition, string stackTrace, LogType type) { logMessageReceived?.Invoke(condition, stackTrace, type); }
+
+		/// <summary>UNITY_PERSISTENT_DATA_PATH if set, else ~/.formula-career.</summary>
+		public static string persistentDataPath
+		{
+			get
+			{
+				var env = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+				return string.IsNullOrEmpty(env) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".formula-career") : env;
+			}
+		}
+		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
+		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
+		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
+
+		public static string version { get { return "1.0"; } }
+		public static string productName { get { return "Formula Career"; } }
+		public static string companyName { get { return "Formula Career"; } }
+		public static string identifier { get { return "com.formulacareer"; } }
+		public static string bundleIdentifier { get { return identifier; } }
+		public static string unityVersion { get { return "5.6.0f3"; } }
+		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+		public static bool isMobilePlatform { get { return false; } }
+		public static bool runInBackground { get; set; } = true;
+		public static int targetFrameRate { get; set; } = -1;
+		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		public static RuntimePlatform platform
+		{
+			get
+			{
+				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) return RuntimePlatform.WindowsPlayer;
+				if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX)) return RuntimePlatform.OSXPlayer;
+				return RuntimePlatform.LinuxPlayer;
+			}
+		}
+
+		public static string loadedLevelName { get; private set; } = "";
+		public static int loadedLevel { get { return levels.IndexOf(loadedLevelName); } }
+
+		public static void LoadLevel(int index) { LoadLevel(index >= 0 && index < levels.Count ? levels[index] : index.ToString()); }
+
+		/// <summary>No scene content exists: destroys what DontDestroyOnLoad did not keep and tells the rest.</summary>
+		public static void LoadLevel(string name)
+		{
+			if (!levels.Contains(name)) levels.Add(name);
+			loadedLevelName = name;
+			foreach (var go in Engine.SceneObjects().Where(g => g.transform.parent == null && !g.keptOnLoad).ToArray())
+				Object.DestroyNow(go);
+			Engine.levelLoadTime = Time.time;
+			foreach (var go in Engine.SceneObjects().ToArray())
+				if (go.activeInHierarchy)
+					foreach (var mb in go.components.OfType<MonoBehaviour>().ToArray())
+						if (!mb.destroyed && mb.isActiveAndEnabled) Lifecycle.CallMessage(mb, "OnLevelWasLoaded", loadedLevel);
+		}
+		public static AsyncOperation LoadLevelAsync(string name) { LoadLevel(name); return new AsyncOperation(); }
+		public static AsyncOperation LoadLevelAsync(int index) { LoadLevel(index); return new AsyncOperation(); }
+
+		public static void Quit()
+		{
+			Engine.QuitRequested = true;
+			if (quitSent) return;
+			quitSent = true;
+			foreach (var go in Engine.SceneObjects().ToArray())
+				foreach (var mb in go.components.OfType<MonoBehaviour>().ToArray())
+					if (!mb.destroyed) Lifecycle.CallMessage(mb, "OnApplicationQuit");
+		}
+
+		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
+		public static void CaptureScreenshot(string filename) { }
+
+		internal static void ResetState()
+		{
+			levels.Clear();
+			loadedLevelName = "";
+			quitSent = false;
+		}
+	}
+}
