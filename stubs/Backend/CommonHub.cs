@@ -255,7 +255,10 @@ namespace Backend
 
         public async Task<object> LeaveRoom(string name)
         {
-            return await Leave(Me, name) ? Answer(true) : Answer(false, "Not in room");
+            User me;
+            lock (world.Lock)
+                me = Me;
+            return await Leave(me, name) ? Answer(true) : Answer(false, "Not in room");
         }
 
         public object GetAllRooms(string query, int? page, int? perPage)

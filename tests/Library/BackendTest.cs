@@ -41,8 +41,8 @@ namespace Tests.Library
 
         public void Dispose()
         {
-            Engine.Reset();
             Server.Dispose();
+            Engine.Reset();
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
             if (Directory.Exists(folder))
                 Directory.Delete(folder, true);
