@@ -1,0 +1,191 @@
+// Stand-in for Unity's animation (Animation, AnimationClip, Animator, AnimationCurve) and NavMeshAgent: they keep state, nothing moves.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+	public class AnimationClip : Object
+	{
+		public float length;
+		public bool legacy = true;
+		public WrapMode wrapMode;
+		public void SampleAnimation(GameObject go, float time) { }
+	}
+
+	public class AnimationState
+	{
+		internal AnimationClip clipRef;
+		internal float startedAt = float.NegativeInfinity;
+		public AnimationClip clip { get { return clipRef; } }
+		public string name { get { return clipRef.name; } }
+		public float length { get { return clipRef.length; } }
+		public float speed { get; set; } = 1f;
+		public float time { get; set; }
+		public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
+		public float weight { get; set; } = 1f;
+		public bool enabled { get; set; }
+		public WrapMode wrapMode { get; set; }
+		internal bool Playing { get { return enabled && (wrapMode == WrapMode.Loop || clipRef.wrapMode == WrapMode.Loop || Time.time - startedAt < length / Mathf.Max(Mathf.Abs(speed), 1e-6f)); } }
+	}
+
+	public class Animation : Behaviour, IEnumerable
+	{
+		[SerializeField] AnimationClip m_Animation;
+		[SerializeField] AnimationClip[] m_Animations = new AnimationClip[0];
+		[SerializeField] bool m_PlayAutomatically = true;
+		[NonSerialized] Dictionary<string, AnimationState> states;
+
+		public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; } }
+		public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
+		public WrapMode wrapMode { get; set; }
+
+		Dictionary<string, AnimationState> States
+		{
+			get
+			{
+				if (states == null)
+				{
+					states = new Dictionary<string, AnimationState>();
+					foreach (var c in m_Animations.Concat(new[] { m_Animation }).Where(c => c != null))
+						states[c.name] = new AnimationState { clipRef = c };
+				}
+				return states;
+			}
+		}
+
+		public AnimationState this[string name] { get { return States.TryGetValue(name, out var s) ? s : null; } }
+		public int GetClipCount() { return States.Count; }
+		public AnimationClip GetClip(string name) { return this[name]?.clip; }
+		public void AddClip(AnimationClip clip, string newName) { var c = Instantiate(clip); c.name = newName; States[newName] = new AnimationState { clipRef = c }; }
+		public void RemoveClip(string clipName) { States.Remove(clipName); }
+
+		public bool isPlaying { get { return States.Values.Any(s => s.Playing); } }
+		public bool IsPlaying(string name) { return this[name]?.Playing ?? false; }
+		public bool Play() { return m_Animation != null && Play(m_Animation.name); }
+		public bool Play(PlayMode mode) { return Play(); }
+		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
+		public bool Play(string animation, PlayMode mode)
+		{
+			var s = this[animation];
+			if (s == null) return false;
+			Stop();
+			s.enabled = true; s.time = 0f; s.startedAt = Time.time;
+			return true;
+		}
+		public void CrossFade(string animation) { Play(animation); }
+		public void CrossFade(string animation, float fadeLength) { Play(animation); }
+		public void Stop() { foreach (var s in States.Values) { s.enabled = false; s.time = 0f; } }
+		public void Stop(string name) { var s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
+		public void Rewind() { foreach (var s in States.Values) s.time = 0f; }
+		public void Sample() { }
+		public IEnumerator GetEnumerator() { return States.Values.ToList().GetEnumerator(); }
+	}
+
+	public class RuntimeAnimatorController : Object { }
+
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		public RuntimeAnimatorController runtimeAnimatorController;
+		public float speed { get; set; } = 1f;
+		public bool applyRootMotion { get; set; }
+
+		public void SetFloat(string name, float value) { parameters[name] = value; }
+		public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) && v is float f ? f : 0f; }
+		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
+		public void SetInteger(string name, int value) { parameters[name] = value; }
+		public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) && v is int i ? i : 0; }
+		public void SetTrigger(string name) { parameters[name] = true; }
+		public void ResetTrigger(string name) { parameters.Remove(name); }
+		public void Play(string stateName) { }
+		public void Play(string stateName, int layer) { }
+		public void CrossFade(string stateName, float transitionDuration) { }
+	}
+
+	[Serializable]
+	public struct Keyframe
+	{
+		public float time, value, inTangent, outTangent;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+
+	[Serializable]
+	public class AnimationCurve
+	{
+		[SerializeField] Keyframe[] m_Keys;
+
+		public AnimationCurve(params Keyframe[] keys) { m_Keys = (Keyframe[])keys.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
+		public AnimationCurve() { m_Keys = new Keyframe[0]; }
+
+		public Keyframe[] keys { get { return (Keyframe[])m_Keys.Clone(); } set { m_Keys = (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); } }
+		public int length { get { return m_Keys.Length; } }
+		public Keyframe this[int index] { get { return m_Keys[index]; } }
+		public WrapMode preWrapMode { get; set; }
+		public WrapMode postWrapMode { get; set; }
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			var t = (valueEnd - valueStart) / (timeEnd - timeStart);
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
+		}
+		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+		}
+		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
+		public int AddKey(Keyframe key) { keys = m_Keys.Concat(new[] { key }).ToArray(); return Array.IndexOf(m_Keys, key); }
+
+		// Cubic Hermite between the surrounding keys, clamped outside them.
+		public float Evaluate(float time)
+		{
+			if (m_Keys.Length == 0) return 0f;
+			if (time <= m_Keys[0].time) return m_Keys[0].value;
+			if (time >= m_Keys[m_Keys.Length - 1].time) return m_Keys[m_Keys.Length - 1].value;
+			int i = 0;
+			while (m_Keys[i + 1].time < time) i++;
+			Keyframe a = m_Keys[i], b = m_Keys[i + 1];
+			float dt = b.time - a.time, t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
+			return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * dt * a.outTangent + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+		}
+	}
+
+	public class NavMeshPath
+	{
+		public Vector3[] corners { get; internal set; } = new Vector3[0];
+		public void ClearCorners() { corners = new Vector3[0]; }
+	}
+
+	public class NavMeshAgent : Behaviour
+	{
+		public float speed = 3.5f;
+		public float angularSpeed = 120f;
+		public float acceleration = 8f;
+		public float stoppingDistance;
+		public bool autoBraking = true;
+		public bool updatePosition = true;
+		public bool updateRotation = true;
+		public Vector3 velocity;
+
+		public Vector3 destination { get; set; }
+		public NavMeshPath path { get; set; } = new NavMeshPath();
+		public Vector3 steeringTarget { get { return destination; } }
+		public Vector3 nextPosition { get { return transform.position; } set { } }
+		public float remainingDistance { get { return Vector3.Distance(transform.position, destination); } }
+		public bool hasPath { get { return path.corners.Length > 0; } }
+		public bool isStopped { get; set; }
+		public bool SetDestination(Vector3 target) { destination = target; return true; }
+		public bool CalculatePath(Vector3 targetPosition, NavMeshPath path) { path.corners = new[] { transform.position, targetPosition }; return true; }
+		public bool SetPath(NavMeshPath path) { this.path = path; return true; }
+		public void ResetPath() { path = new NavMeshPath(); }
+		public void Stop() { isStopped = true; }
+		public void Resume() { isStopped = false; }
+		public bool Warp(Vector3 newPosition) { transform.position = newPosition; return true; }
+	}
+}
