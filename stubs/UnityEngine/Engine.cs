@@ -123,6 +123,9 @@ namespace UnityEngine
 			Time.frameCount = 0;
 			Time.time = Time.unscaledTime = Time.fixedTime = 0f;
 			Time.timeScale = 1f;
+			Time.fixedDeltaTime = 0.02f;
+			Time.maximumDeltaTime = 0.3333333f;
+			Time.frameDelta = Time.unscaledDeltaTime = 0f;
 			levelLoadTime = 0f;
 			lastFrame = clock.Elapsed.TotalSeconds;
 			QuitRequested = false;

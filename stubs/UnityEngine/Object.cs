@@ -16,6 +16,7 @@ namespace UnityEngine
 		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID() { return instanceId; }
+		internal virtual void CopiedFrom(Object original) { }
 		internal Object ShallowCopy() { var copy = (Object)MemberwiseClone(); copy.instanceId = ++nextId; return copy; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }

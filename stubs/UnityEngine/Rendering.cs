@@ -17,7 +17,7 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+		Dictionary<string, object> properties = new Dictionary<string, object>();
 
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source) { shader = source.shader; name = source.name; foreach (var p in source.properties) properties[p.Key] = p.Value; }
@@ -33,6 +33,7 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { properties[name] = value; }
 		public float GetFloat(string name) { return properties.TryGetValue(name, out var v) && v is float f ? f : 0f; }
 		public bool HasProperty(string name) { return properties.ContainsKey(name); }
+		internal override void CopiedFrom(Object original) { properties = new Dictionary<string, object>(properties); }
 	}
 
 	public class Renderer : Component

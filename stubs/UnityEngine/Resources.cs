@@ -22,6 +22,7 @@ namespace UnityEngine
 		static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings
 		{
 			ContractResolver = new UnityFieldsResolver(),
+			ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
 			Converters = { new AssetReferenceConverter() },
 		});
 
@@ -121,6 +122,7 @@ namespace UnityEngine
 			{
 				var p = base.CreateProperty(member, memberSerialization);
 				p.Readable = p.Writable = true;
+				p.Ignored = false;
 				return p;
 			}
 		}

@@ -29,8 +29,9 @@ namespace UnityEngine
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
 			if (t.IsArray) return t.GetArrayRank() == 1 && CanSerialize(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return CanSerialize(t.GetGenericArguments()[0]);
-			if (typeof(Delegate).IsAssignableFrom(t) || typeof(IDictionary).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface) return false;
-			return t.IsValueType || t.IsDefined(typeof(SerializableAttribute), false);
+			if (t.IsValueType) return true;
+			if (t.IsAbstract || t.IsInterface || t.Namespace == "System" || t.Namespace?.StartsWith("System.") == true) return false;
+			return t.IsDefined(typeof(SerializableAttribute), false);
 		}
 	}
 
@@ -43,6 +44,7 @@ namespace UnityEngine
 			if (sourceGo == null)
 			{
 				var copy = original.ShallowCopy();
+				copy.CopiedFrom(original);
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}

@@ -75,6 +75,7 @@ namespace UnityEngine
 			for (int j = 0; j < blockHeight; j++)
 				for (int i = 0; i < blockWidth; i++) pixels[(y + j) * width + x + i] = colors[j * blockWidth + i];
 		}
+		internal override void CopiedFrom(Object original) { pixels = (Color32[])pixels.Clone(); }
 		public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
 		public void SetPixels32(Color32[] colors) { Array.Copy(colors, pixels, pixels.Length); }
 		public bool Resize(int width, int height) { Allocate(width, height); return true; }

@@ -278,7 +278,7 @@ namespace UnityEngine.UI
 			get { return m_Value; }
 			set
 			{
-				var v = Mathf.Clamp(value, 0, m_Options.Count - 1);
+				var v = Mathf.Clamp(value, 0, Mathf.Max(m_Options.Count - 1, 0));
 				if (m_Value == v) return;
 				m_Value = v;
 				RefreshShownValue();
