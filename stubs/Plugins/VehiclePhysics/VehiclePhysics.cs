@@ -20,7 +20,7 @@ public class Suspension : MonoBehaviour
 
 public class GasMotor : MonoBehaviour
 {
-    public AnimationCurve torqueCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1), new Keyframe(2, 1), new Keyframe(3, 0));
+    public AnimationCurve torqueCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1), new Keyframe(2, 1));
     public float maxRPM;
 
     public void GetMaxRPM()
