@@ -5,7 +5,7 @@ using System.IO;
 using System.Net;
 using UnityEngine;
 using UnityEngine.UI;
-using RaceSetupData;
+using static RaceSetupData;
 using Networking;
 using ServerlessBackend.Data;
 using ServerlessBackend.PlayerSync;

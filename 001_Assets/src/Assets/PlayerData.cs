@@ -547,7 +547,7 @@ public static class PlayerData
 		return "R" + region + "D" + division;
 	}
 
-	public static bool CreditsTransaction (ulong value, bool add)
+	public static bool CreditsTransaction (ulong value, bool add = true)
 	{
 		if (add) {
 			if (Credits + value < Credits) {
@@ -565,7 +565,7 @@ public static class PlayerData
 		return true;
 	}
 
-	public static bool CupsTransaction (ulong value, bool add)
+	public static bool CupsTransaction (ulong value, bool add = true)
 	{
 		if (add) {
 			if (Cups + value < Cups) {

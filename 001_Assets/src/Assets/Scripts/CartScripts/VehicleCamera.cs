@@ -1,0 +1,6 @@
+public enum VehicleCamera
+{
+	FIRST_PERSON_CAMERA,
+	SHOUDLER_CAMERA,
+	THIRD_PERSON_CAMERA
+}

@@ -1,0 +1,27 @@
+public enum CountryID
+{
+    UNITED_STATES,
+    CANADA,
+    MEXICO,
+    BRAZIL,
+    ARGENTINA,
+    COLOMBIA,
+    UNITED_KINGDOM,
+    GERMANY,
+    FRANCE,
+    ITALY,
+    SPAIN,
+    NETHERLANDS,
+    BELGIUM,
+    FINLAND,
+    SWEDEN,
+    AUSTRIA,
+    SWITZERLAND,
+    RUSSIA,
+    JAPAN,
+    CHINA,
+    INDIA,
+    MALAYSIA,
+    AUSTRALIA,
+    NEW_ZEALAND
+}

@@ -1,0 +1,9 @@
+public enum ImageBrowserStatus
+{
+    None,
+    Loading,
+    Processing,
+    Finished,
+    Canceled,
+    Error
+}
