@@ -1,4 +1,3 @@
-using SB;
 using UnityEngine;
 using UnityEngine.UI;
 

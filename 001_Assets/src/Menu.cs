@@ -5,10 +5,9 @@ using System.IO;
 using System.Net;
 using UnityEngine;
 using UnityEngine.UI;
-using RaceSetupData;
+using static RaceSetupData;
 using Networking;
 using ServerlessBackend.Data;
-using ServerlessBackend.PlayerSync;
 
 public class Menu : MonoBehaviour
 {
@@ -506,8 +505,8 @@ public class Menu : MonoBehaviour
 
             Debug.Log("PRE_FTP");
 
-            Uri serverUri = new Uri(string.Format("ftp://{0}/{1}/{2}", "203.0.113.10", "Images", (randomFileName + ".png")));
-            message = string.Format("http://{0}/{1}/{2}", "203.0.113.10", "SharedImages/Images", (randomFileName + ".png"));
+            Uri serverUri = new Uri(string.Format("ftp://{0}/{1}/{2}", Environment.GetEnvironmentVariable("FTP_HOST") ?? "127.0.0.1", "Images", (randomFileName + ".png")));
+            message = string.Format("http://{0}/{1}/{2}", Environment.GetEnvironmentVariable("FTP_HOST") ?? "127.0.0.1", "SharedImages/Images", (randomFileName + ".png"));
 
             FtpWebRequest v_FTPRequest = WebRequest.Create(serverUri) as FtpWebRequest;
             v_FTPRequest.Method = WebRequestMethods.Ftp.UploadFile;

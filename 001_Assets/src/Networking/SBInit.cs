@@ -1,7 +1,6 @@
 namespace Networking
 {
 	using ServerlessBackend;
-	using ServerlessBackend.Coroutines;
 	using System;
 	using System.Collections;
 	using UnityEngine;

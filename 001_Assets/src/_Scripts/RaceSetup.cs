@@ -49,5 +49,9 @@ public class RaceSettingsServerInfo
 public class OnlineRacer
 {
 	public string UserId { get; set; }
-	public RaceSetupData.RacerData Vehicle { get; set; }
+	public VehicleSerializableData Vehicle { get; set; }
+	public string Name { get; set; }
+	public string Nationality { get; set; }
+	public string Team { get; set; }
+	public bool IsPlayer { get; set; }
 }

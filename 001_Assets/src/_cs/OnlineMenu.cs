@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using Networking;
+using Networking.Models;
 using ServerlessBackend;
 using ServerlessBackend.Data;
 using ServerlessBackend.Search;
@@ -920,7 +921,7 @@ public class OnlineMenu : Menu
             SortOrder.Descending);
 
         query2.AddCriterion<string, string>(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(y, typeof(PlayerDataSerializable).GetMethod("get_Nationality")),
-            y), SearchOp.Equal, PlayerData.Nationality);
+            y), SearchOp.Equals, PlayerData.Nationality);
         query2.AddPagination(new Pagination(0, 10));
         CountryRankingTable.transform.FindChild("LoadingText").gameObject.SetActive(true);
         Coroutiner.RunCoroutine(users2.Find(query2), () =>
@@ -1034,7 +1035,7 @@ public class OnlineMenu : Menu
 
         var t2 = Expression.Parameter(typeof(PlayerDataSerializable), "t");
         query.AddCriterion<string, string>(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(t2, typeof(PlayerDataSerializable).GetMethod("get_Nationality")),
-            t2), SearchOp.Equal, PlayerData.Nationality);
+            t2), SearchOp.Equals, PlayerData.Nationality);
         query.AddPagination(new Pagination(countryRankingPage, itemsPerPage));
         CountryRankingFullTable.transform.FindChild("LoadingText").gameObject.SetActive(true);
         CountryRankingPageText.GetComponent<Text>().text = "Page " + (countryRankingPage + 1);

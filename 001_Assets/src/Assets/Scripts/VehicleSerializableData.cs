@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using PlayFab.Json;
+using Newtonsoft.Json;
 
 [Serializable]
 public class VehicleSerializableData

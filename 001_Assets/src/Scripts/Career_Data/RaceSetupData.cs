@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ServerlessBackend.Data;
-using PlayFab.Json;
+using Newtonsoft.Json;
 using UnityEngine;
 using Networking;
 

@@ -1,6 +1,7 @@
 using ServerlessBackend;
 using ServerlessBackend.Rooms;
 using ServerlessBackend.Search;
+using Networking.Models;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -177,22 +178,22 @@ namespace Networking
 
 			var builder = new RoomQueryBuilder<CreateGameModelSerializable, RoomPrivateProperties>();
 
-			builder.AddCriterion<SessionType, SessionType>(t => t.SessionType, SearchOp.Equal, model.SessionType);
+			builder.AddCriterion<SessionType, SessionType>(t => t.SessionType, SearchOp.Equals, model.SessionType);
 			switch (model.SessionType)
 			{
 				case SessionType.Private:
-					builder.AddCriterion<int, int>(t => t.GameId, SearchOp.Equal, model.GameId);
+					builder.AddCriterion<int, int>(t => t.GameId, SearchOp.Equals, model.GameId);
 					break;
 				case SessionType.LiveEvent:
-					builder.AddCriterion<int, int>(t => t.Division, SearchOp.Equal, model.Division);
-					builder.AddCriterion<int, int>(t => t.Region, SearchOp.Equal, model.Region);
+					builder.AddCriterion<int, int>(t => t.Division, SearchOp.Equals, model.Division);
+					builder.AddCriterion<int, int>(t => t.Region, SearchOp.Equals, model.Region);
 					break;
 				case SessionType.Public:
 					if (publicGameScope >= SearchScope.Region)
-						builder.AddCriterion<int, int>(t => t.Region, SearchOp.Equal, model.Region);
+						builder.AddCriterion<int, int>(t => t.Region, SearchOp.Equals, model.Region);
 
 					if(publicGameScope >= SearchScope.Division)
-						builder.AddCriterion<int, int>(t => t.Division, SearchOp.Equal, model.Division);
+						builder.AddCriterion<int, int>(t => t.Division, SearchOp.Equals, model.Division);
 					break;
 			}
 
@@ -222,7 +223,7 @@ namespace Networking
 							didNotJoinAnyRooms = false;
 							room = 
 								new Room<CreateGameModelSerializable, RoomPrivateProperties> 
-								(result.Name, -1, true);
+								(result.Name, -1, true, null);
 
 							SetUpRoom(room.JoinRoom(), (joinedRoom) =>
 							{

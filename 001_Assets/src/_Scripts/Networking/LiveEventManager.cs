@@ -2,12 +2,10 @@ namespace Networking
 {
 	using Models;
 	using ServerlessBackend;
-	using ServerlessBackend.Coroutines;
 	using ServerlessBackend.Data;
 	using ServerlessBackend.Search;
 	using System;
 	using System.Linq;
-	using Utilities;
 
 	public class LiveEventManager
 	{
@@ -42,7 +40,7 @@ namespace Networking
 			LiveEvent newEvent = new LiveEvent();
 			newEvent.SetDate(DateTime.UtcNow);
 			queryBuilder
-				.AddCriterion(t => t.Date, SearchOp.GreaterThanOrEquals, newEvent.Date)
+				.AddCriterion(t => t.Date, SearchOp.GreaterOrEqual, newEvent.Date)
 				.AddSorting(t => t.Date, SortOrder.Ascending)
 				.AddPagination(new Pagination(0, 1));
 
@@ -94,7 +92,7 @@ namespace Networking
 			var eventData = new Data<LiveEvent>();
 			var eventQueryBuilder = eventData.GetQueryBuilder();
 			eventQueryBuilder.AddPagination(new Pagination(0, 1));
-			eventQueryBuilder.AddCriterion(t => t.Date, SearchOp.LessThanOrEquals, new LiveEvent().Date);
+			eventQueryBuilder.AddCriterion(t => t.Date, SearchOp.LessOrEqual, new LiveEvent().Date);
 			Coroutiner.RunCoroutine(
 				new System.Collections.IEnumerator[]
 				{

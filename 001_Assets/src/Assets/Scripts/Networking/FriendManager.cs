@@ -337,16 +337,16 @@ namespace Networking
             
             if (!string.IsNullOrEmpty(from))
             {
-                query.AddCriterion<string, string>((t) => t.FromUserId, SearchOp.EQ, from);
+                query.AddCriterion<string, string>((t) => t.FromUserId, SearchOp.Equals, from);
             }
 
             if (!string.IsNullOrEmpty(to))
             {
-                query.AddCriterion<string, string>((t) => t.ToUserId, SearchOp.EQ, to);
+                query.AddCriterion<string, string>((t) => t.ToUserId, SearchOp.Equals, to);
             }
             
             if (status > FriendRequestStatus.Any)
-                query.AddCriterion((t) => t.Status, SearchOp.EQ, status);
+                query.AddCriterion((t) => t.Status, SearchOp.Equals, status);
 
             yield return ConnectionManager.Client.StartCoroutine(storage.Find(query));
             if (storage.LastOpResult.Success)

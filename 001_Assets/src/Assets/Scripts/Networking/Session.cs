@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Networking;
+using Networking.Models;
 using System.Linq;
 
 public static class Session

@@ -45,7 +45,7 @@ namespace Networking
         {
             var data = new Data<ReleaseNote>();
             var query = data.GetQueryBuilder();
-            query.AddCriterion(t => t._id, SearchOp.EQ, id);
+            query.AddCriterion(t => t._id, SearchOp.Equals, id);
             Coroutiner.RunCoroutine(
                 new IEnumerator[]
                 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using SB;
 using System;
 
 public class RaceHUD : Menu

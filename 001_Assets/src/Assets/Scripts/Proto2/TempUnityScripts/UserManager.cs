@@ -6,8 +6,6 @@ using ServerlessBackend;
 using ServerlessBackend.Data;
 using ServerlessBackend.Search;
 using ServerlessBackend.Users;
-using ServerlessBackend.Login;
-using ServerlessBackend.Messages;
 using Networking;
 using System.Collections.Generic;
 using UnityEngine;
@@ -38,7 +36,7 @@ static public class UserManager {
 		
 		var data = new Data<PlayerDataSerializable>();
 		DataQueryBuilder<PlayerDataSerializable> dqb = data.GetQueryBuilder();
-		dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.eq, playerData.PlayerId);
+		dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.Equals, playerData.PlayerId);
 		
 		var pagination = new Pagination(0, 1);
 		dqb.AddPagination(pagination);
@@ -139,7 +137,7 @@ static public class UserManager {
 		
 		var data = new Data<PlayerDataSerializable>();
 		DataQueryBuilder<PlayerDataSerializable> dqb = data.GetQueryBuilder();
-		dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.eq, email);
+		dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.Equals, email);
 		
 		var pagination = new Pagination(0, 1);
 		dqb.AddPagination(pagination);
@@ -191,7 +189,7 @@ static public class UserManager {
 		
 		var data = new Data<PlayerDataSerializable>();
 		var dqb = data.GetQueryBuilder();
-		dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.eq, email);
+		dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.Equals, email);
 		
 		var pagination = new Pagination(0, 1);
 		dqb.AddPagination(pagination);
@@ -328,7 +326,7 @@ static public class UserManager {
 			ParameterExpression pe = Expression.Parameter(typeof(PlayerDataSerializable), "t");
 			var data = new Data<PlayerDataSerializable>();
 			DataQueryBuilder<PlayerDataSerializable> dqb = data.GetQueryBuilder();
-			dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.eq, userId);
+			dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.Equals, userId);
 			
 
 			Coroutiner.RunCoroutine(new IEnumerator[] { ConnectionManager.WaitUntilConnected(), data.Find(dqb) }, () => {
@@ -416,7 +414,7 @@ static public class UserManager {
 			var data = new Data<PlayerDataSerializable>();
 			dataList.Add(data);
 			DataQueryBuilder<PlayerDataSerializable> dqb = data.GetQueryBuilder();
-			dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.eq, userId);
+			dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.Equals, userId);
 						
 			Coroutiner.RunCoroutine(new IEnumerator[] { ConnectionManager.WaitUntilConnected(), data.Find(dqb) }, () =>	{
 				if (data.LastOpResult.Success && data.Result.Count > 0) {
@@ -450,7 +448,7 @@ static public class UserManager {
 		
 		var imageStorage = new Data<BinaryData>();
 		var dgqb = imageStorage.GetQueryBuilder();
-		dgqb.AddCriterion(Expression.Lambda<Func<BinaryData, string>>(Expression.Field(pe, typeof(DataBase).GetField ("_id", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)), pe), SearchOp.eq, pictureId);
+		dgqb.AddCriterion(Expression.Lambda<Func<BinaryData, string>>(Expression.Field(pe, typeof(DataBase).GetField ("_id", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)), pe), SearchOp.Equals, pictureId);
 		
 		Action completed = () => {
 			byte[] bytes = null;

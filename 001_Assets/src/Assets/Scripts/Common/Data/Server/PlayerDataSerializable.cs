@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using ServerlessBackend.Data;
-using PlayFab.Json;
+using Newtonsoft.Json;
 using Networking;
 
 [System.Serializable]

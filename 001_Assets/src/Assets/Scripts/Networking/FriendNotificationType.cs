@@ -1,0 +1,8 @@
+namespace Networking
+{
+    public enum FriendNotificationType
+    {
+        FriendRequestReceived,
+        FriendRequestAccepted
+    }
+}

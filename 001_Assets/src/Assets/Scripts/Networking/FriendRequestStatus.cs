@@ -1,0 +1,9 @@
+namespace Networking
+{
+    public enum FriendRequestStatus
+    {
+        Any,
+        Sent,
+        Accepted
+    }
+}

@@ -1,0 +1,8 @@
+namespace Networking
+{
+    public enum NotificationType
+    {
+        Friend,
+        Game
+    }
+}

@@ -1,0 +1,8 @@
+public enum NotificationType
+{
+    Unspecified,
+    Message,
+    GameRequest,
+    FrindRequest,
+    Update
+}

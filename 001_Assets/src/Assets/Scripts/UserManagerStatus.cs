@@ -1,0 +1,8 @@
+public enum UserManagerStatus
+{
+    None,
+    UserFound,
+    UserNotFound,
+    InvalidCredentials,
+    Error
+}

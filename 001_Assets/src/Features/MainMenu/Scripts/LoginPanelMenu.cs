@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LoginPanelMenu : Menu
+{
+    public GameObject LoginMethodPanel;
+
+    public void ShowPanel(global::LoginPanel panel)
+    {
+        LoginMethodPanel.SetActive(panel == global::LoginPanel.LoginMethod);
+    }
+}

@@ -1,0 +1,6 @@
+public enum MultiplayerPartyType
+{
+    Global,
+    Friends,
+    Private
+}

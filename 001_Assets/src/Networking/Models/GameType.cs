@@ -1,0 +1,7 @@
+namespace Networking
+{
+	public enum GameType
+	{
+		RegularRace
+	}
+}

@@ -1,0 +1,9 @@
+namespace Networking
+{
+	public interface IDataReceiver
+	{
+		void ReceiveData(float[] data);
+
+		void PlayerDisconnected();
+	}
+}

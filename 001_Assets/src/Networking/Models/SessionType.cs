@@ -1,0 +1,9 @@
+namespace Networking.Models
+{
+	public enum SessionType
+	{
+		Public,
+		Private,
+		LiveEvent
+	}
+}

@@ -1,0 +1,13 @@
+public enum OnlineMenuPanel
+{
+    None,
+    MainPanel,
+    SelectionPanel,
+    JoinRacePanel,
+    CreatRacePanel,
+    RankingPanelMain,
+    RankingPanelExpanded,
+    WorldRankingDetails,
+    CountryRankingDetails,
+    FriendRankingDetails
+}
