@@ -49,7 +49,14 @@ namespace Networking
 		public static void Connect(string userId, Action onConnectError, Action onConnected)
 		{
 			Client.UserId = userId;
-			Client.SBStartCoroutine(Client.Connect(userId, onConnectError, onConnected));
+			Client.SBStartCoroutine(ConnectNextFrame(Client, userId, onConnectError, onConnected));
+		}
+
+		// A connect asked for from a connection callback starts once the client has finished calling its callbacks.
+		private static IEnumerator ConnectNextFrame(Client client, string userId, Action onConnectError, Action onConnected)
+		{
+			yield return null;
+			yield return client.StartCoroutine(client.Connect(userId, onConnectError, onConnected));
 		}
 
 		public static void Disconnect()

@@ -63,7 +63,7 @@ public class HomeScreenMenu : Menu {
             SplashScreen.transform.FindChild("CenterText").GetComponent<Text>().text = "LOADING";
             SplashShown = true;
 
-            if (Network.TestConnection() == NetworkConnectionError.NoInternetConnection)
+            if (Application.internetReachability == NetworkReachability.NotReachable)
             {
                 UnblockSplashScreen();
                 return;
