@@ -7,31 +7,13 @@ using Xunit;
 
 namespace Tests.Screens
 {
-    public class PickerTests : IDisposable
+    public class PickerTests : ScreenTest
     {
-        readonly string file = Path.Combine(Path.GetTempPath(), "picker " + Guid.NewGuid().ToString("N") + ".png");
-
-        public PickerTests()
-        {
-            Engine.Reset();
-        }
-
-        public void Dispose()
-        {
-            PickerEventListener.onErrorInvoker = null;
-            PickerEventListener.onCancelInvoker = null;
-            PickerEventListener.onImageSelectInvoker = null;
-            PickerEventListener.onImageLoadInvoker = null;
-            PickerEventListener.onVideoSelectInvoker = null;
-            PickerEventListener.onContactSelectInvoker = null;
-            PickerEventListener.onAllContactInvoker = null;
-            Engine.Reset();
-            File.Delete(file);
-        }
-
         [Fact]
         public void NativeCallbacksRaiseTheirEventsWithParsedValues()
         {
+            var file = Path.Combine(Application.persistentDataPath, "my pictures", "driver.png");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllBytes(file, new Texture2D(5, 3).EncodeToPNG());
             var listener = new GameObject("PickerEventListener").AddComponent<PickerEventListener>();
             var seen = new List<string>();

@@ -1,0 +1,80 @@
+using System;
+using System.Reflection;
+using Tests.Library;
+using UnityEngine;
+
+namespace Tests.Screens
+{
+    /// <summary>A screen test: the backend fixture plus the game's static state cleared, and scene-building helpers.</summary>
+    public abstract class ScreenTest : BackendTest
+    {
+        protected ScreenTest()
+        {
+            Clear(typeof(DialogBox), "initialized", "dialogBox");
+            Clear(typeof(PlayerData), "storage", "PlayerDataIsLoading", "loadedDataCallback", "driverImage", "savePlayerDataAgain", "savePlayerDataInProgress", "_raceStorage");
+            Clear(typeof(HomeScreenMenu), "SplashShown", "LoginSuccessfulCallback");
+            Clear(typeof(Networking.SBInit), "Instance", "displayedNoConnectionError");
+            Clear(typeof(Menu), "PreviousLevelName");
+            Clear(typeof(PickerEventListener), "onErrorInvoker", "onCancelInvoker", "onImageSelectInvoker", "onImageLoadInvoker", "onVideoSelectInvoker", "onContactSelectInvoker", "onAllContactInvoker");
+        }
+
+        protected static void Clear(Type type, params string[] fields)
+        {
+            foreach (var name in fields)
+            {
+                var field = type.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+            }
+        }
+
+        /// <summary>A child object named by the path under parent, with the given components.</summary>
+        protected static GameObject Child(GameObject parent, string path, params Type[] components)
+        {
+            var t = parent.transform;
+            foreach (var part in path.Split('/'))
+            {
+                var next = t.Find(part);
+                if (next == null)
+                {
+                    next = new GameObject(part).transform;
+                    next.SetParent(t);
+                }
+                t = next;
+            }
+            foreach (var c in components)
+                if (t.GetComponent(c) == null) t.gameObject.AddComponent(c);
+            return t.gameObject;
+        }
+
+        /// <summary>Game/Canvas with the top bar and loading mask every menu links to.</summary>
+        protected static GameObject MenuCanvas()
+        {
+            var game = new GameObject("Game");
+            var canvas = Child(game, "Canvas", typeof(Canvas));
+            var text = typeof(UnityEngine.UI.Text);
+            foreach (var p in new[] { "PlayerName", "PlayerLevel", "PlayerCredits/Credits", "PlayerCups/Cups" })
+                Child(canvas, "TopBar/PlayerInfo/" + p, text);
+            Child(canvas, "TopBar/PlayerInfo/PlayerImage", typeof(UnityEngine.UI.Image));
+            Child(canvas, "TopBar/LoginPanel", typeof(LoginPanelMenu)).GetComponent<LoginPanelMenu>().LoginMethodPanel = Child(canvas, "TopBar/LoginPanel/LoginMethod");
+            Child(canvas, "TopBar/MusicPlayer");
+            Child(canvas, "TopBar/SystemSettingsPanel");
+            Child(canvas, "Loading").SetActive(false);
+            return canvas;
+        }
+
+        /// <summary>The dialogs on show, the last on top.</summary>
+        protected static Transform Shown
+        {
+            get
+            {
+                var flags = BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic;
+                var dialogBox = typeof(DialogBox).GetField("dialogBox", flags).GetValue(null);
+                return ((GameObject)typeof(DialogBox).GetField("root", flags).GetValue(dialogBox)).transform.FindChild("Show");
+            }
+        }
+
+        protected static Transform Top { get { return Shown.GetChild(Shown.childCount - 1); } }
+
+        protected static string Message { get { return Shown.childCount == 0 ? null : Top.Find("Container/Message").GetComponent<UnityEngine.UI.Text>().text; } }
+    }
+}
