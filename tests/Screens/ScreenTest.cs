@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using Tests.Library;
 using UnityEngine;
+using Xunit;
 
 namespace Tests.Screens
 {
@@ -15,8 +16,13 @@ namespace Tests.Screens
             Clear(typeof(HomeScreenMenu), "SplashShown", "LoginSuccessfulCallback");
             Clear(typeof(Networking.SBInit), "Instance", "displayedNoConnectionError");
             Clear(typeof(Menu), "PreviousLevelName");
+            Clear(typeof(Networking.FriendManager), "<_instance>k__BackingField");
+            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) Exceptions.Add(text); };
             Clear(typeof(PickerEventListener), "onErrorInvoker", "onCancelInvoker", "onImageSelectInvoker", "onImageLoadInvoker", "onVideoSelectInvoker", "onContactSelectInvoker", "onAllContactInvoker");
         }
+
+        /// <summary>Exceptions the engine caught in the game's messages and coroutines.</summary>
+        protected readonly System.Collections.Generic.List<string> Exceptions = new System.Collections.Generic.List<string>();
 
         protected static void Clear(Type type, params string[] fields)
         {
@@ -62,6 +68,20 @@ namespace Tests.Screens
             return canvas;
         }
 
+        /// <summary>Stores an item on the server as the game's Data does, from another connection.</summary>
+        protected void Store(ServerlessBackend.Data.DataBase item)
+        {
+            using (var admin = new SecondUser(Server, "admin"))
+                Assert.True((bool)admin.Call("StoreData", item.GetType().FullName, item.GetKey().ToString(), ServerlessBackend.JSON.Serialize(item), true, 0L)["Success"]);
+        }
+
+        /// <summary>The first scene's SBInit, connected with the user id kept in PlayerPrefs.</summary>
+        protected static void StartGame()
+        {
+            new GameObject("SBInit").AddComponent<Networking.SBInit>();
+            Until(() => Networking.ConnectionManager.IsConnected);
+        }
+
         /// <summary>The dialogs on show, the last on top.</summary>
         protected static Transform Shown
         {
@@ -75,6 +95,6 @@ namespace Tests.Screens
 
         protected static Transform Top { get { return Shown.GetChild(Shown.childCount - 1); } }
 
-        protected static string Message { get { return Shown.childCount == 0 ? null : Top.Find("Container/Message").GetComponent<UnityEngine.UI.Text>().text; } }
+        protected static string Message { get { return typeof(DialogBox).GetField("dialogBox", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) == null || Shown.childCount == 0 ? null : Top.Find("Container/Message").GetComponent<UnityEngine.UI.Text>().text; } }
     }
 }

@@ -313,7 +313,7 @@ public class HomeScreenMenu : Menu {
         yield return new WaitForSeconds(0.5f);
 
         var client = new System.Net.Mail.SmtpClient();
-        client.Host = "smtp.gmail.com";
+        client.Host = Environment.GetEnvironmentVariable("SMTP_HOST") ?? "127.0.0.1";
         client.Port = 587;
         client.EnableSsl = true;
         client.DeliveryMethod = SmtpDeliveryMethod.Network;
@@ -321,12 +321,12 @@ public class HomeScreenMenu : Menu {
         client.Credentials = new NetworkCredential("mailer@studio.example", "<SMTP_PASSWORD>");
         client.Timeout = 100;
 
-        MailMessage mail = new MailMessage(PlayerData.Id, "support@studio.example", "Formula Career inqiry: " + tittle, message);
         ServicePointManager.ServerCertificateValidationCallback = (s, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
 
         bool result;
         try
         {
+            MailMessage mail = new MailMessage(PlayerData.Id, "support@studio.example", "Formula Career inqiry: " + tittle, message);
             client.Send(mail);
             result = true;
 
