@@ -17,6 +17,11 @@ namespace Tests.Screens
             Clear(typeof(Networking.SBInit), "Instance", "displayedNoConnectionError");
             Clear(typeof(Menu), "PreviousLevelName");
             Clear(typeof(Networking.FriendManager), "<_instance>k__BackingField");
+            Clear(typeof(Singleton<MenuMusic>), "<Instance>k__BackingField");
+            Clear(typeof(AdmobAdListener), "ReadyForTest", "ForCredits");
+            Clear(typeof(AdmobAd), "InterstitialsShown");
+            NotificationsGUI.NotificationsData.Clear();
+            Environment.SetEnvironmentVariable("PICKER_IMAGE_PATH", null);
             Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) Exceptions.Add(text); };
             Clear(typeof(PickerEventListener), "onErrorInvoker", "onCancelInvoker", "onImageSelectInvoker", "onImageLoadInvoker", "onVideoSelectInvoker", "onContactSelectInvoker", "onAllContactInvoker");
         }
