@@ -130,5 +130,73 @@ namespace Tests.Screens
             var written = new Texture2D(2, 2);
             Assert.True(written.LoadImage(File.ReadAllBytes(file)) && written.width == 40 && written.height == 30);
         }
+
+        [Fact]
+        public void AdminCreatesAReleaseNoteEmptyFieldsRefusedAndTheNotificationsAnnounceIt()
+        {
+            StartGame();
+            PlayerData.IsAdmin = true;
+            Store(new Networking.ReleaseNote { ID = "n1", Title = "0.9", Body = "First" });
+            var go = new GameObject("ReleaseNotes");
+            go.SetActive(false);
+            var notes = go.AddComponent<ReleaseNotesGUI>();
+            notes.VersionsPanel = Child(go, "Versions");
+            notes.DetailsPanel = Child(go, "Details");
+            Child(notes.DetailsPanel, "Text", typeof(Text));
+            notes.VersionsList = Child(go, "Versions/List");
+            notes.VersionsItem = Child(go, "Item");
+            Child(notes.VersionsItem, "Text", typeof(Text));
+            Child(notes.VersionsItem, "Details", typeof(Text));
+            notes.VersionsItem.SetActive(false);
+            notes.ReleaseNoteTittle = Child(go, "New/Tittle", typeof(InputField));
+            notes.RelaeseNoteDetails = Child(go, "New/Details", typeof(InputField));
+            Child(notes.RelaeseNoteDetails, "Text", typeof(Text));
+            notes.NewReleaseNotePanel = Child(go, "New");
+            notes.ButtonNewReleaseNote = Child(go, "ButtonNew");
+            go.SetActive(true);
+
+            Until(() => notes.VersionsList.transform.childCount == 1);
+            Assert.Equal("First", notes.DetailsPanel.transform.Find("Text").GetComponent<Text>().text);
+            Assert.True(notes.ButtonNewReleaseNote.activeSelf);
+            notes.NewReleaseNote_Click();
+            Assert.Equal(Application.version, notes.ReleaseNoteTittle.GetComponent<InputField>().text);
+            notes.CreateReleaseNote_Click();
+            Assert.Equal("Please insert all required  fields.", Message);
+            notes.ReleaseNoteTittle.GetComponent<InputField>().text = "2.0";
+            notes.RelaeseNoteDetails.GetComponent<InputField>().text = "Faster cars";
+            DialogBox.CloseCurrentDialog();
+            notes.CreateReleaseNote_Click();
+            Until(() => notes.VersionsList.transform.childCount == 2 && Shown.childCount == 0);
+            Assert.Equal("Update: 2.0", notes.VersionsList.transform.GetChild(0).Find("Text").GetComponent<Text>().text);
+            lock (Server.World.Lock)
+                Assert.Equal(new[] { "0.9", "2.0" }, Server.World.Items("Networking.ReleaseNote").Select(i => (string)i.Item["Title"]));
+
+            var bar = new GameObject("Notifications");
+            bar.SetActive(false);
+            var gui = bar.AddComponent<NotificationsGUI>();
+            gui.Indicator = Child(bar, "Indicator");
+            gui.Indicator.SetActive(false);
+            Child(gui.Indicator, "Text", typeof(Text));
+            gui.ButtonMore = Child(bar, "More/Arrow").transform.parent.gameObject;
+            gui.NotificationsPanel = Child(bar, "Panel", typeof(RectTransform));
+            gui.NotificationsList = Child(bar, "Panel/List", typeof(RectTransform));
+            gui.Notification = Child(bar, "Item", typeof(RectTransform));
+            Child(gui.Notification, "Text", typeof(Text));
+            Child(gui.Notification, "Button/Image/Text", typeof(Text));
+            gui.Notification.transform.Find("Button/Image").gameObject.AddComponent<Image>();
+            Child(bar, "Close");
+            gui.NotificationsPanel.SetActive(false);
+            bar.SetActive(true);
+
+            Until(() => gui.Indicator.activeSelf);
+            Assert.Equal("Update 2.0 is available.", NotificationsGUI.NotificationsData.Single().Message);
+            gui.ShowHideNotifications();
+            var item = gui.NotificationsList.transform.GetChild(0);
+            Assert.Equal("Update", item.Find("Button/Image/Text").GetComponent<Text>().text);
+            gui.ButtonClick(item.gameObject);
+            Assert.Empty(NotificationsGUI.NotificationsData);
+            Assert.False(gui.NotificationsPanel.activeSelf);
+            Assert.Empty(Exceptions);
+        }
     }
 }
