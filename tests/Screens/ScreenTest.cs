@@ -16,6 +16,7 @@ namespace Tests.Screens
             Clear(typeof(HomeScreenMenu), "SplashShown", "LoginSuccessfulCallback");
             Clear(typeof(Networking.SBInit), "Instance", "displayedNoConnectionError");
             Clear(typeof(Menu), "PreviousLevelName");
+            Clear(typeof(RaceSetUp), "CurrentRace");
             Clear(typeof(Networking.FriendManager), "<_instance>k__BackingField");
             Clear(typeof(Singleton<MenuMusic>), "<Instance>k__BackingField");
             Clear(typeof(AdmobAdListener), "ReadyForTest", "ForCredits");
@@ -55,6 +56,26 @@ namespace Tests.Screens
             foreach (var c in components)
                 if (t.GetComponent(c) == null) t.gameObject.AddComponent(c);
             return t.gameObject;
+        }
+
+        /// <summary>
+        /// The screen's own objects as the scene would give them: each public GameObject or widget field left empty
+        /// gets a child named after the field (GameObjects carry a Text, an Image and a RectTransform for the code to use).
+        /// </summary>
+        protected static T Screen<T>(GameObject parent, string name) where T : MonoBehaviour
+        {
+            var go = Child(parent, name);
+            go.SetActive(false);
+            var screen = go.AddComponent<T>();
+            foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.GetValue(screen) is UnityEngine.Object o && o != null) continue;
+                if (field.FieldType == typeof(GameObject))
+                    field.SetValue(screen, Child(go, field.Name, typeof(RectTransform), typeof(UnityEngine.UI.Text), typeof(UnityEngine.UI.Image)));
+                else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Namespace == "UnityEngine.UI")
+                    field.SetValue(screen, Child(go, field.Name, field.FieldType).GetComponent(field.FieldType));
+            }
+            return screen;
         }
 
         /// <summary>Game/Canvas with the top bar and loading mask every menu links to.</summary>
