@@ -98,7 +98,7 @@ public static class HelperFunctions
     public static string FormatMoney(ulong value)
     {
         string moneyString = string.Empty;
-        moneyString = value.ToString("C");
+        moneyString = value.ToString("C", new System.Globalization.CultureInfo("en-US"));
         moneyString = moneyString.Replace(",", "'");
         moneyString = moneyString.Replace("$", string.Empty);
         moneyString = moneyString.Remove(moneyString.IndexOf('.'), 3);

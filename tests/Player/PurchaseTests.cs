@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using Tests.Library;
+using Xunit;
+using static Tests.Player.Game;
+
+namespace Tests.Player
+{
+    public class PurchaseTests : PlayerTest
+    {
+        [Fact]
+        public void UnpaidPurchaseFailsAndBillingNotReadyWarns()
+        {
+            Purchasing.PurchaseItem("1000credits");
+            Assert.Equal("Billing system is offline at the moment. Please try again later.", LastMessage());
+            Press("ButtonOk");
+
+            Purchasing.Initialize();
+            Assert.True(Unibiller.Initialised);
+            Purchasing.PurchaseItem("1000credits");
+            Assert.Equal("Purchase failed!\nPlease try again later.", LastMessage());
+            Assert.Equal(150000UL, PlayerData.Credits);
+        }
+    }
+
+    /// <summary>Purchases with the player's data saved on the server stand-in.</summary>
+    public class PurchaseSaveTests : BackendTest, IDisposable
+    {
+        public PurchaseSaveTests() { Game.Reset(); }
+
+        public new void Dispose()
+        {
+            base.Dispose();
+            Game.Reset();
+        }
+
+        [Fact]
+        public void CompletedPurchaseAddsWhatItsIdSaysAndSaves()
+        {
+            Connect("ana@racing.test");
+            Assert.NotNull(PlayerData.playerData);
+            Until(() => StaticField(typeof(PlayerData), "PlayerDataIsLoading") == null);
+            Assert.Equal("", PlayerData.CreateDriver("ANA", "LOPEZ", "CANADA", "7", null));
+            PlayerData.SpendFuel();
+            PlayerData.SpendFuel();
+
+            Purchasing.Initialize();
+            Unibiller.CompletePurchaseForTest("refill");
+            Assert.Equal("Purchase successful!", LastMessage());
+            Assert.Equal(3, PlayerData.Fuel);
+            Unibiller.CompletePurchaseForTest("5fuel");
+            Unibiller.CompletePurchaseForTest("2500credits");
+            Unibiller.CompletePurchaseForTest("10trophies");
+            Assert.Equal((5, 5, 152500UL, 15UL), (PlayerData.MaxFuel, PlayerData.Fuel, PlayerData.Credits, PlayerData.Cups));
+
+            Until(() => !(bool)StaticField(typeof(PlayerData), "savePlayerDataInProgress"));
+            List<PlayerDataSerializable> stored = null;
+            UserManager.GetCompletePlayerData(new[] { "ana@racing.test" }, list => stored = list);
+            Until(() => stored != null);
+            var saved = Assert.Single(stored);
+            Assert.Equal(("ANA", 5, 152500UL, 15UL), (saved.FirstName, saved.MaxFuelBars, saved.Credits, saved.Cups));
+        }
+    }
+}

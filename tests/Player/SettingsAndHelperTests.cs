@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Tests.Player.Game;
+
+namespace Tests.Player
+{
+    public class SettingsAndHelperTests : PlayerTest
+    {
+        [Fact]
+        public void SettingsAreClampedAndKeptInPlayerPrefs()
+        {
+            var music = new GameObject("MenuMusic", typeof(AudioSource)).AddComponent<MenuMusic>();
+            var settings = Build<SettingsGUI>();
+            Assert.Equal((1f, 1f, 1f), (GameProperties.EngineSound, GameProperties.MusicSound, GameProperties.Sensitivity));
+
+            settings.OnEngineValueChanged(1.5f);
+            settings.OnMusicValueChanged(0.25f);
+            settings.OnSensitivityValueChanged(-2f);
+            Assert.Equal((1f, 0.25f, 0f), (PlayerPrefs.GetFloat("EngineSound"), PlayerPrefs.GetFloat("MusicSound"), PlayerPrefs.GetFloat("Sensitivity")));
+            Assert.Equal(0.25f, music.GetComponent<AudioSource>().volume);
+            settings.OnMusicValueChanged(3f);
+            Assert.Equal((1f, 1f), (GameProperties.MusicSound, music.GetComponent<AudioSource>().volume));
+            settings.OnEngineValueChanged(0.5f);
+
+            settings.gameObject.SetActive(true);
+            Assert.Equal((0.5f, 1f, 0f), (settings.Engine.value, settings.Music.value, settings.Sensitivity.value));
+        }
+
+        [Fact]
+        public void CameraCyclesAndControlsSwitchBetweenGuiAndTilt()
+        {
+            var car = new GameObject("Car", typeof(MobileInputGet));
+            var controls = new GameObject("Controls").AddComponent<GameControls>();
+            controls.mobile = controls.gameObject.AddComponent<MobileInput>();
+            controls.PlayerVehicle = car;
+            controls.FirstPerson = new GameObject("FirstPerson").AddComponent<Camera>();
+            controls.Shoulder = new GameObject("Shoulder").AddComponent<Camera>();
+            controls.ThirdPerson = new GameObject("ThirdPerson").AddComponent<Camera>();
+            var hud = Build<RaceHUD>();
+            RaceHUD.Script = hud;
+            Assert.Same(controls, GameControls.Script);
+
+            Assert.Same(controls.FirstPerson, controls.ActiveCamera);
+            var seen = new List<VehicleCamera>();
+            for (int i = 0; i < 3; i++)
+            {
+                controls.ChangeCamera();
+                seen.Add(GameProperties.CameraPosition);
+                Assert.True(controls.ActiveCamera.gameObject.activeSelf);
+                Assert.Equal(1, Array.FindAll(new[] { controls.FirstPerson, controls.Shoulder, controls.ThirdPerson }, c => c.gameObject.activeSelf).Length);
+            }
+            Assert.Equal(new[] { VehicleCamera.SHOUDLER_CAMERA, VehicleCamera.THIRD_PERSON_CAMERA, VehicleCamera.FIRST_PERSON_CAMERA }, seen);
+
+            Assert.True(GameProperties.GUIControls);
+            controls.ChangeControls();
+            Assert.False(GameProperties.GUIControls);
+            Assert.True(car.GetComponent<MobileInputGet>().useGyro);
+            Assert.Equal((1f, 0f), (controls.mobile.accel, controls.mobile.brake));
+            Assert.Equal((false, true), (hud.GUIControls.activeSelf, hud.BrakePanel.activeSelf));
+            controls.Brake(true);
+            Assert.Equal((0f, 1f), (controls.mobile.accel, controls.mobile.brake));
+
+            controls.ChangeControls();
+            Assert.Equal((true, false, 0f, 0f), (GameProperties.GUIControls, car.GetComponent<MobileInputGet>().useGyro, controls.mobile.accel, controls.mobile.brake));
+            Assert.Equal((true, false), (hud.GUIControls.activeSelf, hud.BrakePanel.activeSelf));
+            controls.Brake(true);
+            Assert.Equal(0f, controls.mobile.brake);
+        }
+
+        [Fact]
+        public void HelpersFormatMoneyTimesAndPoints()
+        {
+            Assert.Equal("1'234'567", HelperFunctions.FormatMoney(1234567));
+            Assert.Equal("0", HelperFunctions.FormatMoney(0));
+            Assert.Equal("01:23.045", HelperFunctions.GetTimeFromSeconds(83.456f));
+            Assert.Equal("02:05", HelperFunctions.GetRefilTimeFromSeconds(new TimeSpan(2, 5, 59)));
+            Assert.Equal(new[] { 25, 18, 15, 12, 10, 6, 2, 0, 0 }, new[] { 0, 1, 2, 3, 4, 5, 6, 7, -1 }.Select(p => CallStatic<int>(typeof(HelperFunctions), "GetPoints", p)));
+        }
+
+        [Fact]
+        public void ObjectCopierDeepCopiesAndListsOuterIntersect()
+        {
+            var car = new VehicleSerializableData(Vehicle.VehicleModel.F1_Ferrari_2015);
+            car.IncrementTopSpeed(2);
+            car.ColorBody = Color.red;
+            var copy = ObjectCopier.Clone(car);
+            Assert.NotSame(car, copy);
+            Assert.Equal((2, Color.red, Vehicle.VehicleModel.F1_Ferrari_2015), (copy.TopSpeedUpgradeStage, copy.ColorBody, copy.Model));
+            Assert.Null(ObjectCopier.Clone<VehicleSerializableData>(null));
+            Assert.Throws<ArgumentException>(() => ObjectCopier.Clone(new CareerStatus()));
+
+            Assert.Equal(new[] { 1, 4 }, new List<int> { 1, 2, 3 }.OuterIntersect(new List<int> { 2, 3, 4 }));
+            Assert.Equal(new[] { 5 }, ((List<int>)null).OuterIntersect(new List<int> { 5 }));
+            Assert.Equal(new[] { 5 }, new List<int> { 5 }.OuterIntersect(null));
+            Assert.Empty(((List<int>)null).OuterIntersect(null));
+        }
+    }
+}
