@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Tests.Player.Game;
 
@@ -11,11 +12,11 @@ namespace Tests.Player
         static CareerMenu StartCareerMenu()
         {
             var menu = Build<CareerMenu>();
-            foreach (var region in new[] { "NorthAmericaRegion/Divisions/ButtonDivision{0}/AmericaDivision{0}Price", "EuropeRegion/Divisions/ButtonDivision{0}/EuropeDivision{0}Price", "AsiaRegion/Divisions/ButtonDivision{0}/AsiaDivision{0}Price" })
+            foreach (var region in new[] { "NorthAmerica", "Europe", "Asia" })
                 for (int i = 1; i <= 3; i++)
-                    At(menu.RegionsPanel, "Regions/CareerRegions/" + string.Format(region, i));
-            At(menu.RegionsPanel, "Regions/WorldRegions/Formula Next Championship/FormulaNextPrice");
-            At(menu.RegionsPanel, "Regions/WorldRegions/Formula World Championship/FormulaWorldPrice");
+                    At(menu.RegionsPanel, string.Format("Regions/CareerRegions/{0}Region/Divisions/ButtonDivision{1}/{2}Division{1}Price", region, i, region.Replace("North", "")));
+            foreach (var name in new[] { "Next", "World" })
+                At(menu.RegionsPanel, "Regions/WorldRegions/Formula " + name + " Championship/Formula" + name + "Price");
             menu.gameObject.SetActive(true);
             Engine.Frame();
             return menu;
@@ -27,11 +28,8 @@ namespace Tests.Player
             var menu = StartCareerMenu();
 
             var intro = RaceSetUp.CurrentRace;
-            Assert.Equal(RaceSetupData.RaceType.INTRO, intro.Type);
-            Assert.Equal(RaceTrack.LONGBEACH_GRAND_PRIX, intro.Track);
-            Assert.Equal(2, intro.NumberOfLaps);
-            Assert.Equal(RaceSetupData.RaceDifficulty.Easy, intro.Difficulty);
-            Assert.Equal(1, intro.Drivers.Count(d => d.Player));
+            Assert.Equal((RaceSetupData.RaceType.INTRO, RaceTrack.LONGBEACH_GRAND_PRIX, 2, RaceSetupData.RaceDifficulty.Easy, 1),
+                (intro.Type, intro.Track, intro.NumberOfLaps, intro.Difficulty, intro.Drivers.Count(d => d.Player)));
             var longBeach = TrackData.Script.Regions[0].Divisions[2];
             Assert.Contains(RaceTrack.LONGBEACH_GRAND_PRIX, longBeach.Races);
             Assert.Equal(longBeach.Drivers.Select(d => d.Name).OrderBy(n => n), intro.Drivers.Where(d => !d.Player).Select(d => d.Name).OrderBy(n => n));
@@ -63,16 +61,10 @@ namespace Tests.Player
         [Fact]
         public void LicenceFieldsAreCheckedInOrder()
         {
-            Assert.Equal("Enter first name.", PlayerData.Validate("", "LOPEZ", "CANADA", "7"));
-            Assert.Equal("Enter last name", PlayerData.Validate("ANA", "", "CANADA", "7"));
-            Assert.Equal("Select nationality", PlayerData.Validate("ANA", "LOPEZ", "", "7"));
-            Assert.Equal("Select nationality", PlayerData.Validate("ANA", "LOPEZ", "Select nationality", "7"));
-            Assert.Equal("Enter number", PlayerData.Validate("ANA", "LOPEZ", "CANADA", ""));
-            Assert.Equal("Driver number must be a number.", PlayerData.Validate("ANA", "LOPEZ", "CANADA", "7a"));
-            Assert.Equal("Invalid number range.", PlayerData.Validate("ANA", "LOPEZ", "CANADA", "0"));
-            Assert.Equal("Invalid number range.", PlayerData.Validate("ANA", "LOPEZ", "CANADA", "100"));
-            Assert.Equal("", PlayerData.Validate("ANA", "LOPEZ", "CANADA", "1"));
-            Assert.Equal("", PlayerData.Validate("ANA", "LOPEZ", "CANADA", "99"));
+            string V(string first = "ANA", string last = "LOPEZ", string nation = "CANADA", string number = "7") { return PlayerData.Validate(first, last, nation, number); }
+            Assert.Equal(("Enter first name.", "Enter last name", "Select nationality", "Select nationality"), (V(first: ""), V(last: ""), V(nation: ""), V(nation: "Select nationality")));
+            Assert.Equal(("Enter number", "Driver number must be a number.", "Invalid number range.", "Invalid number range."), (V(number: ""), V(number: "7a"), V(number: "0"), V(number: "100")));
+            Assert.Equal(("", ""), (V(number: "1"), V(number: "99")));
 
             Assert.Equal("Enter first name.", PlayerData.CreateDriver("", "LOPEZ", "CANADA", "7", null));
             Assert.False(PlayerData.IsLicenced);
@@ -97,8 +89,7 @@ namespace Tests.Player
             for (int region = 0; region < 3; region++)
                 Assert.Equal(new[] { false, false, true }, Enumerable.Range(0, 3).Select(d => PlayerData.IsDivisionUnlocked(region, d)));
             Assert.False(PlayerData.IsDivisionUnlocked(3, 0));
-            Assert.Equal("Free entrance", menu.AmericaDivision3Text.GetComponent<UnityEngine.UI.Text>().text);
-            Assert.Equal("15000 credits", menu.AmericaDivision2Text.GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal(("Free entrance", "15000 credits"), (menu.AmericaDivision3Text.GetComponent<Text>().text, menu.AmericaDivision2Text.GetComponent<Text>().text));
 
             menu.ChooseRegionDivision_Click("America Division2");
             Assert.Equal("You need to pay 15000 credits to unlock this division.", LastMessage());

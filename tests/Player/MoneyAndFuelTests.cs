@@ -38,13 +38,15 @@ namespace Tests.Player
             Assert.Null(LastMessage());
             backstage.StartRace_Click();
             Assert.Equal("You don`t have enough fuel to start race. Refill now?", LastMessage());
+            Press("ButtonNo");
+            Build<MatchingMenu>().CreateGame_Click();
+            Assert.Equal("You don`t have enough fuel to start race. Refill now?", LastMessage());
             Assert.Equal(0, PlayerData.Fuel);
             Assert.Equal("03:00", HelperFunctions.GetRefilTimeFromSeconds(PlayerData.FuleRefillTime));
 
             PlayerData.playerData.FuelRefilledTimestamp = DateTime.UtcNow.AddMinutes(-90).ToFileTimeUtc();
             Assert.Equal("01:30", HelperFunctions.GetRefilTimeFromSeconds(PlayerData.FuleRefillTime));
-            PlayerData.playerData.FuelRefilledTimestamp = DateTime.UtcNow.AddHours(-3).AddSeconds(-1).ToFileTimeUtc();
-            Assert.Equal(1, PlayerData.Fuel);
+            Assert.Equal(1, FuelAfter(3.001));
             Assert.Equal("03:00", HelperFunctions.GetRefilTimeFromSeconds(PlayerData.FuleRefillTime));
 
             RaceSetUp.CurrentRace.Type = RaceSetupData.RaceType.SINGLE;
@@ -52,19 +54,21 @@ namespace Tests.Player
             Assert.Equal(1, PlayerData.Fuel);
         }
 
+        static int FuelAfter(double hours)
+        {
+            PlayerData.playerData.FuelRefilledTimestamp = DateTime.UtcNow.AddHours(-hours).ToFileTimeUtc();
+            return PlayerData.Fuel;
+        }
+
         [Fact]
         public void FuelRefillsOneBarAfterThreeHoursUpToTheTank()
         {
             PlayerData.Fuel = 1;
-            PlayerData.playerData.FuelRefilledTimestamp = DateTime.UtcNow.AddMinutes(-179).ToFileTimeUtc();
-            Assert.Equal(1, PlayerData.Fuel);
-            PlayerData.playerData.FuelRefilledTimestamp = DateTime.UtcNow.AddHours(-7).ToFileTimeUtc();
+            Assert.Equal(1, FuelAfter(2.99));
+            Assert.Equal(2, FuelAfter(7));
             Assert.Equal(2, PlayerData.Fuel);
-            Assert.Equal(2, PlayerData.Fuel);
-            PlayerData.playerData.FuelRefilledTimestamp = DateTime.UtcNow.AddHours(-4).ToFileTimeUtc();
-            Assert.Equal(3, PlayerData.Fuel);
-            PlayerData.playerData.FuelRefilledTimestamp = DateTime.UtcNow.AddHours(-4).ToFileTimeUtc();
-            Assert.Equal(3, PlayerData.Fuel);
+            Assert.Equal(3, FuelAfter(4));
+            Assert.Equal(3, FuelAfter(4));
             PlayerData.Fuel = 9;
             Assert.Equal(3, PlayerData.Fuel);
         }

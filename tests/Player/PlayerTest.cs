@@ -8,10 +8,7 @@ using UnityEngine.UI;
 
 namespace Tests.Player
 {
-    /// <summary>
-    /// Each test: a fresh engine, its own persistent data folder (PlayerPrefs too) and a Client as a scene has it,
-    /// its user id without "@" so the game keeps the player data on the device only; the game's statics reset.
-    /// </summary>
+    /// <summary>Fresh engine, own persistent folder, a Client whose user id has no "@" (player data kept on the device only), game statics reset.</summary>
     public abstract class PlayerTest : IDisposable
     {
         readonly string folder = Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N"));
@@ -37,7 +34,7 @@ namespace Tests.Player
         }
     }
 
-    /// <summary>Resetting the game's statics, reaching its private members, reading and clicking its dialogs, and menu UI as a scene holds it.</summary>
+    /// <summary>Game statics reset, private members reached, dialogs read and clicked, menus built as their scenes hold them.</summary>
     public static class Game
     {
         const BindingFlags Statics = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
@@ -59,6 +56,7 @@ namespace Tests.Player
                 f.SetValue(null, f.FieldType == typeof(bool) ? (object)false : null);
         }
 
+        /// <summary>A private or internal static field's value.</summary>
         public static object StaticField(Type type, string name) { return type.GetField(name, Statics).GetValue(null); }
 
         public static void SetField(object target, string name, object value) { target.GetType().GetField(name, Members).SetValue(target, value); }
@@ -96,7 +94,6 @@ namespace Tests.Player
             container.Find(button).GetComponent<Button>().onClick.Invoke();
         }
 
-        /// <summary>A UI object with a Text and an Image, under parent when given.</summary>
         public static GameObject Ui(string name, Transform parent = null)
         {
             var go = new GameObject(name, typeof(RectTransform), typeof(Text), typeof(Image));

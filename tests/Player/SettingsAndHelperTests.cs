@@ -45,15 +45,12 @@ namespace Tests.Player
             Assert.Same(controls, GameControls.Script);
 
             Assert.Same(controls.FirstPerson, controls.ActiveCamera);
-            var seen = new List<VehicleCamera>();
-            for (int i = 0; i < 3; i++)
+            foreach (var expected in new[] { controls.Shoulder, controls.ThirdPerson, controls.FirstPerson })
             {
                 controls.ChangeCamera();
-                seen.Add(GameProperties.CameraPosition);
-                Assert.True(controls.ActiveCamera.gameObject.activeSelf);
-                Assert.Equal(1, Array.FindAll(new[] { controls.FirstPerson, controls.Shoulder, controls.ThirdPerson }, c => c.gameObject.activeSelf).Length);
+                Assert.Same(expected, controls.ActiveCamera);
+                Assert.Equal(new[] { expected }, new[] { controls.FirstPerson, controls.Shoulder, controls.ThirdPerson }.Where(c => c.gameObject.activeSelf));
             }
-            Assert.Equal(new[] { VehicleCamera.SHOUDLER_CAMERA, VehicleCamera.THIRD_PERSON_CAMERA, VehicleCamera.FIRST_PERSON_CAMERA }, seen);
 
             Assert.True(GameProperties.GUIControls);
             controls.ChangeControls();

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Tests.Player.Game;
 using Model = Vehicle.VehicleModel;
@@ -21,7 +22,7 @@ namespace Tests.Player
             SetField(dealer, "models", VehicleData.Script.GetVehicles(PlayerData.SelectedRegion, PlayerData.CurrentDivision).ToArray());
             Call(dealer, "UpdateUI");
             Assert.Equal(("Honda", "IndyCar DW12"), (dealer.BrandName.text, dealer.ModelName.text));
-            Assert.Equal("50000 CR", dealer.BuyWithCredits.transform.Find("Price").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("50000 CR", dealer.BuyWithCredits.transform.Find("Price").GetComponent<Text>().text);
 
             dealer.BuyWithCups.onClick.Invoke();
             Assert.Equal("You are about to buy Honda IndyCar DW12", LastMessage());
