@@ -20,6 +20,7 @@ public class VehicleData : MonoBehaviour
         }
     }
 
+    [Serializable]
     public class Values
     {
         [SerializeField]
