@@ -16,16 +16,7 @@ namespace Networking
 				var client = Client.GetInstance(false);
 				if (client == null)
 				{
-					var settings = Resources.Load<Client>(SettingsPath);
-					client = new GameObject(SettingsPath).AddComponent<Client>();
-					client.ConnectionUrl = settings.ConnectionUrl;
-					client.AppKey = settings.AppKey;
-					client.DataExpirationTime = settings.DataExpirationTime;
-					client.MaxStorageItemsPerClass = settings.MaxStorageItemsPerClass;
-					client.MaxStorageItems = settings.MaxStorageItems;
-					client.RequestTimeout = settings.RequestTimeout;
-					client.LogLevel = settings.LogLevel;
-					client.Mode = settings.Mode;
+					client = UnityEngine.Object.Instantiate(Resources.Load<Client>(SettingsPath));
 				}
 				return client;
 			}

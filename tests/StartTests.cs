@@ -1,0 +1,31 @@
+using Networking;
+using ServerlessBackend;
+using Tests.Library;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class StartTests : BackendTest
+	{
+		[Fact]
+		public void FirstSceneConnectsAndKeepsTheUserIdAcrossRuns()
+		{
+			Player.Program.LoadFirstScene();
+			Until(() => ConnectionManager.IsConnected);
+			var userId = ConnectionManager.UserId;
+			Assert.Equal(userId, PlayerPrefs.GetString("UserId"));
+			Assert.Equal(1, UsersOnServer(u => u.UserId == userId));
+
+			Engine.Frame(); // the connect coroutine ends
+			Application.Quit();
+			Engine.Reset();
+			var client = new GameObject("SB").AddComponent<Client>();
+			client.ConnectionUrl = Server.Url;
+			client.AppKey = "test-app";
+			Player.Program.LoadFirstScene();
+			Until(() => ConnectionManager.IsConnected);
+			Assert.Equal(userId, ConnectionManager.UserId);
+		}
+	}
+}
