@@ -2,9 +2,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static Tests.Player.Game;
+using static Tests.PlayerJobs.Game;
 
-namespace Tests.Player
+namespace Tests.PlayerJobs
 {
     public class CareerTests : PlayerTest
     {

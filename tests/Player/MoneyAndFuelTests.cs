@@ -1,8 +1,8 @@
 using System;
 using Xunit;
-using static Tests.Player.Game;
+using static Tests.PlayerJobs.Game;
 
-namespace Tests.Player
+namespace Tests.PlayerJobs
 {
     public class MoneyAndFuelTests : PlayerTest
     {

@@ -6,7 +6,7 @@ using ServerlessBackend;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace Tests.Player
+namespace Tests.PlayerJobs
 {
     /// <summary>Fresh engine, own persistent folder, a Client whose user id has no "@" (player data kept on the device only), game statics reset.</summary>
     public abstract class PlayerTest : IDisposable

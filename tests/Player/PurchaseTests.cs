@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using Tests.Library;
 using Xunit;
-using static Tests.Player.Game;
+using static Tests.PlayerJobs.Game;
 
-namespace Tests.Player
+namespace Tests.PlayerJobs
 {
     public class PurchaseTests : PlayerTest
     {

@@ -2,10 +2,10 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static Tests.Player.Game;
+using static Tests.PlayerJobs.Game;
 using Model = Vehicle.VehicleModel;
 
-namespace Tests.Player
+namespace Tests.PlayerJobs
 {
     public class VehicleTests : PlayerTest
     {
