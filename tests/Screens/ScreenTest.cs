@@ -60,12 +60,13 @@ namespace Tests.Screens
 
         /// <summary>
         /// The screen's own objects as the scene would give them: each public GameObject or widget field left empty
-        /// gets a child named after the field (GameObjects carry a Text, an Image and a RectTransform for the code to use).
+        /// gets a child named after the field, the screen its menu sound (GameObjects carry a Text, an Image and a RectTransform for the code to use).
         /// </summary>
         protected static T Screen<T>(GameObject parent, string name) where T : MonoBehaviour
         {
             var go = Child(parent, name);
             go.SetActive(false);
+            go.AddComponent<AudioSource>();
             var screen = go.AddComponent<T>();
             foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
