@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Networking;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -9,36 +8,17 @@ namespace Tests.Screens
 {
     public class HomeTests : ScreenTest
     {
-        GameObject canvas;
-
-        HomeScreenMenu LoadHome()
+        static HomeScreenMenu LoadHome()
         {
-            Application.LoadLevel("HomeMenu");
-            canvas = MenuCanvas();
-            var go = Child(canvas, "Home");
-            go.SetActive(false);
-            var home = go.AddComponent<HomeScreenMenu>();
-            home.SplashScreen = Child(canvas, "Splash");
+            var home = Load<HomeScreenMenu>("HomeMenu");
             Child(home.SplashScreen, "Loading");
             Child(home.SplashScreen, "CenterText", typeof(Text));
-            home.ButtonNextPanel = Child(canvas, "Next");
-            home.ButtonPreviousPanel = Child(canvas, "Previous");
-            home.ButtonSettings = Child(canvas, "Settings/Close").transform.parent.gameObject;
-            home.SettingsPanel = Child(canvas, "SettingsPanel");
-            home.MainPanel = Child(canvas, "Main");
-            home.HelpPanel = Child(canvas, "Help");
+            Child(home.ButtonSettings, "Close");
             Child(home.HelpPanel, "Form/HelpTittle/Tittle", typeof(InputField));
             Child(home.HelpPanel, "Form/HelpMessage/Message", typeof(InputField));
-            home.Welcome = Child(canvas, "Welcome", typeof(Text));
-            home.Panels = new[] { Child(home.MainPanel, "Career"), Child(home.MainPanel, "Online"), Child(home.MainPanel, "Shop") };
-            go.SetActive(true);
-            Engine.Frame();
-            return home;
+            home.Panels = new[] { "Career", "Online", "Shop" }.Select(p => Child(home.MainPanel, p)).ToArray();
+            return Show(home);
         }
-
-        string Splash { get { return canvas.transform.Find("Splash/CenterText").GetComponent<Text>().text; } }
-
-        void ClickOk() { Top.Find("Container/ButtonOk").GetComponent<Button>().onClick.Invoke(); }
 
         [Fact]
         public void UnknownPlayerIsAskedToCreateAnAccountAndSoloMultiplayerShopRefuse()
@@ -46,10 +26,10 @@ namespace Tests.Screens
             StartGame();
             var home = LoadHome();
 
-            Assert.Equal("PRESS TO BEGIN", Splash);
-            Assert.False(canvas.transform.Find("Splash/Loading").gameObject.activeSelf);
+            Assert.Equal("PRESS TO BEGIN", Text(home.SplashScreen, "CenterText"));
+            Assert.False(home.SplashScreen.transform.Find("Loading").gameObject.activeSelf);
             Assert.Equal("Welcome to F1 Career!\nPlease create your user account.", Message);
-            ClickOk();
+            Press();
             Assert.True(home.LoginPanel.activeSelf && home.LoginPanel.transform.Find("LoginMethod").gameObject.activeSelf);
 
             foreach (Action click in new Action[] { home.Solo_Click, home.Multiplayer_Click, home.Shop_Click })
@@ -57,7 +37,7 @@ namespace Tests.Screens
                 home.LoginPanel.SetActive(false);
                 click();
                 Assert.Equal("Please create your user account first", Message);
-                ClickOk();
+                Press();
                 Assert.True(home.LoginPanel.activeSelf);
             }
             Assert.Equal("HomeMenu", Application.loadedLevelName);
@@ -72,12 +52,12 @@ namespace Tests.Screens
             StartGame();
 
             var home = LoadHome();
-            Assert.Equal("LOADING", Splash);
-            Until(() => Splash == "PRESS TO BEGIN");
+            Assert.Equal("LOADING", Text(home.SplashScreen, "CenterText"));
+            Until(() => Text(home.SplashScreen, "CenterText") == "PRESS TO BEGIN");
             Engine.Frame();
 
-            Assert.Equal("Welcome back Ann!", home.Welcome.GetComponent<Text>().text);
-            Assert.Equal("ANN LEE", home.PlayerName.GetComponent<Text>().text);
+            Assert.Equal("Welcome back Ann!", Text(home.Welcome));
+            Assert.Equal("ANN LEE", Text(home.PlayerName));
             Assert.Null(Message);
             home.Solo_Click();
             Assert.Equal("SoloMenu", Application.loadedLevelName);
@@ -101,7 +81,6 @@ namespace Tests.Screens
             home.PreviousPanel_Click();
             home.PreviousPanel_Click();
             Assert.Equal("Career >", state());
-
             home.PanelsCircularRotation = false;
             home.PreviousPanel_Click();
             Assert.Equal("Career >", state());

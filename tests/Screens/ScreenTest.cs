@@ -1,14 +1,21 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Tests.Library;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Screens
 {
-    /// <summary>A screen test: the backend fixture plus the game's static state cleared, and scene-building helpers.</summary>
+    /// <summary>A screen test: the backend fixture, the game's static state cleared, and the scene built as the screens find it.</summary>
     public abstract class ScreenTest : BackendTest
     {
+        const BindingFlags Statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>Exceptions the engine caught in the game's messages and coroutines.</summary>
+        protected readonly List<string> Exceptions = new List<string>();
+
         protected ScreenTest()
         {
             Clear(typeof(DialogBox), "initialized", "dialogBox");
@@ -21,25 +28,22 @@ namespace Tests.Screens
             Clear(typeof(Singleton<MenuMusic>), "<Instance>k__BackingField");
             Clear(typeof(AdmobAdListener), "ReadyForTest", "ForCredits");
             Clear(typeof(AdmobAd), "InterstitialsShown");
+            Clear(typeof(PickerEventListener), "onErrorInvoker", "onCancelInvoker", "onImageSelectInvoker", "onImageLoadInvoker", "onVideoSelectInvoker", "onContactSelectInvoker", "onAllContactInvoker");
             NotificationsGUI.NotificationsData.Clear();
             Environment.SetEnvironmentVariable("PICKER_IMAGE_PATH", null);
             Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) Exceptions.Add(text); };
-            Clear(typeof(PickerEventListener), "onErrorInvoker", "onCancelInvoker", "onImageSelectInvoker", "onImageLoadInvoker", "onVideoSelectInvoker", "onContactSelectInvoker", "onAllContactInvoker");
         }
 
-        /// <summary>Exceptions the engine caught in the game's messages and coroutines.</summary>
-        protected readonly System.Collections.Generic.List<string> Exceptions = new System.Collections.Generic.List<string>();
-
-        protected static void Clear(Type type, params string[] fields)
+        static void Clear(Type type, params string[] fields)
         {
             foreach (var name in fields)
             {
-                var field = type.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                var field = type.GetField(name, Statics);
                 field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
             }
         }
 
-        /// <summary>A child object named by the path under parent, with the given components.</summary>
+        /// <summary>The object at the path under parent (made if missing), with the given components.</summary>
         protected static GameObject Child(GameObject parent, string path, params Type[] components)
         {
             var t = parent.transform;
@@ -47,10 +51,7 @@ namespace Tests.Screens
             {
                 var next = t.Find(part);
                 if (next == null)
-                {
-                    next = new GameObject(part).transform;
-                    next.SetParent(t);
-                }
+                    (next = new GameObject(part).transform).SetParent(t);
                 t = next;
             }
             foreach (var c in components)
@@ -59,40 +60,45 @@ namespace Tests.Screens
         }
 
         /// <summary>
-        /// The screen's own objects as the scene would give them: each public GameObject or widget field left empty
-        /// gets a child named after the field, the screen its menu sound (GameObjects carry a Text, an Image and a RectTransform for the code to use).
+        /// Loads the level and puts the menu canvas (top bar, loading mask) and the screen, inactive, in place. Each public
+        /// GameObject or UI widget field of the screen (not of Menu: LinkGameObjects finds those) gets a child named after it
+        /// (GameObjects with a RectTransform, a Text and an Image).
         /// </summary>
-        protected static T Screen<T>(GameObject parent, string name) where T : MonoBehaviour
+        protected static T Load<T>(string level) where T : MonoBehaviour
         {
-            var go = Child(parent, name);
+            Application.LoadLevel(level);
+            var canvas = Child(new GameObject("Game"), "Canvas", typeof(Canvas));
+            foreach (var p in new[] { "PlayerName", "PlayerLevel", "PlayerCredits/Credits", "PlayerCups/Cups" })
+                Child(canvas, "TopBar/PlayerInfo/" + p, typeof(Text));
+            Child(canvas, "TopBar/PlayerInfo/PlayerImage", typeof(Image));
+            Child(canvas, "TopBar/LoginPanel", typeof(LoginPanelMenu)).GetComponent<LoginPanelMenu>().LoginMethodPanel = Child(canvas, "TopBar/LoginPanel/LoginMethod");
+            Child(canvas, "TopBar/MusicPlayer");
+            Child(canvas, "TopBar/SystemSettingsPanel");
+            Child(canvas, "Loading").SetActive(false);
+            var go = Child(canvas, level, typeof(AudioSource));
             go.SetActive(false);
-            go.AddComponent<AudioSource>();
             var screen = go.AddComponent<T>();
-            foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {
                 if (field.GetValue(screen) is UnityEngine.Object o && o != null) continue;
                 if (field.FieldType == typeof(GameObject))
-                    field.SetValue(screen, Child(go, field.Name, typeof(RectTransform), typeof(UnityEngine.UI.Text), typeof(UnityEngine.UI.Image)));
+                    field.SetValue(screen, Child(go, field.Name, typeof(RectTransform), typeof(Text), typeof(Image)));
                 else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Namespace == "UnityEngine.UI")
                     field.SetValue(screen, Child(go, field.Name, field.FieldType).GetComponent(field.FieldType));
             }
             return screen;
         }
 
-        /// <summary>Game/Canvas with the top bar and loading mask every menu links to.</summary>
-        protected static GameObject MenuCanvas()
+        protected static T Show<T>(T screen) where T : MonoBehaviour
         {
-            var game = new GameObject("Game");
-            var canvas = Child(game, "Canvas", typeof(Canvas));
-            var text = typeof(UnityEngine.UI.Text);
-            foreach (var p in new[] { "PlayerName", "PlayerLevel", "PlayerCredits/Credits", "PlayerCups/Cups" })
-                Child(canvas, "TopBar/PlayerInfo/" + p, text);
-            Child(canvas, "TopBar/PlayerInfo/PlayerImage", typeof(UnityEngine.UI.Image));
-            Child(canvas, "TopBar/LoginPanel", typeof(LoginPanelMenu)).GetComponent<LoginPanelMenu>().LoginMethodPanel = Child(canvas, "TopBar/LoginPanel/LoginMethod");
-            Child(canvas, "TopBar/MusicPlayer");
-            Child(canvas, "TopBar/SystemSettingsPanel");
-            Child(canvas, "Loading").SetActive(false);
-            return canvas;
+            screen.gameObject.SetActive(true);
+            Engine.Frame();
+            return screen;
+        }
+
+        protected static string Text(GameObject go, string path = null)
+        {
+            return (path == null ? go.transform : go.transform.Find(path)).GetComponent<Text>().text;
         }
 
         /// <summary>Stores an item on the server as the game's Data does, from another connection.</summary>
@@ -114,14 +120,19 @@ namespace Tests.Screens
         {
             get
             {
-                var flags = BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic;
-                var dialogBox = typeof(DialogBox).GetField("dialogBox", flags).GetValue(null);
-                return ((GameObject)typeof(DialogBox).GetField("root", flags).GetValue(dialogBox)).transform.FindChild("Show");
+                var dialogBox = typeof(DialogBox).GetField("dialogBox", Statics).GetValue(null);
+                return dialogBox == null ? null : ((GameObject)typeof(DialogBox).GetField("root", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialogBox)).transform.Find("Show");
             }
         }
 
         protected static Transform Top { get { return Shown.GetChild(Shown.childCount - 1); } }
 
-        protected static string Message { get { return typeof(DialogBox).GetField("dialogBox", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) == null || Shown.childCount == 0 ? null : Top.Find("Container/Message").GetComponent<UnityEngine.UI.Text>().text; } }
+        protected static string Message { get { return Shown == null || Shown.childCount == 0 ? null : Text(Top.gameObject, "Container/Message"); } }
+
+        /// <summary>Clicks a button of the dialog on top.</summary>
+        protected static void Press(string button = "ButtonOk")
+        {
+            Top.Find("Container/" + button).GetComponent<Button>().onClick.Invoke();
+        }
     }
 }

@@ -14,10 +14,10 @@ namespace Tests.Screens
         {
             StartGame();
             Application.LoadLevel("CareerMenu");
-            new GameObject("PickerEventListener").AddComponent<PickerEventListener>();
             var menu = new GameObject("Game").AddComponent<Menu>();
             menu.PlayerPicture = Child(menu.gameObject, "PlayerImage", typeof(Image));
             menu.PlayerPicture.GetComponent<Image>().sprite = new Sprite { name = "NoImage" };
+            new GameObject("PickerEventListener").AddComponent<PickerEventListener>();
             var go = new GameObject("ImageBrowser");
             Child(go, "Main");
             Child(go, "ChoosePicture").SetActive(false);
@@ -54,26 +54,17 @@ namespace Tests.Screens
         [Fact]
         public void SettingsChangeTheGamePropertiesAndTheMenuMusicVolume()
         {
-            var music = new GameObject("MenuMusic");
-            music.AddComponent<AudioSource>();
-            music.AddComponent<MenuMusic>();
-            var go = new GameObject("Settings");
-            go.SetActive(false);
-            var settings = go.AddComponent<SettingsGUI>();
-            settings.Engine = Child(go, "Engine", typeof(Slider)).GetComponent<Slider>();
-            settings.Music = Child(go, "Music", typeof(Slider)).GetComponent<Slider>();
-            settings.Sensitivity = Child(go, "Sensitivity", typeof(Slider)).GetComponent<Slider>();
+            var music = new GameObject("MenuMusic").AddComponent<AudioSource>();
+            music.gameObject.AddComponent<MenuMusic>();
             GameProperties.MusicSound = 0.6f;
-            go.SetActive(true);
-            Engine.Frame();
+            var settings = Show(Load<SettingsGUI>("HomeMenu"));
             Assert.Equal(0.6f, settings.Music.value);
-            Assert.Equal(0.6f, music.GetComponent<AudioSource>().volume);
+            Assert.Equal(0.6f, music.volume);
 
             settings.OnMusicValueChanged(0.25f);
             settings.OnEngineValueChanged(0.5f);
             settings.OnSensitivityValueChanged(0.75f);
-
-            Assert.Equal(new[] { 0.25f, 0.25f, 0.5f, 0.75f }, new[] { GameProperties.MusicSound, music.GetComponent<AudioSource>().volume, GameProperties.EngineSound, GameProperties.Sensitivity });
+            Assert.Equal(new[] { 0.25f, 0.25f, 0.5f, 0.75f }, new[] { GameProperties.MusicSound, music.volume, GameProperties.EngineSound, GameProperties.Sensitivity });
             settings.StartBenchmarkTest();
             Assert.Equal("Benchmark", Application.loadedLevelName);
         }
@@ -95,20 +86,18 @@ namespace Tests.Screens
             menu.PinOKClick();
             menu.TweetPanel.GetComponentInChildren<InputField>().text = "Top speed!";
             menu.TweetOKClick();
-            Assert.Equal("1234", social.TwitterPin);
-            Assert.Equal("Top speed!", social.Tweets.Single());
+            Assert.Equal("1234 Top speed!", social.TwitterPin + " " + social.Tweets.Single());
             Assert.False(menu.TwitterPanel.activeSelf);
 
             menu.EarnCredits();
             Assert.Equal("Please wait video will be loaded soon.", Message);
-            Assert.True(AdmobAdListener.ForCredits);
-            Assert.Equal(0, AdmobAd.InterstitialsShown);
+            Assert.True(AdmobAdListener.ForCredits && AdmobAd.InterstitialsShown == 0);
             AdmobAdListener.ReadyForTest = true;
             menu.EarnCredits();
             Assert.Equal(1, AdmobAd.InterstitialsShown);
 
             menu.ExitGame();
-            Top.Find("Container/ButtonYes").GetComponent<Button>().onClick.Invoke();
+            Press("ButtonYes");
             Assert.True(Engine.QuitRequested);
         }
 
@@ -125,8 +114,7 @@ namespace Tests.Screens
             Assert.Equal("Uploading image...", Message);
             Until(() => success.HasValue);
 
-            Assert.False(success.Value);
-            Assert.False(string.IsNullOrEmpty(message));
+            Assert.False(success.Value || string.IsNullOrEmpty(message));
             var written = new Texture2D(2, 2);
             Assert.True(written.LoadImage(File.ReadAllBytes(file)) && written.width == 40 && written.height == 30);
         }
@@ -137,63 +125,46 @@ namespace Tests.Screens
             StartGame();
             PlayerData.IsAdmin = true;
             Store(new Networking.ReleaseNote { ID = "n1", Title = "0.9", Body = "First" });
-            var go = new GameObject("ReleaseNotes");
-            go.SetActive(false);
-            var notes = go.AddComponent<ReleaseNotesGUI>();
-            notes.VersionsPanel = Child(go, "Versions");
-            notes.DetailsPanel = Child(go, "Details");
+            var notes = Load<ReleaseNotesGUI>("HomeMenu");
             Child(notes.DetailsPanel, "Text", typeof(Text));
-            notes.VersionsList = Child(go, "Versions/List");
-            notes.VersionsItem = Child(go, "Item");
             Child(notes.VersionsItem, "Text", typeof(Text));
-            Child(notes.VersionsItem, "Details", typeof(Text));
-            notes.VersionsItem.SetActive(false);
-            notes.ReleaseNoteTittle = Child(go, "New/Tittle", typeof(InputField));
-            notes.RelaeseNoteDetails = Child(go, "New/Details", typeof(InputField));
+            Child(notes.VersionsItem, "Details", typeof(Text)).transform.parent.gameObject.SetActive(false);
+            notes.ReleaseNoteTittle.AddComponent<InputField>();
             Child(notes.RelaeseNoteDetails, "Text", typeof(Text));
-            notes.NewReleaseNotePanel = Child(go, "New");
-            notes.ButtonNewReleaseNote = Child(go, "ButtonNew");
-            go.SetActive(true);
+            notes.RelaeseNoteDetails.AddComponent<InputField>();
+            Show(notes);
 
             Until(() => notes.VersionsList.transform.childCount == 1);
-            Assert.Equal("First", notes.DetailsPanel.transform.Find("Text").GetComponent<Text>().text);
+            Assert.Equal("First", Text(notes.DetailsPanel, "Text"));
             Assert.True(notes.ButtonNewReleaseNote.activeSelf);
             notes.NewReleaseNote_Click();
             Assert.Equal(Application.version, notes.ReleaseNoteTittle.GetComponent<InputField>().text);
             notes.CreateReleaseNote_Click();
             Assert.Equal("Please insert all required  fields.", Message);
+            DialogBox.CloseCurrentDialog();
             notes.ReleaseNoteTittle.GetComponent<InputField>().text = "2.0";
             notes.RelaeseNoteDetails.GetComponent<InputField>().text = "Faster cars";
-            DialogBox.CloseCurrentDialog();
             notes.CreateReleaseNote_Click();
             Until(() => notes.VersionsList.transform.childCount == 2 && Shown.childCount == 0);
-            Assert.Equal("Update: 2.0", notes.VersionsList.transform.GetChild(0).Find("Text").GetComponent<Text>().text);
+            Assert.Equal("Update: 2.0", Text(notes.VersionsList.transform.GetChild(0).gameObject, "Text"));
             lock (Server.World.Lock)
                 Assert.Equal(new[] { "0.9", "2.0" }, Server.World.Items("Networking.ReleaseNote").Select(i => (string)i.Item["Title"]));
 
-            var bar = new GameObject("Notifications");
-            bar.SetActive(false);
-            var gui = bar.AddComponent<NotificationsGUI>();
-            gui.Indicator = Child(bar, "Indicator");
-            gui.Indicator.SetActive(false);
-            Child(gui.Indicator, "Text", typeof(Text));
-            gui.ButtonMore = Child(bar, "More/Arrow").transform.parent.gameObject;
-            gui.NotificationsPanel = Child(bar, "Panel", typeof(RectTransform));
-            gui.NotificationsList = Child(bar, "Panel/List", typeof(RectTransform));
-            gui.Notification = Child(bar, "Item", typeof(RectTransform));
+            var gui = Load<NotificationsGUI>("HomeMenu");
+            Child(gui.Indicator, "Text", typeof(Text)).transform.parent.gameObject.SetActive(false);
+            Child(gui.ButtonMore, "Arrow");
+            Child(gui.Notification, "Button/Image/Text", typeof(Text)).transform.parent.gameObject.AddComponent<Image>();
             Child(gui.Notification, "Text", typeof(Text));
-            Child(gui.Notification, "Button/Image/Text", typeof(Text));
-            gui.Notification.transform.Find("Button/Image").gameObject.AddComponent<Image>();
-            Child(bar, "Close");
+            Child(gui.gameObject, "Close");
             gui.NotificationsPanel.SetActive(false);
-            bar.SetActive(true);
+            Show(gui);
 
             Until(() => gui.Indicator.activeSelf);
             Assert.Equal("Update 2.0 is available.", NotificationsGUI.NotificationsData.Single().Message);
             gui.ShowHideNotifications();
-            var item = gui.NotificationsList.transform.GetChild(0);
-            Assert.Equal("Update", item.Find("Button/Image/Text").GetComponent<Text>().text);
-            gui.ButtonClick(item.gameObject);
+            var item = gui.NotificationsList.transform.GetChild(0).gameObject;
+            Assert.Equal("Update", Text(item, "Button/Image/Text"));
+            gui.ButtonClick(item);
             Assert.Empty(NotificationsGUI.NotificationsData);
             Assert.False(gui.NotificationsPanel.activeSelf);
             Assert.Empty(Exceptions);
