@@ -79,7 +79,7 @@ namespace Tests.Screens
             Assert.Empty(Exceptions);
         }
 
-        static void Buy(Vehicle.VehicleModel model)
+        internal static void Buy(Vehicle.VehicleModel model)
         {
             var car = PlayerData.GetVehicleData(model);
             car.BuyAndSelect();

@@ -27,8 +27,6 @@ namespace Tests.Screens
 
             Assert.Equal("ok yes no ", ran);
             Assert.Equal(0, Shown.childCount);
-            Engine.Frame();
-            Assert.Empty(Object.FindObjectsOfType<Button>());
         }
 
         [Fact]

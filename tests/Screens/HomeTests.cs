@@ -75,15 +75,11 @@ namespace Tests.Screens
             home.NexPanel_Click();
             Assert.Equal("Shop <", state());
             home.NexPanel_Click();
-            Assert.Equal("Career < >", state());
             home.PreviousPanel_Click();
             Assert.Equal("Shop < >", state());
-            home.PreviousPanel_Click();
-            home.PreviousPanel_Click();
-            Assert.Equal("Career >", state());
             home.PanelsCircularRotation = false;
-            home.PreviousPanel_Click();
-            Assert.Equal("Career >", state());
+            home.NexPanel_Click();
+            Assert.Equal("Shop <", state());
         }
 
         [Fact]

@@ -25,7 +25,6 @@ namespace Tests.Screens
             Clear(typeof(Menu), "PreviousLevelName");
             Clear(typeof(RaceSetUp), "CurrentRace");
             Clear(typeof(Networking.FriendManager), "<_instance>k__BackingField");
-            Clear(typeof(Singleton<MenuMusic>), "<Instance>k__BackingField");
             Clear(typeof(AdmobAdListener), "ReadyForTest", "ForCredits");
             Clear(typeof(AdmobAd), "InterstitialsShown");
             Clear(typeof(PickerEventListener), "onErrorInvoker", "onCancelInvoker", "onImageSelectInvoker", "onImageLoadInvoker", "onVideoSelectInvoker", "onContactSelectInvoker", "onAllContactInvoker");
@@ -43,7 +42,6 @@ namespace Tests.Screens
             }
         }
 
-        /// <summary>The object at the path under parent (made if missing), with the given components.</summary>
         protected static GameObject Child(GameObject parent, string path, params Type[] components)
         {
             var t = parent.transform;
@@ -59,11 +57,8 @@ namespace Tests.Screens
             return t.gameObject;
         }
 
-        /// <summary>
-        /// Loads the level and puts the menu canvas (top bar, loading mask) and the screen, inactive, in place. Each public
-        /// GameObject or UI widget field of the screen (not of Menu: LinkGameObjects finds those) gets a child named after it
-        /// (GameObjects with a RectTransform, a Text and an Image).
-        /// </summary>
+        /// <summary>Loads the level, puts the menu canvas and the screen (inactive) in place; each empty public GameObject or
+        /// UI field the screen declares gets a child named after it (GameObjects with a RectTransform, a Text and an Image).</summary>
         protected static T Load<T>(string level) where T : MonoBehaviour
         {
             Application.LoadLevel(level);

@@ -7,7 +7,7 @@ namespace Tests.Screens
 {
     public class SoloTests : ScreenTest
     {
-        static T Toggle<T>(GameObject group, string name) where T : Component { return Child(group, name, typeof(Toggle)).GetComponent<T>(); }
+        static Toggle Toggle(GameObject group, string name) { return Child(group, name, typeof(Toggle)).GetComponent<Toggle>(); }
 
         [Fact]
         public void SoloModesTrackChoiceAndBackstageSettingsChangeTheRaceSetUp()
@@ -15,9 +15,7 @@ namespace Tests.Screens
             StartGame();
             PlayerData.CreateDriver("ANN", "LEE", "Canada", "7", null);
             PlayerData.SelectRegionAndDivision(0, 2);
-            var car = PlayerData.GetVehicleData(Vehicle.VehicleModel.F1_Dallara_2015);
-            car.BuyAndSelect();
-            PlayerData.SetVehicleData(car);
+            CareerTests.Buy(Vehicle.VehicleModel.F1_Dallara_2015);
             PlayerData.UnlockTrack(RaceTrack.LONGBEACH_GRAND_PRIX);
 
             var solo = Load<SoloModeMenu>("SoloMenu");
@@ -62,12 +60,12 @@ namespace Tests.Screens
             Child(backstage.PlayerItem, "PlayerStatus", typeof(Image));
             Child(backstage.PlayerItem, "PlayerImage", typeof(Image));
             Child(backstage.PlayerItem, "PlayerName", typeof(Text)).transform.parent.gameObject.SetActive(false);
-            var hard = Toggle<Toggle>(backstage.DifficultyToggleGroup, "Hard");
-            var easy = Toggle<Toggle>(backstage.DifficultyToggleGroup, "Easy");
-            var laps = Toggle<Toggle>(backstage.NumberOfLapsToggleGroup, "3");
-            var on = Toggle<Toggle>(backstage.PenaltiesToggleGroup, "On");
-            Toggle<Toggle>(backstage.PenaltiesToggleGroup, "Off");
-            var players = new[] { Toggle<Toggle>(backstage.NumberOfPlayersToggleGroup, "4"), Toggle<Toggle>(backstage.NumberOfPlayersToggleGroup, "40") };
+            var hard = Toggle(backstage.DifficultyToggleGroup, "Hard");
+            var easy = Toggle(backstage.DifficultyToggleGroup, "Easy");
+            var laps = Toggle(backstage.NumberOfLapsToggleGroup, "3");
+            var on = Toggle(backstage.PenaltiesToggleGroup, "On");
+            Toggle(backstage.PenaltiesToggleGroup, "Off");
+            var players = new[] { Toggle(backstage.NumberOfPlayersToggleGroup, "4"), Toggle(backstage.NumberOfPlayersToggleGroup, "40") };
             backstage.SettingsPanel.SetActive(false);
             Show(backstage);
             Assert.Equal(16, backstage.PlayersList.transform.childCount);

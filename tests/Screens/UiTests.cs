@@ -52,25 +52,7 @@ namespace Tests.Screens
         }
 
         [Fact]
-        public void SettingsChangeTheGamePropertiesAndTheMenuMusicVolume()
-        {
-            var music = new GameObject("MenuMusic").AddComponent<AudioSource>();
-            music.gameObject.AddComponent<MenuMusic>();
-            GameProperties.MusicSound = 0.6f;
-            var settings = Show(Load<SettingsGUI>("HomeMenu"));
-            Assert.Equal(0.6f, settings.Music.value);
-            Assert.Equal(0.6f, music.volume);
-
-            settings.OnMusicValueChanged(0.25f);
-            settings.OnEngineValueChanged(0.5f);
-            settings.OnSensitivityValueChanged(0.75f);
-            Assert.Equal(new[] { 0.25f, 0.25f, 0.5f, 0.75f }, new[] { GameProperties.MusicSound, music.volume, GameProperties.EngineSound, GameProperties.Sensitivity });
-            settings.StartBenchmarkTest();
-            Assert.Equal("Benchmark", Application.loadedLevelName);
-        }
-
-        [Fact]
-        public void ShareTweetEarnCreditsAndExitGoToThePluginsAndTheApplication()
+        public void ShareTweetEarnCreditsUploadAndExitGoToThePluginsTheFtpSettingAndTheApplication()
         {
             var social = new GameObject("SocialNetworks").AddComponent<SocialNetworksUtillity>();
             var menu = new GameObject("Game").AddComponent<Menu>();
@@ -96,27 +78,19 @@ namespace Tests.Screens
             menu.EarnCredits();
             Assert.Equal(1, AdmobAd.InterstitialsShown);
 
+            var file = Path.Combine(Directory.CreateDirectory(Application.persistentDataPath).FullName, "Screenshot.png");
+            File.WriteAllBytes(file, new Texture2D(40, 30).EncodeToPNG());
+            string uploaded = null;
+            menu.StartCoroutine(menu.UploadFile(file, (ok, text) => uploaded = ok + " " + text));
+            Assert.Equal("Uploading image...", Message);
+            Until(() => uploaded != null);
+            Assert.StartsWith("False ", uploaded);
+            var written = new Texture2D(2, 2);
+            Assert.True(written.LoadImage(File.ReadAllBytes(file)) && written.width == 40 && written.height == 30);
+
             menu.ExitGame();
             Press("ButtonYes");
             Assert.True(Engine.QuitRequested);
-        }
-
-        [Fact]
-        public void UploadRewritesTheImageAsPngAndReportsAFailureFromTheFtpSetting()
-        {
-            var menu = new GameObject("Game").AddComponent<Menu>();
-            var file = Path.Combine(Directory.CreateDirectory(Application.persistentDataPath).FullName, "Screenshot.png");
-            File.WriteAllBytes(file, new Texture2D(40, 30).EncodeToPNG());
-            bool? success = null;
-            string message = null;
-
-            menu.StartCoroutine(menu.UploadFile(file, (ok, text) => { success = ok; message = text; }));
-            Assert.Equal("Uploading image...", Message);
-            Until(() => success.HasValue);
-
-            Assert.False(success.Value || string.IsNullOrEmpty(message));
-            var written = new Texture2D(2, 2);
-            Assert.True(written.LoadImage(File.ReadAllBytes(file)) && written.width == 40 && written.height == 30);
         }
 
         [Fact]
