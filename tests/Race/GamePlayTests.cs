@@ -1,0 +1,95 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Race
+{
+    public class GamePlayTests : RaceTest
+    {
+        static AIVehicle AICar(string name, Vector3 position)
+        {
+            var car = Car(name, position);
+            car.SetActive(false);
+            car.AddComponent<NavMeshAgent>().enabled = false;
+            var animator = car.AddComponent<AIAnimator>();
+            animator.enabled = false;
+            animator.Wheels = animator.SteeringWheels = new GameObject[0];
+            animator.PitchStepBackMax = new[] { 1f };
+            animator.Motor = car.AddComponent<AudioSource>();
+            var ai = car.AddComponent<AIVehicle>();
+            car.SetActive(true);
+            return ai;
+        }
+
+        [Fact]
+        public void StartingRunsTheLightsThenTheClockLapTimersAndAICars()
+        {
+            var track = Track(3, 2);
+            var hud = Hud();
+            var player = Car("Player", track.GetStartingPosition(0).position);
+            var ai = AICar("Bot", track.GetStartingPosition(1).position);
+            RaceSetUp.CurrentRace.Drivers.AddRange(new[] { Racer("You", true), Racer("Bot") });
+            LapCounter.Initalize(new[] { player, ai.gameObject }, RaceSetUp.CurrentRace.Drivers.ToArray(), track.Checkpoints);
+            hud.PlayerVehicle = player.GetComponent<VehicleParent>();
+            Frames(2);
+            float topSpeed = ai.Speed;
+
+            GamePlay.StartRace();
+            GamePlay.StartRace();
+            for (int light = 0; light < 5; light++)
+            {
+                Assert.Equal(Color.white, hud.Semaphore.GetChild(light).GetComponent<Image>().color);
+                Assert.NotEqual(Color.white, hud.Semaphore.GetChild(light + 1).GetComponent<Image>().color);
+                Assert.False(GamePlay.StartedRace);
+                Assert.Equal(0f, GamePlay.RaceTime);
+                TimePasses();
+            }
+
+            Assert.True(GamePlay.StartedRace);
+            Assert.False(hud.Semaphore.gameObject.activeSelf);
+            Assert.False(hud.StartTouch.activeSelf);
+            Assert.True(ai.GetComponent<NavMeshAgent>().enabled && ai.GetComponent<AIAnimator>().enabled);
+            Assert.Equal(track.Checkpoints[1].transform.position, ai.GetComponent<NavMeshAgent>().path.corners.Last());
+            Assert.Equal(topSpeed * 1.28f, ai.Speed, 3);
+            Frames(5);
+            Assert.True(GamePlay.RaceTime > 0f);
+            Assert.Equal(GamePlay.RaceTime, LapCounter.GetLapTime(player));
+
+            hud.Exit_Click();
+            Assert.True(GamePlay.FinishedRace);
+            Assert.True(RaceSetUp.CurrentRace.Drivers[0].Dnf);
+
+            GamePlay.NewRace();
+            Assert.False(GamePlay.StartedRace || GamePlay.FinishedRace);
+            Assert.Equal(0f, GamePlay.RaceTime);
+        }
+
+        [Fact]
+        public void OnlineTheFirstFinishStartsTheTimeOutThatFinishesTheLastCars()
+        {
+            var track = Track(3, 3);
+            Hud();
+            RaceSetUp.CurrentRace.Type = RaceSetupData.RaceType.MULTYPLAYER;
+            RaceSetUp.CurrentRace.NumberOfLaps = 1;
+            RaceSetUp.CurrentRace.Drivers.AddRange(new[] { Racer("Fast"), Racer("You", true), Racer("Slow") });
+            var cars = new[] { Car("Fast", new Vector3(0, 0, 150)), Car("Player", new Vector3(0, 0, 50)), Car("Slow", new Vector3(0, 0, 20)) };
+            RaceSetUp.Vehicles.AddRange(cars);
+            LapCounter.Initalize(cars, RaceSetUp.CurrentRace.Drivers.ToArray(), track.Checkpoints);
+            Frames(2);
+
+            foreach (var car in cars) Pass(car, track, 0);
+            foreach (var cp in new[] { 1, 2, 0 }) Pass(cars[0], track, cp);
+            Assert.Equal(0, RaceSetUp.CurrentRace.Drivers[0].Position);
+            Frames(2);
+            Assert.False(GamePlay.FinishedRace);
+            Assert.Equal(-1, RaceSetUp.CurrentRace.Drivers[1].Position);
+
+            TimePasses();
+            Assert.True(GamePlay.FinishedRace);
+            Assert.All(RaceSetUp.CurrentRace.Drivers.Skip(1), d => Assert.Equal(2, d.Position));
+            Assert.False(cars[2].activeSelf);
+            Assert.True(cars[1].activeSelf);
+        }
+    }
+}

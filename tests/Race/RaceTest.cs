@@ -1,0 +1,132 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Tests.PlayerJobs;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Race
+{
+    /// <summary>
+    /// PlayerTest's fresh engine, folder, offline player and statics, plus the race statics; fails a test whose game code
+    /// logged an exception. Helpers put a track scene in place as a race scene holds it: a RaceData with "Checkpoints"
+    /// and "Positions", the "RaceCanvas" with its RaceHUD, GamePlay, cars.
+    /// </summary>
+    public abstract class RaceTest : PlayerTest, IDisposable
+    {
+        readonly List<string> exceptions = new List<string>();
+
+        protected RaceTest()
+        {
+            Application.logMessageReceived += Logged;
+            Session.ResetState();
+            Session.Penalties = false;
+            GamePlay.NewRace();
+            RaceSetUp.CurrentRace = new RaceSetupData { Type = RaceSetupData.RaceType.SINGLE, NumberOfLaps = 2 };
+            RaceSetUp.Vehicles = new List<GameObject>();
+            RaceSetUp.IsSetUp = false;
+        }
+
+        void Logged(string text, string stack, LogType type)
+        {
+            if (type == LogType.Exception) exceptions.Add(text);
+        }
+
+        public new void Dispose()
+        {
+            Application.logMessageReceived -= Logged;
+            Session.ResetState();
+            base.Dispose();
+            Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        }
+
+        /// <summary>A component on a new object, its fields filled before Awake as a scene's are.</summary>
+        protected static T Put<T>(string name, Action<T> fill = null, Transform parent = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            if (parent != null) go.transform.SetParent(parent, false);
+            var c = go.AddComponent<T>();
+            fill?.Invoke(c);
+            go.SetActive(true);
+            return c;
+        }
+
+        protected static GameObject Child(Transform parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        /// <summary>The track: checkpoints 100 m apart along z (the first is the start line), starting positions behind it.</summary>
+        protected static RaceData Track(int checkpoints, int positions)
+        {
+            var track = Put<RaceData>("Track");
+            var cps = Child(track.transform, "Checkpoints").transform;
+            for (int i = 0; i < checkpoints; i++)
+            {
+                var cp = Child(cps, "Checkpoint" + i, typeof(BoxCollider));
+                cp.tag = "Checkpoint " + (char)('a' + i);
+                cp.transform.position = new Vector3(0, 0, 100 * i);
+            }
+            var pos = Child(track.transform, "Positions").transform;
+            for (int i = 0; i < positions; i++)
+                Child(pos, "Position" + i).transform.position = new Vector3(i % 2 * 5, 0, -10 - 5 * i);
+            track.Initialize(RaceTrack.LONGBEACH_GRAND_PRIX);
+            return track;
+        }
+
+        /// <summary>The race canvas with the HUD widgets the race code reads (panels hidden, lights off), and the GamePlay object.</summary>
+        protected static RaceHUD Hud()
+        {
+            var hud = Game.Build<RaceHUD>();
+            hud.name = "RaceCanvas";
+            hud.PlayerVehicle = null;
+            for (int i = 0; i < 6; i++) Game.At(hud.Semaphore.gameObject, "Light" + i).GetComponent<Image>().color = Color.black;
+            foreach (var path in new[] { "Message/Text", "AchivementsPanel/Text", "AchivementsPanel/Image", "AchivementsPanel/Frame", "AchivementsPanel/ButtonShare", "AchivementsPanel/ButtonTakePicture" })
+                Game.At(hud.gameObject, path);
+            Game.At(hud.gameObject, "FadePanel");
+            hud.AchivementsPanel.SetActive(false);
+            hud.StatisticPanel.SetActive(false);
+            hud.gameObject.SetActive(true);
+            Put<GamePlay>("GamePlay");
+            return hud;
+        }
+
+        /// <summary>A car as the race loads it: the physics stand-in, the checkpoint trigger, a name.</summary>
+        protected static GameObject Car(string name, Vector3 position)
+        {
+            var car = new GameObject(name, typeof(VehicleParent), typeof(CheckpointTrigger));
+            car.transform.position = position;
+            return car;
+        }
+
+        protected static RaceSetupData.RacerData Racer(string name, bool player = false)
+        {
+            return new RaceSetupData.RacerData(new VehicleSerializableData(Vehicle.VehicleModel.F1_Dallara_2015), player, name);
+        }
+
+        /// <summary>What the engine does when a car drives into a checkpoint's trigger.</summary>
+        protected static void Pass(GameObject car, RaceData track, int checkpoint)
+        {
+            car.SendMessage("OnTriggerEnter", track.Checkpoints[checkpoint].GetComponent<Collider>());
+        }
+
+        /// <summary>Lets the time every running coroutine waits for pass, then runs a frame.</summary>
+        protected static void TimePasses()
+        {
+            var running = (IList)Type.GetType("UnityEngine.Coroutines, UnityEngine").GetField("running", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            foreach (var c in running)
+                c.GetType().GetField("resumeAt", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(c, 0d);
+            Engine.Frame();
+        }
+
+        protected static void Frames(int n)
+        {
+            for (int i = 0; i < n; i++) { Engine.Frame(); System.Threading.Thread.Sleep(1); }
+        }
+    }
+}
