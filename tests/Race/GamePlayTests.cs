@@ -30,9 +30,7 @@ namespace Tests.Race
             var player = Car("Player", track.GetStartingPosition(0).position);
             var ai = AICar("Bot", track.GetStartingPosition(1).position);
             RaceSetUp.CurrentRace.Drivers.AddRange(new[] { Racer("You", true), Racer("Bot") });
-            LapCounter.Initalize(new[] { player, ai.gameObject }, RaceSetUp.CurrentRace.Drivers.ToArray(), track.Checkpoints);
-            hud.PlayerVehicle = player.GetComponent<VehicleParent>();
-            Frames(2);
+            SetUp(track, hud, player, ai.gameObject);
             float topSpeed = ai.Speed;
 
             GamePlay.StartRace();
@@ -69,14 +67,12 @@ namespace Tests.Race
         public void OnlineTheFirstFinishStartsTheTimeOutThatFinishesTheLastCars()
         {
             var track = Track(3, 3);
-            Hud();
+            var hud = Hud();
             RaceSetUp.CurrentRace.Type = RaceSetupData.RaceType.MULTYPLAYER;
             RaceSetUp.CurrentRace.NumberOfLaps = 1;
             RaceSetUp.CurrentRace.Drivers.AddRange(new[] { Racer("Fast"), Racer("You", true), Racer("Slow") });
             var cars = new[] { Car("Fast", new Vector3(0, 0, 150)), Car("Player", new Vector3(0, 0, 50)), Car("Slow", new Vector3(0, 0, 20)) };
-            RaceSetUp.Vehicles.AddRange(cars);
-            LapCounter.Initalize(cars, RaceSetUp.CurrentRace.Drivers.ToArray(), track.Checkpoints);
-            Frames(2);
+            SetUp(track, hud, cars);
 
             foreach (var car in cars) Pass(car, track, 0);
             foreach (var cp in new[] { 1, 2, 0 }) Pass(cars[0], track, cp);

@@ -24,9 +24,7 @@ namespace Tests.Race
             RaceSetUp.CurrentRace.Drivers.AddRange(new[] { you, rival });
             var player = Car("Player", track.GetStartingPosition(0).position);
             var other = Car("Rival", track.GetStartingPosition(1).position);
-            LapCounter.Initalize(new[] { player, other }, RaceSetUp.CurrentRace.Drivers.ToArray(), track.Checkpoints);
-            hud.PlayerVehicle = player.GetComponent<VehicleParent>();
-            Frames(2);
+            SetUp(track, hud, player, other);
             StartRace();
 
             Pass(player, track, 1);

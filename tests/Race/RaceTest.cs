@@ -34,7 +34,7 @@ namespace Tests.Race
             if (type == LogType.Exception) exceptions.Add(text);
         }
 
-        public new void Dispose()
+        public new virtual void Dispose()
         {
             Application.logMessageReceived -= Logged;
             Session.ResetState();
@@ -94,6 +94,32 @@ namespace Tests.Race
             hud.gameObject.SetActive(true);
             Put<GamePlay>("GamePlay");
             return hud;
+        }
+
+        /// <summary>What a race scene holds around the track for RaceSetUp: the HUD, the camera rig, the controls.</summary>
+        protected static RaceHUD RaceScene()
+        {
+            var hud = Hud();
+            var view = Put<CameraControl>("Main Camera", c => c.gameObject.AddComponent<Camera>());
+            view.gameObject.AddComponent<ThirdPersonCamera>();
+            Put<GameControls>("GameControls", g => { g.mobile = new GameObject("Input").AddComponent<MobileInput>(); g.ThirdPerson = view.GetComponent<Camera>(); });
+            return hud;
+        }
+
+        /// <summary>What RaceSetUp leaves once the cars are on the grid: the cars counted, the lap counter, the HUD's player.</summary>
+        protected static void SetUp(RaceData track, RaceHUD hud, params GameObject[] cars)
+        {
+            var drivers = RaceSetUp.CurrentRace.Drivers;
+            RaceSetUp.Vehicles.AddRange(cars);
+            LapCounter.Initalize(cars, drivers.ToArray(), track.Checkpoints);
+            int player = drivers.FindIndex(d => d.Player);
+            if (hud != null && player >= 0)
+            {
+                hud.PlayerVehicle = cars[player].GetComponent<VehicleParent>();
+                hud.PlayerRacerData = drivers[player];
+            }
+            RaceSetUp.IsSetUp = true;
+            Frames(2);
         }
 
         /// <summary>A car as the race loads it: the physics stand-in, the checkpoint trigger, a name.</summary>

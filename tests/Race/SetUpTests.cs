@@ -11,7 +11,9 @@ namespace Tests.Race
         [Fact]
         public void ARaceIsSetUpOnTheStartingPositionsRunAfterTheIntroAndShowsItsResults()
         {
-            var hud = Hud();
+            var hud = RaceScene();
+            var view = Object.FindObjectOfType<CameraControl>();
+            var controls = GameControls.Script;
             var results = hud.ResultsList.transform;
             Game.At(hud.ResultsList, "Header");
             for (int row = 1; row <= 3; row++)
@@ -19,12 +21,9 @@ namespace Tests.Race
                     Game.At(hud.ResultsList, "Row" + row + "/" + cell + "/Text");
             var track = Track(3, 2);
             Put<FinishCamera>("FinishCamera", f => f.gameObject.AddComponent<Animation>().clip = new AnimationClip { name = "Intro", length = 60 }, track.transform).gameObject.AddComponent<Camera>();
-            var view = Put<CameraControl>("Main Camera", c => c.gameObject.AddComponent<Camera>());
-            view.gameObject.AddComponent<ThirdPersonCamera>();
-            var controls = Put<GameControls>("GameControls", g => { g.mobile = new GameObject("Input").AddComponent<MobileInput>(); g.ThirdPerson = view.GetComponent<Camera>(); });
             var race = RaceSetUp.CurrentRace;
             race.Track = RaceTrack.LONGBEACH_GRAND_PRIX;
-            race.Drivers.AddRange(new[] { Racer("Bot"), Racer("You", true), Racer("Late") });
+            race.Drivers.AddRange(new[] { Racer("You", true), Racer("Bot"), Racer("Late") });
             Put<RaceSetUp>("RaceSetUp", r => r.AIVehicles = new[] { Vehicle.VehicleModel.F1_Dallara_2015 });
 
             Engine.Frame();
@@ -34,12 +33,12 @@ namespace Tests.Race
             Assert.True(RaceSetUp.IsSetUp);
             Assert.False(hud.LoadingMask.activeSelf);
             Assert.True(hud.GUIControls.activeSelf && !hud.BrakePanel.activeSelf);
-            Assert.Equal(new[] { "Bot", "Player" }, RaceSetUp.Vehicles.Select(v => v.name));
+            Assert.Equal(new[] { "Player", "Bot" }, RaceSetUp.Vehicles.Select(v => v.name));
             for (int i = 0; i < 2; i++)
                 Assert.Equal(track.GetStartingPosition(i).position, RaceSetUp.Vehicles[i].transform.position);
-            var player = RaceSetUp.Vehicles[1];
-            Assert.Equal("AI Parent", RaceSetUp.Vehicles[0].transform.parent.name);
-            Assert.Same(race.Drivers[1], hud.PlayerRacerData);
+            var player = RaceSetUp.Vehicles[0];
+            Assert.Equal("AI Parent", RaceSetUp.Vehicles[1].transform.parent.name);
+            Assert.Same(race.Drivers[0], hud.PlayerRacerData);
             Assert.Same(player.GetComponent<VehicleParent>(), hud.PlayerVehicle);
             Assert.Same(player.transform, view.target);
             Assert.Same(player, controls.PlayerVehicle);
@@ -56,8 +55,8 @@ namespace Tests.Race
             Assert.True(controls.FirstPerson.gameObject.activeSelf);
             while (!GamePlay.StartedRace) TimePasses();
             Frames(2);
-            Assert.True(RaceSetUp.Vehicles[0].GetComponent<NavMeshAgent>().enabled);
-            Assert.Equal("POS: 2/2", hud.CurrentPosition.text);
+            Assert.True(RaceSetUp.Vehicles[1].GetComponent<NavMeshAgent>().enabled);
+            Assert.Equal("POS: 1/2", hud.CurrentPosition.text);
             Assert.Equal("0/2", hud.LapText.text);
 
             foreach (var cp in new[] { 0, 1, 2, 0, 1, 2, 0 }) Pass(player, track, cp);

@@ -18,9 +18,7 @@ namespace Tests.Race
             hud = Hud();
             RaceSetUp.CurrentRace.Drivers.Add(Racer("You", true));
             player = Car("Player", track.GetStartingPosition(0).position);
-            LapCounter.Initalize(new[] { player }, RaceSetUp.CurrentRace.Drivers.ToArray(), track.Checkpoints);
-            hud.PlayerVehicle = player.GetComponent<VehicleParent>();
-            Frames(2);
+            SetUp(track, hud, player);
         }
 
         float OffTrack(string surface)
@@ -77,7 +75,7 @@ namespace Tests.Race
             GamePlay.Script.EndRace();
             player.transform.eulerAngles = Vector3.zero;
             TimePasses();
-            Assert.False(hud.Message.activeSelf);
+            Assert.StartsWith("YOU FINISHED", message.text);
         }
 
         [Fact]

@@ -21,8 +21,11 @@ public class CheckpointTrigger : MonoBehaviour
     public bool IsGhostMode;
     private Vector3 target;
 
-    private void Start()
+    private IEnumerator Start()
     {
+        while (!RaceSetUp.IsSetUp)
+            yield return null;
+
         previousAngle = 0;
         PenaltyTime = 0;
 

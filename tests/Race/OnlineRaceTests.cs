@@ -1,0 +1,104 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Tests.Library;
+using Tests.PlayerJobs;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Race
+{
+    public class OnlineRaceTests : RaceTest
+    {
+        /// <summary>The server stand-in and a connected Client, as BackendTest puts them in place.</summary>
+        sealed class Online : BackendTest
+        {
+            public global::Backend.Server Host { get { return Server; } }
+            public void Join(string userId) { Connect(userId); }
+        }
+
+        readonly Online online;
+
+        public OnlineRaceTests()
+        {
+            online = new Online();
+        }
+
+        public override void Dispose()
+        {
+            online.Dispose();
+            base.Dispose();
+        }
+
+        /// <summary>What the player's game broadcast with that op code, null for other broadcasts.</summary>
+        static JToken Sent(JArray broadcast, int code)
+        {
+            var data = (JArray)broadcast[3];
+            return (string)broadcast[1] == "driver" && data.Count == 2 && (int)data[0] == code ? data[1] : null;
+        }
+
+        static float[] Location(JToken sent)
+        {
+            var bytes = Convert.FromBase64String((string)sent);
+            var floats = new float[bytes.Length / 4];
+            Buffer.BlockCopy(bytes, 0, floats, 0, bytes.Length);
+            return floats;
+        }
+
+        static string Floats(params float[] values)
+        {
+            var bytes = new byte[values.Length * 4];
+            Buffer.BlockCopy(values, 0, bytes, 0, bytes.Length);
+            return Convert.ToBase64String(bytes);
+        }
+
+        [Fact]
+        public void AnOnlineRaceRegistersTheOpponentsCarAndSendsTheFinishTimeToTheSession()
+        {
+            online.Join("driver");
+            PlayerData.SelectVehicleModel(Vehicle.VehicleModel.F1_Dallara_2015);
+            Session.SetCreateGame(0, 2, (int)RaceTrack.LONGBEACH_GRAND_PRIX);
+            Session.NumberOfPlayers = 2;
+            Session.NumberOfLaps = 1;
+            bool created = false;
+            Session.CreatePublicGame(ok => created = ok);
+            Assert.True(Engine.RunUntil(() => created, 10));
+            var manager = Game.StaticField(typeof(Session), "manager");
+            var session = manager.GetType().GetField("room", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(manager);
+            var room = (string)session.GetType().GetProperty("Name").GetValue(session);
+
+            using (var rival = new SecondUser(online.Host, "rival"))
+            {
+                Assert.True((bool)rival.Call("JoinRoom", room)["Success"]);
+                var track = Track(3, 2);
+                var hud = RaceScene();
+                var race = RaceSetUp.CurrentRace;
+                race.Type = RaceSetupData.RaceType.MULTYPLAYER;
+                race.NumberOfLaps = 1;
+                race.Drivers.Add(new RaceSetupData.RacerData(new VehicleSerializableData(Vehicle.VehicleModel.F1_Dallara_2015), true, "You", id: "driver"));
+                race.Drivers.Add(new RaceSetupData.RacerData(new VehicleSerializableData(Vehicle.VehicleModel.F1_Dallara_2015), false, "Rival", id: "rival"));
+                Put<RaceSetUp>("RaceSetUp");
+                Assert.True(Engine.RunUntil(() => RaceSetUp.IsSetUp, 5));
+
+                var player = RaceSetUp.Vehicles[0];
+                var opponent = RaceSetUp.Vehicles[1];
+                Assert.Equal("Rival", opponent.name);
+                Assert.Equal(track.GetStartingPosition(1).position, opponent.transform.position);
+                rival.Call("BroadcastReliable", room, new JArray(1, Floats(7, 0, 42, 0, 90, 0)));
+                Assert.True(Engine.RunUntil(() => opponent.transform.position == new Vector3(7, 0, 42), 5));
+                Assert.Equal(90f, opponent.transform.eulerAngles.y, 3);
+
+                player.transform.position = new Vector3(1, 2, 3);
+                Assert.True(Engine.RunUntil(() => rival.Broadcasts.Any(b => Sent(b, 1) != null && Location(Sent(b, 1)).SequenceEqual(new float[] { 1, 2, 3, 0, 0, 0 })), 5));
+
+                foreach (var cp in new[] { 0, 1, 2, 0 }) Pass(player, track, cp);
+                Assert.True(GamePlay.FinishedRace);
+                hud.Finish_Click();
+                Assert.Equal(25UL, PlayerData.MPPoints);
+                Assert.Equal("OnlineMatchingMenu", Application.loadedLevelName);
+                float time = race.Drivers[0].TottalTime;
+                Assert.True(Engine.RunUntil(() => rival.Broadcasts.Any(b => Sent(b, 3) != null && (float)Sent(b, 3) == time), 5));
+            }
+        }
+    }
+}
