@@ -16,6 +16,7 @@ namespace Tests.Race
             animator.enabled = false;
             animator.Wheels = animator.SteeringWheels = new GameObject[0];
             animator.PitchStepBackMax = new[] { 1f };
+            animator.Acceleration = 0.5f;
             animator.Motor = car.AddComponent<AudioSource>();
             var ai = car.AddComponent<AIVehicle>();
             car.SetActive(true);
@@ -51,6 +52,7 @@ namespace Tests.Race
             Assert.Equal(track.Checkpoints[1].transform.position, ai.GetComponent<NavMeshAgent>().path.corners.Last());
             Assert.Equal(topSpeed * 1.28f, ai.Speed, 3);
             Frames(5);
+            Assert.True(ai.GetComponent<NavMeshAgent>().speed > 0f);
             Assert.True(GamePlay.RaceTime > 0f);
             Assert.Equal(GamePlay.RaceTime, LapCounter.GetLapTime(player));
 
