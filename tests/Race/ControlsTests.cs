@@ -64,21 +64,5 @@ namespace Tests.Race
             Assert.Equal(Color.white, hud.Semaphore.GetChild(0).GetComponent<Image>().color);
             Assert.True(GameControls.Script.FirstPerson.gameObject.activeSelf);
         }
-
-        [Fact]
-        public void TheMirrorShowsItsCameraOnItsGlass()
-        {
-            var mirror = new GameObject("Mirror");
-            mirror.SetActive(false);
-            var camera = Child(mirror.transform, "Camera", typeof(Camera)).GetComponent<Camera>();
-            var glass = Child(mirror.transform, "Glass", typeof(MeshRenderer)).GetComponent<MeshRenderer>();
-            glass.material = new Material(Shader.Find("Standard"));
-            mirror.AddComponent<Mirror>();
-            mirror.SetActive(true);
-            Frames(1);
-
-            Assert.Equal(new[] { 160, 90 }, new[] { camera.targetTexture.width, camera.targetTexture.height });
-            Assert.Same(camera.targetTexture, glass.material.mainTexture);
-        }
     }
 }

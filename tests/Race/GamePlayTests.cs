@@ -7,29 +7,13 @@ namespace Tests.Race
 {
     public class GamePlayTests : RaceTest
     {
-        static AIVehicle AICar(string name, Vector3 position)
-        {
-            var car = Car(name, position);
-            car.SetActive(false);
-            car.AddComponent<NavMeshAgent>().enabled = false;
-            var animator = car.AddComponent<AIAnimator>();
-            animator.enabled = false;
-            animator.Wheels = animator.SteeringWheels = new GameObject[0];
-            animator.PitchStepBackMax = new[] { 1f };
-            animator.Acceleration = 0.5f;
-            animator.Motor = car.AddComponent<AudioSource>();
-            var ai = car.AddComponent<AIVehicle>();
-            car.SetActive(true);
-            return ai;
-        }
-
         [Fact]
         public void StartingRunsTheLightsThenTheClockLapTimersAndAICars()
         {
             var track = Track(3, 2);
             var hud = Hud();
             var player = Car("Player", track.GetStartingPosition(0).position);
-            var ai = AICar("Bot", track.GetStartingPosition(1).position);
+            var ai = Object.Instantiate(Resources.Load<AIVehicle>("AIVehicles/F1 Dallara 2015"), track.GetStartingPosition(1).position, Quaternion.identity);
             RaceSetUp.CurrentRace.Drivers.AddRange(new[] { Racer("You", true), Racer("Bot") });
             SetUp(track, hud, player, ai.gameObject);
             float topSpeed = ai.Speed;

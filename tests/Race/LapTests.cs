@@ -70,45 +70,26 @@ namespace Tests.Race
         }
 
         [Fact]
-        public void PositionsCountCheckpointsThenDistanceAndLeaveOutDNFCars()
+        public void PositionsCountCheckpointsThenDistanceSimulatedFinishFollowsThemAndDNFCarsDropOut()
         {
             var track = Track(3, 4);
-            var names = new[] { "Ann", "Bob", "Cid", "Dan" };
-            RaceSetUp.CurrentRace.Drivers.AddRange(names.Select(n => Racer(n)));
-            var cars = new[] { Car("Ann", new Vector3(0, 0, 110)), Car("Bob", new Vector3(0, 0, 95)), Car("Cid", new Vector3(0, 0, 60)), Car("Dan", new Vector3(0, 0, 40)) };
-            LapCounter.Initalize(cars, RaceSetUp.CurrentRace.Drivers.ToArray(), track.Checkpoints);
-            foreach (var car in cars) LapCounter.CheckpointReached(car, track.Checkpoints[0]);
-            LapCounter.CheckpointReached(cars[0], track.Checkpoints[1]);
-            LapCounter.CheckpointReached(cars[3], track.Checkpoints[1]);
-            LapCounter.CheckpointReached(cars[3], track.Checkpoints[2]);
+            var drivers = new[] { Racer("Ann"), Racer("You", true), Racer("Cid"), Racer("Dan") };
+            RaceSetUp.CurrentRace.Drivers.AddRange(drivers);
+            var cars = new[] { 110, 95, 60, 40 }.Select((z, i) => Car(drivers[i].Name, new Vector3(0, 0, z))).ToArray();
+            LapCounter.Initalize(cars, drivers, track.Checkpoints);
+            foreach (var (car, cp) in new[] { 0, 1, 2, 3, 0, 3, 3 }.Zip(new[] { 0, 0, 0, 0, 1, 1, 2 }))
+                LapCounter.CheckpointReached(cars[car], track.Checkpoints[cp]);
 
             Assert.Equal(new[] { 2, 3, 4, 1 }, cars.Select(LapCounter.GetPosition));
-            Assert.Equal(new[] { "DAN", "ANN", "BOB", "CID" }, LapCounter.GetDriverNamesByPositions());
-
-            LapCounter.VehicleFinish(cars[3], true);
-            Assert.True(RaceSetUp.CurrentRace.Drivers[3].Dnf);
-            Assert.False(cars[3].activeSelf);
-            Assert.Equal(new[] { 1, 2, 3 }, cars.Take(3).Select(LapCounter.GetPosition));
-        }
-
-        [Fact]
-        public void SimulatedFinishPlacesTheCarsStillRunningAndTheChosenPlayerPosition()
-        {
-            var track = Track(3, 4);
-            RaceSetUp.CurrentRace.NumberOfLaps = 1;
-            var drivers = new[] { Racer("Ann"), Racer("You", true), Racer("Bob"), Racer("Cid") };
-            RaceSetUp.CurrentRace.Drivers.AddRange(drivers);
-            var cars = new[] { Car("Ann", new Vector3(0, 0, 10)), Car("Player", new Vector3(0, 0, 5)), Car("Bob", new Vector3(0, 0, 150)), Car("Cid", new Vector3(0, 0, 30)) };
-            LapCounter.Initalize(cars, drivers, track.Checkpoints);
-            foreach (var car in cars) LapCounter.CheckpointReached(car, track.Checkpoints[0]);
-            LapCounter.CheckpointReached(cars[2], track.Checkpoints[1]);
-            foreach (var cp in new[] { 1, 2, 0 }) LapCounter.CheckpointReached(cars[0], track.Checkpoints[cp]);
-            Assert.Equal(0, drivers[0].Position);
+            Assert.Equal(new[] { "DAN", "ANN", "YOU", "CID" }, LapCounter.GetDriverNamesByPositions());
 
             LapCounter.SimulateFinish(0);
-            Assert.Equal(new[] { 1, 0, 2, 3 }, drivers.Select(d => d.Position));
-            var byPlace = drivers.Where(d => !d.Player).OrderBy(d => d.Position).Select(d => d.TottalTime).ToArray();
-            Assert.True(byPlace[0] < byPlace[1] && byPlace[1] < byPlace[2]);
+            Assert.Equal(new[] { 2, 0, 3, 1 }, drivers.Select(d => d.Position));
+            Assert.True(drivers[3].TottalTime < drivers[0].TottalTime && drivers[0].TottalTime < drivers[2].TottalTime);
+
+            LapCounter.VehicleFinish(cars[3], true);
+            Assert.True(drivers[3].Dnf && !cars[3].activeSelf);
+            Assert.Equal(new[] { 1, 2, 3 }, cars.Take(3).Select(LapCounter.GetPosition));
         }
     }
 }

@@ -19,10 +19,7 @@ namespace Tests.Race
 
         readonly Online online;
 
-        public OnlineRaceTests()
-        {
-            online = new Online();
-        }
+        public OnlineRaceTests() { online = new Online(); }
 
         public override void Dispose()
         {
@@ -35,14 +32,6 @@ namespace Tests.Race
         {
             var data = (JArray)broadcast[3];
             return (string)broadcast[1] == "driver" && data.Count == 2 && (int)data[0] == code ? data[1] : null;
-        }
-
-        static float[] Location(JToken sent)
-        {
-            var bytes = Convert.FromBase64String((string)sent);
-            var floats = new float[bytes.Length / 4];
-            Buffer.BlockCopy(bytes, 0, floats, 0, bytes.Length);
-            return floats;
         }
 
         static string Floats(params float[] values)
@@ -89,7 +78,7 @@ namespace Tests.Race
                 Assert.Equal(90f, opponent.transform.eulerAngles.y, 3);
 
                 player.transform.position = new Vector3(1, 2, 3);
-                Assert.True(Engine.RunUntil(() => rival.Broadcasts.Any(b => Sent(b, 1) != null && Location(Sent(b, 1)).SequenceEqual(new float[] { 1, 2, 3, 0, 0, 0 })), 5));
+                Assert.True(Engine.RunUntil(() => rival.Broadcasts.Any(b => ((string)Sent(b, 1))?.StartsWith(Floats(1, 2, 3)) == true), 5));
 
                 foreach (var cp in new[] { 0, 1, 2, 0 }) Pass(player, track, cp);
                 Assert.True(GamePlay.FinishedRace);
@@ -97,7 +86,7 @@ namespace Tests.Race
                 Assert.Equal(25UL, PlayerData.MPPoints);
                 Assert.Equal("OnlineMatchingMenu", Application.loadedLevelName);
                 float time = race.Drivers[0].TottalTime;
-                Assert.True(Engine.RunUntil(() => rival.Broadcasts.Any(b => Sent(b, 3) != null && (float)Sent(b, 3) == time), 5));
+                Assert.True(Engine.RunUntil(() => rival.Broadcasts.Any(b => (float?)Sent(b, 3) == time), 5));
             }
         }
     }

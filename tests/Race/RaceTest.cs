@@ -9,11 +9,7 @@ using Xunit;
 
 namespace Tests.Race
 {
-    /// <summary>
-    /// PlayerTest's fresh engine, folder, offline player and statics, plus the race statics; fails a test whose game code
-    /// logged an exception. Helpers put a track scene in place as a race scene holds it: a RaceData with "Checkpoints"
-    /// and "Positions", the "RaceCanvas" with its RaceHUD, GamePlay, cars.
-    /// </summary>
+    /// <summary>PlayerTest plus the race statics; a test fails if game code logged an exception. Helpers build a race scene.</summary>
     public abstract class RaceTest : PlayerTest, IDisposable
     {
         readonly List<string> exceptions = new List<string>();
@@ -42,7 +38,7 @@ namespace Tests.Race
             Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
         }
 
-        /// <summary>A component on a new object, its fields filled before Awake as a scene's are.</summary>
+        /// <summary>A component on a new object, its fields filled before Awake.</summary>
         protected static T Put<T>(string name, Action<T> fill = null, Transform parent = null) where T : Component
         {
             var go = new GameObject(name);
@@ -61,7 +57,7 @@ namespace Tests.Race
             return go;
         }
 
-        /// <summary>The track: checkpoints 100 m apart along z (the first is the start line), starting positions behind it.</summary>
+        /// <summary>Checkpoints 100 m apart along z (the first is the start line), starting positions behind it.</summary>
         protected static RaceData Track(int checkpoints, int positions)
         {
             var track = Put<RaceData>("Track");
@@ -79,7 +75,7 @@ namespace Tests.Race
             return track;
         }
 
-        /// <summary>The race canvas with the HUD widgets the race code reads (panels hidden, lights off), and the GamePlay object.</summary>
+        /// <summary>The "RaceCanvas" with its HUD (panels hidden, lights off), and GamePlay.</summary>
         protected static RaceHUD Hud()
         {
             var hud = Game.Build<RaceHUD>();
@@ -96,7 +92,7 @@ namespace Tests.Race
             return hud;
         }
 
-        /// <summary>What a race scene holds around the track for RaceSetUp: the HUD, the camera rig, the controls.</summary>
+        /// <summary>HUD, camera rig and controls, as RaceSetUp finds them.</summary>
         protected static RaceHUD RaceScene()
         {
             var hud = Hud();
@@ -106,7 +102,7 @@ namespace Tests.Race
             return hud;
         }
 
-        /// <summary>What RaceSetUp leaves once the cars are on the grid: the cars counted, the lap counter, the HUD's player.</summary>
+        /// <summary>What RaceSetUp leaves once the cars are on the grid.</summary>
         protected static void SetUp(RaceData track, RaceHUD hud, params GameObject[] cars)
         {
             var drivers = RaceSetUp.CurrentRace.Drivers;
@@ -122,7 +118,7 @@ namespace Tests.Race
             Frames(2);
         }
 
-        /// <summary>A car as the race loads it: the physics stand-in, the checkpoint trigger, a name.</summary>
+
         protected static GameObject Car(string name, Vector3 position)
         {
             var car = new GameObject(name, typeof(VehicleParent), typeof(CheckpointTrigger));
@@ -141,7 +137,7 @@ namespace Tests.Race
             car.SendMessage("OnTriggerEnter", track.Checkpoints[checkpoint].GetComponent<Collider>());
         }
 
-        /// <summary>Lets the time every running coroutine waits for pass, then runs a frame.</summary>
+        /// <summary>The time every coroutine waits for passes; one frame.</summary>
         protected static void TimePasses()
         {
             var running = (IList)Type.GetType("UnityEngine.Coroutines, UnityEngine").GetField("running", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);

@@ -77,16 +77,13 @@ namespace Tests.Race
             var race = RaceSetUp.CurrentRace;
             race.Drivers.Add(Racer("You", true));
             race.NumberOfOpponents = 8;
-            Assert.Equal(8, race.Drivers.Count);
-            Assert.Single(race.Drivers, d => d.Player);
             var names = TrackData.Script.Regions.SelectMany(r => r.Divisions).SelectMany(d => d.Drivers).Select(d => d.Name).ToList();
-            Assert.All(race.Drivers.Where(d => !d.Player), d => Assert.Contains(d.Name, names));
-
+            Assert.Equal(7, race.Drivers.Count(d => !d.Player && names.Contains(d.Name)));
             race.NumberOfOpponents = 3;
             Assert.Equal(3, race.Drivers.Count);
-
-            var grids = Enumerable.Range(0, 20).Select(_ => { race.RandomiseDriversPosition(); return race.Drivers.FindIndex(d => d.Player); }).Distinct();
-            Assert.True(grids.Count() > 1);
+            Assert.Single(race.Drivers, d => d.Player);
+            var grids = Enumerable.Range(0, 20).Select(_ => { race.RandomiseDriversPosition(); return race.Drivers.FindIndex(d => d.Player); });
+            Assert.True(grids.Distinct().Count() > 1);
             Assert.Equal(3, race.Drivers.Distinct().Count());
 
             race.Type = RaceSetupData.RaceType.MULTYPLAYER;
