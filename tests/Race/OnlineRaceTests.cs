@@ -42,15 +42,14 @@ namespace Tests.Race
         }
 
         [Fact]
-        public void AnOnlineRaceRegistersTheOpponentsCarAndSendsTheFinishTimeToTheSession()
+        public void AnOnlineRaceRegistersTheOpponentsCarSendsTheFinishTimeAndSavesTheLiveEventResult()
         {
             online.Join("driver");
             PlayerData.SelectVehicleModel(Vehicle.VehicleModel.F1_Dallara_2015);
-            Session.SetCreateGame(0, 2, (int)RaceTrack.LONGBEACH_GRAND_PRIX);
-            Session.NumberOfPlayers = 2;
-            Session.NumberOfLaps = 1;
+            var cup = new Networking.LiveEvent { _id = "cup" };
+            cup.SessionModel = new Networking.CreateGameModel { Region = 0, Division = 2, NumberOfLaps = 1, NumberOfPlayers = 2, SessionType = Networking.Models.SessionType.LiveEvent, Tracks = new System.Collections.Generic.List<RaceTrack> { RaceTrack.LONGBEACH_GRAND_PRIX } };
             bool created = false;
-            Session.CreatePublicGame(ok => created = ok);
+            Session.CreateLiveEventGame(cup, ok => created = ok);
             Assert.True(Engine.RunUntil(() => created, 10));
             var manager = Game.StaticField(typeof(Session), "manager");
             var session = manager.GetType().GetField("room", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(manager);
@@ -87,6 +86,7 @@ namespace Tests.Race
                 Assert.Equal("OnlineMatchingMenu", Application.loadedLevelName);
                 float time = race.Drivers[0].TottalTime;
                 Assert.True(Engine.RunUntil(() => rival.Broadcasts.Any(b => (float?)Sent(b, 3) == time), 5));
+                Assert.True(Engine.RunUntil(() => { lock (online.Host.World.Lock) return online.Host.World.Data.Values.SelectMany(l => l).Any(i => (string)i.Item["LiveEventId"] == "cup" && (int)i.Item["Points"] == 25); }, 5));
             }
         }
     }
