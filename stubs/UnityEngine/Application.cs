@@ -62,11 +62,19 @@ namespace UnityEngine
 
 		public static void LoadLevel(int index) { LoadLevel(index >= 0 && index < levels.Count ? levels[index] : index.ToString()); }
 
-		/// <summary>No scene content exists: destroys what DontDestroyOnLoad did not keep and tells the rest.</summary>
+		/// <summary>No scene content exists: at the end of the frame, as in Unity, destroys what DontDestroyOnLoad did not keep and tells the rest.</summary>
 		public static void LoadLevel(string name)
 		{
 			if (!levels.Contains(name)) levels.Add(name);
 			loadedLevelName = name;
+			levelPending = true;
+		}
+
+		internal static bool levelPending;
+
+		internal static void FinishLevelLoad()
+		{
+			levelPending = false;
 			foreach (var go in Engine.SceneObjects().Where(g => g.transform.parent == null && !g.keptOnLoad).ToArray())
 				Object.DestroyNow(go);
 			Engine.levelLoadTime = Time.time;
@@ -95,6 +103,7 @@ namespace UnityEngine
 		{
 			levels.Clear();
 			loadedLevelName = "";
+			levelPending = false;
 			quitSent = false;
 		}
 	}

@@ -68,6 +68,7 @@ namespace UnityEngine
 				catch (Exception e) { Debug.LogException(e); }
 			}
 			RunDestroys();
+			if (Application.levelPending) Application.FinishLevelLoad();
 		}
 
 		static IEnumerable<MonoBehaviour> Live()
