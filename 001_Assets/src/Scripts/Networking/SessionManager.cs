@@ -257,7 +257,7 @@ namespace Networking
 		private bool SearchScopeAllowsJoin(JoinGameModel model, SearchScope publicGameScope, RoomInfo<CreateGameModelSerializable, RoomPrivateProperties> roomInfo)
 		{
 			if (model.SessionType != SessionType.Public)
-				return false;
+				return model.SessionType == SessionType.Private;
 
 			switch (publicGameScope)
 			{

@@ -379,7 +379,7 @@ static public class UserManager {
 					yield return null;
 				}
 				
-				yield return null;
+				while (!gotResponse) yield return null;
 			}
 		}
 	}
