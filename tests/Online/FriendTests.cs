@@ -31,13 +31,13 @@ namespace Tests.Online
                 LoadPlayer();
 
                 Store(bob, Request("bob", "anna", FriendRequestStatus.Sent));
-                bob.Call("SendMessage", new List<string> { "anna" }, new JArray((int)Networking.NotificationType.Friend, (int)FriendNotificationType.FriendRequestReceived));
+                Tell(bob, "anna", Friend, Received);
                 var request = Notification(NotificationType.FrindRequest);
                 Assert.Equal("Friend request from Bob", request.Message);
                 Assert.Equal("bob", request.Data);
 
                 FriendManager.Instance.ConfirmFriendRequest("bob");
-                MessageTo(bob, (int)Networking.NotificationType.Friend, (int)FriendNotificationType.FriendRequestAccepted);
+                MessageTo(bob, Friend, Accepted);
                 Assert.Contains("bob", PlayerData.FriendIds);
                 Until(() => Items<FriendRequest>().Count == 1);
                 Assert.Equal((int)FriendRequestStatus.Accepted, (int)Items<FriendRequest>()[0]["Status"]);
@@ -53,12 +53,12 @@ namespace Tests.Online
                 LoadPlayer();
 
                 FriendManager.Instance.SendFriendRequest("bob");
-                MessageTo(bob, (int)Networking.NotificationType.Friend, (int)FriendNotificationType.FriendRequestReceived);
+                MessageTo(bob, Friend, Received);
                 var sent = Items<FriendRequest>().Single();
                 Assert.Equal("anna", (string)sent["FromUserId"]);
                 Assert.Equal("bob", (string)sent["ToUserId"]);
 
-                bob.Call("SendMessage", new List<string> { "anna" }, new JArray((int)Networking.NotificationType.Friend, (int)FriendNotificationType.FriendRequestAccepted));
+                Tell(bob, "anna", Friend, Accepted);
                 Assert.Equal("Bob has accepted your friend request", Notification(NotificationType.Message).Message);
                 Assert.Equal(new[] { "bob" }, PlayerData.FriendIds);
             }

@@ -73,12 +73,12 @@ namespace Tests.Online
                 LoadPlayer();
                 var gui = Panel();
                 CreateRoom(bob, "private", 77, SessionType.Private, 1, 2, "3", Now);
-                bob.Call("SendMessage", new List<string> { "anna" }, new JArray((int)Networking.NotificationType.Game, 77, Now));
+                Tell(bob, "anna", Game, 77, Now);
 
                 Until(() => NotificationsGUI.NotificationsData.Count == 2);
 
                 Click(gui, NotificationType.FrindRequest);
-                MessageTo(bob, (int)Networking.NotificationType.Friend, (int)FriendNotificationType.FriendRequestAccepted);
+                MessageTo(bob, Friend, Accepted);
                 Assert.Contains("bob", PlayerData.FriendIds);
 
                 Click(gui, NotificationType.GameRequest);

@@ -49,11 +49,6 @@ namespace Tests.Online
             NotificationsGUI.NotificationsData.Clear();
         }
 
-        protected static object Static(Type type, string name)
-        {
-            return type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        }
-
         /// <summary>Starts the game as its first scene does, with the stored user id (none: a new one), until connected and given the server time.</summary>
         protected SBInit StartGame(string userId)
         {
@@ -69,7 +64,8 @@ namespace Tests.Online
         protected static void LoadPlayer()
         {
             PlayerData.playerData.GetType();
-            Until(() => Static(typeof(PlayerData), "PlayerDataIsLoading") == null);
+            var loading = typeof(PlayerData).GetField("PlayerDataIsLoading", BindingFlags.Static | BindingFlags.NonPublic);
+            Until(() => loading.GetValue(null) == null);
         }
 
         /// <summary>Calls a job that answers through a callback and returns its answer.</summary>
@@ -135,6 +131,15 @@ namespace Tests.Online
         {
             lock (Server.World.Lock)
                 return Server.World.Rooms.Values.Where(r => which(r.Name)).Select(r => r.PublicProperties).SingleOrDefault();
+        }
+
+        protected const int Friend = (int)Networking.NotificationType.Friend, Game = (int)Networking.NotificationType.Game;
+        protected const int Received = (int)FriendNotificationType.FriendRequestReceived, Accepted = (int)FriendNotificationType.FriendRequestAccepted;
+
+        /// <summary>Sends a user message as the game's FriendManager does.</summary>
+        protected static void Tell(SecondUser from, string to, params object[] data)
+        {
+            Assert.True((bool)from.Call("SendMessage", new List<string> { to }, new JArray(data))["Success"]);
         }
 
         /// <summary>A message (sender, target, data) the player got whose data starts with the given values.</summary>

@@ -132,7 +132,7 @@ namespace Tests.Online
                 Assert.True(Join(cb => Session.CreatePrivateGame(new List<string> { "bob" }, cb)));
                 Session.SetCallbacks(p => players = p, t => { });
 
-                var invite = MessageTo(bob, (int)Networking.NotificationType.Game);
+                var invite = MessageTo(bob, Game);
                 var game = RoomProperties(n => true);
                 Assert.Equal((int)SessionType.Private, (int)game["CreateGameModelSerializable.SessionType"]);
                 Assert.Equal((int)game["CreateGameModelSerializable.GameId"], (int)invite[2][1]);
