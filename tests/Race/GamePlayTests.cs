@@ -1,0 +1,77 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Race
+{
+    public class GamePlayTests : RaceTest
+    {
+        [Fact]
+        public void StartingRunsTheLightsThenTheClockLapTimersAndAICars()
+        {
+            var track = Track(3, 2);
+            var hud = Hud();
+            var player = Car("Player", track.GetStartingPosition(0).position);
+            var ai = Object.Instantiate(Resources.Load<AIVehicle>("AIVehicles/F1 Dallara 2015"), track.GetStartingPosition(1).position, Quaternion.identity);
+            RaceSetUp.CurrentRace.Drivers.AddRange(new[] { Racer("You", true), Racer("Bot") });
+            SetUp(track, hud, player, ai.gameObject);
+            float topSpeed = ai.Speed;
+
+            GamePlay.StartRace();
+            GamePlay.StartRace();
+            for (int light = 0; light < 5; light++)
+            {
+                Assert.Equal(Color.white, hud.Semaphore.GetChild(light).GetComponent<Image>().color);
+                Assert.NotEqual(Color.white, hud.Semaphore.GetChild(light + 1).GetComponent<Image>().color);
+                Assert.False(GamePlay.StartedRace);
+                Assert.Equal(0f, GamePlay.RaceTime);
+                TimePasses();
+            }
+
+            Assert.True(GamePlay.StartedRace);
+            Assert.False(hud.Semaphore.gameObject.activeSelf);
+            Assert.False(hud.StartTouch.activeSelf);
+            Assert.True(ai.GetComponent<NavMeshAgent>().enabled && ai.GetComponent<AIAnimator>().enabled);
+            Assert.Equal(track.Checkpoints[1].transform.position, ai.GetComponent<NavMeshAgent>().path.corners.Last());
+            Assert.Equal(topSpeed * 1.28f, ai.Speed, 3);
+            Frames(5);
+            Assert.True(ai.GetComponent<NavMeshAgent>().speed > 0f);
+            Assert.True(GamePlay.RaceTime > 0f);
+            Assert.Equal(GamePlay.RaceTime, LapCounter.GetLapTime(player));
+
+            hud.Exit_Click();
+            Assert.True(GamePlay.FinishedRace);
+            Assert.True(RaceSetUp.CurrentRace.Drivers[0].Dnf);
+
+            GamePlay.NewRace();
+            Assert.False(GamePlay.StartedRace || GamePlay.FinishedRace);
+            Assert.Equal(0f, GamePlay.RaceTime);
+        }
+
+        [Fact]
+        public void OnlineTheFirstFinishStartsTheTimeOutThatFinishesTheLastCars()
+        {
+            var track = Track(3, 3);
+            var hud = Hud();
+            RaceSetUp.CurrentRace.Type = RaceSetupData.RaceType.MULTYPLAYER;
+            RaceSetUp.CurrentRace.NumberOfLaps = 1;
+            RaceSetUp.CurrentRace.Drivers.AddRange(new[] { Racer("Fast"), Racer("You", true), Racer("Slow") });
+            var cars = new[] { Car("Fast", new Vector3(0, 0, 150)), Car("Player", new Vector3(0, 0, 50)), Car("Slow", new Vector3(0, 0, 20)) };
+            SetUp(track, hud, cars);
+
+            foreach (var car in cars) Pass(car, track, 0);
+            foreach (var cp in new[] { 1, 2, 0 }) Pass(cars[0], track, cp);
+            Assert.Equal(0, RaceSetUp.CurrentRace.Drivers[0].Position);
+            Frames(2);
+            Assert.False(GamePlay.FinishedRace);
+            Assert.Equal(-1, RaceSetUp.CurrentRace.Drivers[1].Position);
+
+            TimePasses();
+            Assert.True(GamePlay.FinishedRace);
+            Assert.All(RaceSetUp.CurrentRace.Drivers.Skip(1), d => Assert.Equal(2, d.Position));
+            Assert.False(cars[2].activeSelf);
+            Assert.True(cars[1].activeSelf);
+        }
+    }
+}
