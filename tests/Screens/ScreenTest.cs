@@ -62,6 +62,7 @@ namespace Tests.Screens
         protected static T Load<T>(string level) where T : MonoBehaviour
         {
             Application.LoadLevel(level);
+            Engine.Frame();
             var canvas = Child(new GameObject("Game"), "Canvas", typeof(Canvas));
             foreach (var p in new[] { "PlayerName", "PlayerLevel", "PlayerCredits/Credits", "PlayerCups/Cups" })
                 Child(canvas, "TopBar/PlayerInfo/" + p, typeof(Text));

@@ -90,12 +90,13 @@ namespace Tests.Screens
             Assert.Equal("You can`t change vehicle in career mode.", Message);
             backstage.StartRace_Click();
             Assert.Equal("You don`t have enough fuel to start race. Refill now?", Message);
-            Assert.Empty(Exceptions);
 
             RaceSetUp.CurrentRace.Type = RaceSetupData.RaceType.SINGLE;
             backstage.StartRace_Click();
             backstage.CountdownToStart = 0.2f;
             Until(() => Application.loadedLevelName == TrackData.Script.GetSceneName(race.Track));
+            Engine.Frame();
+            Assert.Empty(Exceptions);
         }
     }
 }

@@ -14,6 +14,7 @@ namespace Tests.Screens
         {
             StartGame();
             Application.LoadLevel("CareerMenu");
+            Engine.Frame();
             var menu = new GameObject("Game").AddComponent<Menu>();
             menu.PlayerPicture = Child(menu.gameObject, "PlayerImage", typeof(Image));
             menu.PlayerPicture.GetComponent<Image>().sprite = new Sprite { name = "NoImage" };
