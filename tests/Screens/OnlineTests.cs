@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Screens
+{
+    public class OnlineTests : ScreenTest
+    {
+        [Fact]
+        public void MultiplayerNeedsTheServerAndALicenceThenRankingsAreSortedByExperienceAndPaged()
+        {
+            StartGame();
+            var multiplayer = Show(Load<MultiplayerMenu>("MultiplayerMenu"));
+            multiplayer.GlobalClick();
+            Assert.Equal("Please go to career mode first and create your driver's license.", Message);
+            PlayerData.CreateDriver("ANN", "LEE", "Canada", "7", null);
+            multiplayer.PrivateClick();
+            Assert.Equal(MultiplayerPartyType.Private, OnlineMenu.mpPartyType);
+            Assert.Equal("OnlineMenu", Application.loadedLevelName);
+
+            foreach (var (id, experience, country) in new[] { ("a@x.com", 10ul, "Italy"), ("b@x.com", 30ul, "Canada"), ("c@x.com", 20ul, "Canada") })
+                Store(new PlayerDataSerializable { PlayerId = id, FirstName = id.Substring(0, 1), LastName = "X", Experience = experience, Nationality = country });
+            PlayerData.FriendIds.AddRange(new[] { "a@x.com", "c@x.com" });
+            var online = Load<OnlineMenu>("OnlineMenu");
+            foreach (var panel in new[] { "RankingPanelMain", "RankingPanelExpanded", "WorldRankingDetails", "CountryRankingDetails", "FriendRankingDetails" })
+                Child(online.RankingPanel, panel);
+            foreach (var button in new[] { "ButtonJoin", "ButtonCreate", "ButtonSearchSession", "ButtonCreateSession" })
+                Child(online.CreateRacePanel, button);
+            Child(online.ButtonLiveEvent, "Text/Details", typeof(Text));
+            foreach (var table in new[] { online.LiveEventTable, online.WorldRankingFullTable, online.CountryRankingFullTable, online.FriendRankingFullTable })
+            {
+                Child(table, "LoadingText");
+                Child(table, "List", typeof(RectTransform));
+                Child(table, "ListItem", typeof(RectTransform));
+                foreach (var column in new[] { "Id/IdValue", "Name/NameValue", "Points/PointsValue" })
+                    Child(table, "ListItem/" + column, typeof(Text));
+                Child(table, "ListItem/Flag/FlagValue", typeof(Image)).transform.parent.parent.gameObject.SetActive(false);
+            }
+            foreach (var scroll in new[] { online.WorldRankingTableScroll, online.CountryRankingTableScroll, online.FriendRankingScroll })
+                scroll.AddComponent<Scrollbar>();
+            foreach (var dropdown in new[] { online.DropdownRegion, online.DropdownDivision, online.DropdownRaceTrack })
+                dropdown.AddComponent<Dropdown>().options.Add(new Dropdown.OptionData(dropdown.name));
+            Show(online);
+
+            Func<GameObject, string> names = table => string.Join(" ", table.transform.Find("List").Cast<Transform>().Select(i => Text(i.gameObject, "Id/IdValue") + Text(i.gameObject, "Name/NameValue")));
+            online.WorldRankingDetailsClick();
+            Until(() => names(online.WorldRankingFullTable) == "1B X 2C X 3A X");
+            online.CountryRankingDetailsClick();
+            Until(() => names(online.CountryRankingFullTable) == "1B X 2C X");
+            online.FriendRankingDetailsClick();
+            Until(() => names(online.FriendRankingFullTable) == "1C X 2A X");
+            online.WorldRankingNextPageClick();
+            Assert.Equal("Page 2", Text(online.WorldRankingPageText));
+            Until(() => !online.WorldRankingFullTable.transform.Find("LoadingText").gameObject.activeSelf);
+            Assert.Equal("", names(online.WorldRankingFullTable));
+
+            online.ButtonQuickRace_Click();
+            Assert.True(online.DropdownRaceTrack.activeSelf);
+            online.DropdownRegion.GetComponent<Dropdown>().value = 2;
+            online.OnRegionValueChanged();
+            Assert.Equal(new[] { "DIVISION" }.Concat(TrackData.Script.GetDivisions(1).Select(d => d.Name.ToUpper())), online.DropdownDivision.GetComponent<Dropdown>().options.Select(o => o.text));
+            Assert.Equal(1, online.Region);
+            Assert.Empty(Exceptions);
+
+            Server.Stop();
+            Until(() => !Networking.ConnectionManager.IsConnected);
+            Show(Load<MultiplayerMenu>("MultiplayerMenu")).GlobalClick();
+            Assert.Equal("Failed to connect to game server, please check your Internet connection!", Message);
+        }
+    }
+}
