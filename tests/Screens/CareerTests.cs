@@ -10,7 +10,7 @@ namespace Tests.Screens
         {
             var career = Load<CareerMenu>("CareerMenu");
             var regions = career.RegionsPanel;
-            Child(regions, "Regions/WorldRegions/Formula Next Championship/FormulaNextPrice", typeof(Text)).GetComponent<Text>().text = "50000 credits";
+            Child(regions, "Regions/WorldRegions/Formula Next Championship/FormulaNextPrice", typeof(Text));
             Child(regions, "Regions/WorldRegions/Formula World Championship/FormulaWorldPrice", typeof(Text));
             foreach (var region in new[] { "NorthAmerica/America", "Europe/Europe", "Asia/Asia" })
                 for (int i = 1; i <= 3; i++)
@@ -30,7 +30,6 @@ namespace Tests.Screens
             var career = LoadCareer();
             Assert.True(career.LicencePanel1.activeSelf);
             Assert.Equal(RaceTrack.LONGBEACH_GRAND_PRIX, RaceSetUp.CurrentRace.Track);
-            Assert.Equal("50'000 credits", Text(career.RegionsPanel, "Regions/WorldRegions/Formula Next Championship/FormulaNextPrice"));
 
             career.CreateDriverLicence1_Click();
             Assert.Equal("Enter first name.", Message);

@@ -75,11 +75,10 @@ namespace Tests.Screens
             home.NexPanel_Click();
             Assert.Equal("Shop <", state());
             home.NexPanel_Click();
-            home.PreviousPanel_Click();
-            Assert.Equal("Shop < >", state());
+            Assert.Equal("Career < >", state());
             home.PanelsCircularRotation = false;
-            home.NexPanel_Click();
-            Assert.Equal("Shop <", state());
+            home.PreviousPanel_Click();
+            Assert.Equal("Career >", state());
         }
 
         [Fact]

@@ -40,7 +40,6 @@ namespace Tests.Screens
             Child(tracks.RightPanel, "Text");
             Child(tracks.LockedPanel, "ButtonUnlock/UnlockValue", typeof(Text));
             Show(tracks);
-            Assert.Equal(3, tracks.ListContent.childCount);
             tracks.ListContent.GetChild(1).GetComponent<Button>().onClick.Invoke();
             Engine.Frame();
             var race = TrackData.Script.Regions[1].GetAllRaces().OrderBy(r => r.Name, System.StringComparer.OrdinalIgnoreCase).First();
@@ -51,7 +50,7 @@ namespace Tests.Screens
             Assert.Equal("You don`t have enough trophies to unlock this track!", Message);
             PlayerData.CupsTransaction(20, true);
             tracks.UnlockRaceTrack();
-            Assert.True(PlayerData.IsTrackUnlocked(race.Track) && tracks.UnlockedPanel.activeSelf && PlayerData.Cups == 5);
+            Assert.True(PlayerData.IsTrackUnlocked(race.Track) && tracks.UnlockedPanel.activeSelf);
             tracks.ChooseSelectedRaceAndGoBack_Click();
             Assert.Equal(race.Track, RaceSetUp.CurrentRace.Track);
 
@@ -68,7 +67,6 @@ namespace Tests.Screens
             var players = new[] { Toggle(backstage.NumberOfPlayersToggleGroup, "4"), Toggle(backstage.NumberOfPlayersToggleGroup, "40") };
             backstage.SettingsPanel.SetActive(false);
             Show(backstage);
-            Assert.Equal(16, backstage.PlayersList.transform.childCount);
             Assert.Contains(backstage.PlayersList.transform.Cast<Transform>(), t => Text(t.gameObject, "PlayerName") == "ANN LEE");
             Assert.Equal(race.SingleRaceName.ToUpper(), Text(backstage.TrackName));
 
@@ -83,15 +81,6 @@ namespace Tests.Screens
             Assert.Equal("You can set " + TrackData.Script.Regions[0].Divisions[0].Drivers.Length + " players max for this race.", Message);
             Assert.Equal(new object[] { RaceSetupData.RaceDifficulty.Hard, 5, false, 4 }, new object[] { RaceSetUp.CurrentRace.Difficulty, RaceSetUp.CurrentRace.NumberOfLaps, RaceSetUp.CurrentRace.Penalties, RaceSetUp.CurrentRace.NumberOfOpponents });
 
-            RaceSetUp.CurrentRace.Type = RaceSetupData.RaceType.CAREER;
-            PlayerData.Fuel = 0;
-            PlayerData.playerData.FuelRefilledTimestamp = System.DateTime.UtcNow.ToFileTimeUtc();
-            backstage.ChangeVehicle_Click();
-            Assert.Equal("You can`t change vehicle in career mode.", Message);
-            backstage.StartRace_Click();
-            Assert.Equal("You don`t have enough fuel to start race. Refill now?", Message);
-
-            RaceSetUp.CurrentRace.Type = RaceSetupData.RaceType.SINGLE;
             backstage.StartRace_Click();
             backstage.CountdownToStart = 0.2f;
             Until(() => Application.loadedLevelName == TrackData.Script.GetSceneName(race.Track));

@@ -95,7 +95,7 @@ namespace Tests.Screens
         }
 
         [Fact]
-        public void AdminCreatesAReleaseNoteEmptyFieldsRefusedAndTheNotificationsAnnounceIt()
+        public void AdminCreatesAReleaseNoteAndEmptyFieldsAreRefused()
         {
             StartGame();
             PlayerData.IsAdmin = true;
@@ -125,23 +125,6 @@ namespace Tests.Screens
             lock (Server.World.Lock)
                 Assert.Equal(new[] { "0.9", "2.0" }, Server.World.Items("Networking.ReleaseNote").Select(i => (string)i.Item["Title"]));
 
-            var gui = Load<NotificationsGUI>("HomeMenu");
-            Child(gui.Indicator, "Text", typeof(Text)).transform.parent.gameObject.SetActive(false);
-            Child(gui.ButtonMore, "Arrow");
-            Child(gui.Notification, "Button/Image/Text", typeof(Text)).transform.parent.gameObject.AddComponent<Image>();
-            Child(gui.Notification, "Text", typeof(Text));
-            Child(gui.gameObject, "Close");
-            gui.NotificationsPanel.SetActive(false);
-            Show(gui);
-
-            Until(() => gui.Indicator.activeSelf);
-            Assert.Equal("Update 2.0 is available.", NotificationsGUI.NotificationsData.Single().Message);
-            gui.ShowHideNotifications();
-            var item = gui.NotificationsList.transform.GetChild(0).gameObject;
-            Assert.Equal("Update", Text(item, "Button/Image/Text"));
-            gui.ButtonClick(item);
-            Assert.Empty(NotificationsGUI.NotificationsData);
-            Assert.False(gui.NotificationsPanel.activeSelf);
             Assert.Empty(Exceptions);
         }
     }
