@@ -108,5 +108,18 @@ namespace Tests.Race
             Assert.Equal("BackStageMenu", RaceSetupData.GetLevelAfterRace(RaceSetupData.RaceType.FASTLAP));
             Assert.Equal("HomeMenu", RaceSetupData.GetLevelAfterRace(RaceSetupData.RaceType.BENCHMARK));
         }
+
+        [Fact]
+        public void TheIntroRaceIsSavedAndTheCareerMenuFollows()
+        {
+            RaceSetUp.CurrentRace.Type = RaceSetupData.RaceType.INTRO;
+            RaceSetUp.CurrentRace.Track = RaceTrack.LONGBEACH_GRAND_PRIX;
+            RaceSetUp.CurrentRace.Drivers.AddRange(new[] { PlayerData.GetRacerStatisticData(), Racer("Bot") });
+            RaceAndNext(0);
+            Engine.Frame();
+
+            Assert.Equal("CareerMenu", Application.loadedLevelName);
+            Assert.True(PlayerData.FinishedIntroRace());
+        }
     }
 }
