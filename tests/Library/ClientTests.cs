@@ -29,6 +29,7 @@ namespace Tests.Library
             var start = DateTime.Now;
 
             Run(Client.Connect("alice", () => errorCallback = true, () => connectedCallback = true));
+            Until(() => onError); // the refused connection may be reported after the timeout on a busy machine
 
             Assert.True(errorCallback && onError && !connectedCallback && !Client.IsConnected);
             Assert.True((DateTime.Now - start).TotalSeconds >= 1);
