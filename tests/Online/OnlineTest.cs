@@ -22,7 +22,7 @@ namespace Tests.Online
 
         protected OnlineTest()
         {
-            ResetGame();
+            Tests.Game.Reset();
             Application.logMessageReceived += OnLog;
         }
 
@@ -30,23 +30,13 @@ namespace Tests.Online
         {
             Application.logMessageReceived -= OnLog;
             Dispose();
-            ResetGame();
+            Tests.Game.Reset();
         }
 
         void OnLog(string condition, string stackTrace, LogType type)
         {
             lock (Logs)
                 Logs.Add(condition);
-        }
-
-        /// <summary>Clears the game's static state (managers, loaded player data, notifications, dialogs, race).</summary>
-        static void ResetGame()
-        {
-            foreach (var type in new[] { typeof(SBInit), typeof(PlayerData), typeof(FriendManager), typeof(Session), typeof(DialogBox), typeof(RaceSetUp), typeof(TrackData) })
-                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (!field.IsLiteral && !field.IsInitOnly)
-                        field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-            NotificationsGUI.NotificationsData.Clear();
         }
 
         /// <summary>Starts the game as its first scene does, with the stored user id (none: a new one), until connected and given the server time.</summary>

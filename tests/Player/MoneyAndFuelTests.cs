@@ -1,6 +1,6 @@
 using System;
 using Xunit;
-using static Tests.PlayerJobs.Game;
+using static Tests.Game;
 
 namespace Tests.PlayerJobs
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Tests.Library;
 using Xunit;
-using static Tests.PlayerJobs.Game;
+using static Tests.Game;
 
 namespace Tests.PlayerJobs
 {

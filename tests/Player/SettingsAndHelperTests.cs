@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static Tests.PlayerJobs.Game;
+using static Tests.Game;
 
 namespace Tests.PlayerJobs
 {

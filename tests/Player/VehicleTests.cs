@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static Tests.PlayerJobs.Game;
+using static Tests.Game;
 using Model = Vehicle.VehicleModel;
 
 namespace Tests.PlayerJobs

@@ -18,28 +18,8 @@ namespace Tests.Screens
 
         protected ScreenTest()
         {
-            Clear(typeof(DialogBox), "initialized", "dialogBox");
-            Clear(typeof(PlayerData), "storage", "PlayerDataIsLoading", "loadedDataCallback", "driverImage", "savePlayerDataAgain", "savePlayerDataInProgress", "_raceStorage");
-            Clear(typeof(HomeScreenMenu), "SplashShown", "LoginSuccessfulCallback");
-            Clear(typeof(Networking.SBInit), "Instance", "displayedNoConnectionError");
-            Clear(typeof(Menu), "PreviousLevelName");
-            Clear(typeof(RaceSetUp), "CurrentRace");
-            Clear(typeof(Networking.FriendManager), "<_instance>k__BackingField");
-            Clear(typeof(AdmobAdListener), "ReadyForTest", "ForCredits");
-            Clear(typeof(AdmobAd), "InterstitialsShown");
-            Clear(typeof(PickerEventListener), "onErrorInvoker", "onCancelInvoker", "onImageSelectInvoker", "onImageLoadInvoker", "onVideoSelectInvoker", "onContactSelectInvoker", "onAllContactInvoker");
-            NotificationsGUI.NotificationsData.Clear();
-            Environment.SetEnvironmentVariable("PICKER_IMAGE_PATH", null);
+            Game.Reset();
             Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) Exceptions.Add(text); };
-        }
-
-        static void Clear(Type type, params string[] fields)
-        {
-            foreach (var name in fields)
-            {
-                var field = type.GetField(name, Statics);
-                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-            }
         }
 
         protected static GameObject Child(GameObject parent, string path, params Type[] components)
