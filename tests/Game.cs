@@ -37,14 +37,18 @@ namespace Tests
         /// <summary>Calls a static method the game keeps internal or private.</summary>
         public static T CallStatic<T>(Type type, string name, params object[] args) { return (T)type.GetMethod(name, Statics).Invoke(null, args); }
 
+        /// <summary>The dialogs the DialogBox shows, the last on top; null before it is made.</summary>
+        public static Transform Shown()
+        {
+            var box = (DialogBox)StaticField(typeof(DialogBox), "dialogBox");
+            return box == null ? null : ((GameObject)typeof(DialogBox).GetField("root", Members).GetValue(box)).transform.Find("Show");
+        }
+
         /// <summary>The dialog the DialogBox shows last, null when none.</summary>
         public static Transform LastDialog()
         {
-            var box = (DialogBox)StaticField(typeof(DialogBox), "dialogBox");
-            if (box == null)
-                return null;
-            var show = ((GameObject)typeof(DialogBox).GetField("root", Members).GetValue(box)).transform.Find("Show");
-            return show.childCount == 0 ? null : show.GetChild(show.childCount - 1);
+            var show = Shown();
+            return show == null || show.childCount == 0 ? null : show.GetChild(show.childCount - 1);
         }
 
         public static string LastMessage()
@@ -58,7 +62,7 @@ namespace Tests
         }
 
         /// <summary>Clicks a button of the last dialog: "ButtonOk", "ButtonYes", "ButtonNo" or the buy dialog's "ButtonBuy".</summary>
-        public static void Press(string button)
+        public static void Press(string button = "ButtonOk")
         {
             var dialog = LastDialog();
             var container = dialog.Find("Container") ?? dialog.Find("Background").Find("Bottom");

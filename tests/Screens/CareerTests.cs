@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests.Screens
 {
@@ -32,7 +33,7 @@ namespace Tests.Screens
             Assert.Equal(RaceTrack.LONGBEACH_GRAND_PRIX, RaceSetUp.CurrentRace.Track);
 
             career.CreateDriverLicence1_Click();
-            Assert.Equal("Enter first name.", Message);
+            Assert.Equal("Enter first name.", LastMessage());
             career.FirstName.text = "ann";
             career.LastName.text = "lee";
             career.Nationality.value = 3;
@@ -41,10 +42,10 @@ namespace Tests.Screens
             career.CreateDriverLicence1_Click();
             Assert.True(career.LicencePanel2.activeSelf && career.ButtonCreateLicence.activeSelf);
             career.CreateLicence_Click();
-            Assert.Equal("Driver license successfully created.", Message);
+            Assert.Equal("Driver license successfully created.", LastMessage());
             Assert.Equal("ANN", PlayerData.FirstName);
             Press();
-            Assert.Equal("You are about to start test race.", Message);
+            Assert.Equal("You are about to start test race.", LastMessage());
             Press();
             Until(() => Application.loadedLevelName == TrackData.Script.GetSceneName(RaceTrack.LONGBEACH_GRAND_PRIX));
 
@@ -53,10 +54,10 @@ namespace Tests.Screens
             Assert.True(career.TeamPanel.activeSelf);
             Assert.Equal("CAREER>TEAM NAME", Text(career.Location));
             career.CreateTeam_Click();
-            Assert.Equal("Enter team name.", Message);
+            Assert.Equal("Enter team name.", LastMessage());
             career.TeamName.text = "Red";
             career.CreateTeam_Click();
-            Assert.Equal("Please select your starting region.", Message);
+            Assert.Equal("Please select your starting region.", LastMessage());
             Assert.True(career.RegionsPanel.activeSelf);
             var price = TrackData.Script.Regions[0].Divisions[0].UnlockPrice;
             Assert.Equal(price + " credits", Text(career.AmericaDivision1Text));
@@ -64,14 +65,14 @@ namespace Tests.Screens
 
             var credits = PlayerData.Credits;
             career.ChooseRegionDivision_Click("America Division1");
-            Assert.Equal("You need to pay " + price + " credits to unlock this division.", Message);
+            Assert.Equal("You need to pay " + price + " credits to unlock this division.", LastMessage());
             Press("ButtonYes");
-            Assert.Equal("You have unlocked\n" + TrackData.Script.Regions[0].Divisions[0].Name, Message);
+            Assert.Equal("You have unlocked\n" + TrackData.Script.Regions[0].Divisions[0].Name, LastMessage());
             Assert.Equal(credits - (ulong)price, PlayerData.Credits);
             Assert.True(PlayerData.IsDivisionUnlocked(0, 0));
 
             career.ChooseRegionDivision_Click("Europe Division3");
-            Assert.Equal("Please purchase your first vehicle.", Message);
+            Assert.Equal("Please purchase your first vehicle.", LastMessage());
             Assert.Equal(new[] { 1, 2 }, new[] { PlayerData.SelectedRegion, PlayerData.CurrentDivision });
             Press();
             Assert.Equal("VehicleDealerMenu", Application.loadedLevelName);
@@ -96,11 +97,11 @@ namespace Tests.Screens
             PlayerData.SelectRegionAndDivision(1, 2);
             Buy(Vehicle.VehicleModel.F1_Dallara_2015);
             LoadCareer().NextRace_Click();
-            Assert.Equal("Please purchase vehicle from\nFormula Renault Eurocup.", Message);
+            Assert.Equal("Please purchase vehicle from\nFormula Renault Eurocup.", LastMessage());
             Buy(Vehicle.VehicleModel.F1_Renault_2008);
             PlayerData.SelectVehicleModel(Vehicle.VehicleModel.F1_Dallara_2015);
             LoadCareer().NextRace_Click();
-            Assert.Equal("Please select vehicle from\nFormula Renault Eurocup.", Message);
+            Assert.Equal("Please select vehicle from\nFormula Renault Eurocup.", LastMessage());
             Press();
             Assert.Equal("GarageMenu", Application.loadedLevelName);
             PlayerData.SelectVehicleModel(Vehicle.VehicleModel.F1_Renault_2008);
@@ -113,7 +114,7 @@ namespace Tests.Screens
                 PlayerData.SaveRace(PlayerData.GetNextCarrerRace());
             var last = LoadCareer();
             last.NextRace_Click();
-            Assert.Equal("You have finished Formula Renault Eurocup, plese select next division.", Message);
+            Assert.Equal("You have finished Formula Renault Eurocup, plese select next division.", LastMessage());
             Press();
             Assert.True(last.RegionsPanel.activeSelf);
             Assert.Equal(1f, last.EuropeDivision3Progress.GetComponent<Image>().fillAmount);

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests.Screens
 {
@@ -11,22 +12,22 @@ namespace Tests.Screens
         {
             string ran = "";
             DialogBox.ShowOneButtonDialog("Notice", "Saved", () => ran += "ok ", "GO");
-            Assert.Equal("Notice Saved GO", Text(Top.gameObject, "Container/Tittle") + " " + Message + " " + Text(Top.gameObject, "Container/ButtonOk/Text"));
-            Assert.False(Top.Find("Container/ButtonYes").gameObject.activeSelf || Top.Find("Container/ButtonNo").gameObject.activeSelf);
-            Assert.True(Top.gameObject.activeInHierarchy);
+            Assert.Equal("Notice Saved GO", Text(LastDialog().gameObject, "Container/Tittle") + " " + LastMessage() + " " + Text(LastDialog().gameObject, "Container/ButtonOk/Text"));
+            Assert.False(LastDialog().Find("Container/ButtonYes").gameObject.activeSelf || LastDialog().Find("Container/ButtonNo").gameObject.activeSelf);
+            Assert.True(LastDialog().gameObject.activeInHierarchy);
             Press();
-            Assert.Equal(0, Shown.childCount);
-            Assert.False(Shown.parent.gameObject.activeSelf);
+            Assert.Equal(0, Shown().childCount);
+            Assert.False(Shown().parent.gameObject.activeSelf);
 
             DialogBox.ShowTwoButtonDialog("Quit", "Sure?", () => ran += "yes ", () => ran += "no ", "Y", "N");
-            Assert.Equal("Y N", Text(Top.gameObject, "Container/ButtonYes/Text") + " " + Text(Top.gameObject, "Container/ButtonNo/Text"));
-            Assert.False(Top.Find("Container/ButtonOk").gameObject.activeSelf);
+            Assert.Equal("Y N", Text(LastDialog().gameObject, "Container/ButtonYes/Text") + " " + Text(LastDialog().gameObject, "Container/ButtonNo/Text"));
+            Assert.False(LastDialog().Find("Container/ButtonOk").gameObject.activeSelf);
             Press("ButtonYes");
             DialogBox.ShowTwoButtonDialog("Quit", "Sure?", () => ran += "yes ", () => ran += "no ");
             Press("ButtonNo");
 
             Assert.Equal("ok yes no ", ran);
-            Assert.Equal(0, Shown.childCount);
+            Assert.Equal(0, Shown().childCount);
         }
 
         [Fact]
@@ -34,21 +35,21 @@ namespace Tests.Screens
         {
             int bought = 0;
             DialogBox.ShowBuyDialog("Car", "Buy for 100?", () => bought++);
-            Assert.Equal("Car Buy for 100?", Text(Top.gameObject, "Background/Top/Text") + " " + Text(Top.gameObject, "Background/Bottom/Text"));
-            Top.Find("Close").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal("Car Buy for 100?", Text(LastDialog().gameObject, "Background/Top/Text") + " " + Text(LastDialog().gameObject, "Background/Bottom/Text"));
+            LastDialog().Find("Close").GetComponent<Button>().onClick.Invoke();
             DialogBox.ShowBuyDialog("Car", "Buy for 100?", () => bought++);
-            Top.Find("Background/Bottom/ButtonBuy").GetComponent<Button>().onClick.Invoke();
+            LastDialog().Find("Background/Bottom/ButtonBuy").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(1, bought);
-            Assert.Equal(0, Shown.childCount);
+            Assert.Equal(0, Shown().childCount);
 
             DialogBox.ShowOneButtonDialog("First", "under");
             DialogBox.ShowDialog("Second", "on top");
-            Assert.DoesNotContain(new[] { "ButtonOk", "ButtonYes", "ButtonNo" }, b => Top.Find("Container/" + b).gameObject.activeSelf);
+            Assert.DoesNotContain(new[] { "ButtonOk", "ButtonYes", "ButtonNo" }, b => LastDialog().Find("Container/" + b).gameObject.activeSelf);
             DialogBox.CloseCurrentDialog();
-            Assert.Equal("under", Message);
-            Assert.True(Shown.parent.gameObject.activeSelf);
+            Assert.Equal("under", LastMessage());
+            Assert.True(Shown().parent.gameObject.activeSelf);
             DialogBox.CloseCurrentDialog();
-            Assert.False(Shown.parent.gameObject.activeSelf);
+            Assert.False(Shown().parent.gameObject.activeSelf);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests.Screens
 {
@@ -28,7 +29,7 @@ namespace Tests.Screens
 
             Assert.Equal("PRESS TO BEGIN", Text(home.SplashScreen, "CenterText"));
             Assert.False(home.SplashScreen.transform.Find("Loading").gameObject.activeSelf);
-            Assert.Equal("Welcome to F1 Career!\nPlease create your user account.", Message);
+            Assert.Equal("Welcome to F1 Career!\nPlease create your user account.", LastMessage());
             Press();
             Assert.True(home.LoginPanel.activeSelf && home.LoginPanel.transform.Find("LoginMethod").gameObject.activeSelf);
 
@@ -36,7 +37,7 @@ namespace Tests.Screens
             {
                 home.LoginPanel.SetActive(false);
                 click();
-                Assert.Equal("Please create your user account first", Message);
+                Assert.Equal("Please create your user account first", LastMessage());
                 Press();
                 Assert.True(home.LoginPanel.activeSelf);
             }
@@ -58,7 +59,7 @@ namespace Tests.Screens
 
             Assert.Equal("Welcome back Ann!", Text(home.Welcome));
             Assert.Equal("ANN LEE", Text(home.PlayerName));
-            Assert.Null(Message);
+            Assert.Null(LastMessage());
             home.Solo_Click();
             Assert.Equal("SoloMenu", Application.loadedLevelName);
             Assert.Empty(Exceptions);
@@ -90,15 +91,15 @@ namespace Tests.Screens
             DialogBox.CloseCurrentDialog();
 
             home.SendMail_Click();
-            Assert.Equal("Tittle field is empty!", Message);
+            Assert.Equal("Tittle field is empty!", LastMessage());
             form.Find("HelpTittle/Tittle").GetComponent<InputField>().text = "Fuel";
             home.SendMail_Click();
-            Assert.Equal("Message field is empty!", Message);
+            Assert.Equal("Message field is empty!", LastMessage());
             form.Find("HelpMessage/Message").GetComponent<InputField>().text = "No refill";
             home.SendMail_Click();
 
-            Until(() => Message == "Something went wrong. Please check your Internet connection and try again.");
-            Assert.Equal(2, Shown.childCount);
+            Until(() => LastMessage() == "Something went wrong. Please check your Internet connection and try again.");
+            Assert.Equal(2, Shown().childCount);
             Assert.Empty(Exceptions);
         }
     }

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests.Screens
 {
@@ -14,7 +15,7 @@ namespace Tests.Screens
             StartGame();
             var multiplayer = Show(Load<MultiplayerMenu>("MultiplayerMenu"));
             multiplayer.GlobalClick();
-            Assert.Equal("Please go to career mode first and create your driver's license.", Message);
+            Assert.Equal("Please go to career mode first and create your driver's license.", LastMessage());
             PlayerData.CreateDriver("ANN", "LEE", "Canada", "7", null);
             multiplayer.PrivateClick();
             Assert.Equal(MultiplayerPartyType.Private, OnlineMenu.mpPartyType);
@@ -67,7 +68,7 @@ namespace Tests.Screens
             Server.Stop();
             Until(() => !Networking.ConnectionManager.IsConnected);
             Show(Load<MultiplayerMenu>("MultiplayerMenu")).GlobalClick();
-            Assert.Equal("Failed to connect to game server, please check your Internet connection!", Message);
+            Assert.Equal("Failed to connect to game server, please check your Internet connection!", LastMessage());
         }
     }
 }

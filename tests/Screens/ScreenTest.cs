@@ -90,25 +90,5 @@ namespace Tests.Screens
             new GameObject("SBInit").AddComponent<Networking.SBInit>();
             Until(() => Networking.ConnectionManager.IsConnected);
         }
-
-        /// <summary>The dialogs on show, the last on top.</summary>
-        protected static Transform Shown
-        {
-            get
-            {
-                var dialogBox = typeof(DialogBox).GetField("dialogBox", Statics).GetValue(null);
-                return dialogBox == null ? null : ((GameObject)typeof(DialogBox).GetField("root", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialogBox)).transform.Find("Show");
-            }
-        }
-
-        protected static Transform Top { get { return Shown.GetChild(Shown.childCount - 1); } }
-
-        protected static string Message { get { return Shown == null || Shown.childCount == 0 ? null : Text(Top.gameObject, "Container/Message"); } }
-
-        /// <summary>Clicks a button of the dialog on top.</summary>
-        protected static void Press(string button = "ButtonOk")
-        {
-            Top.Find("Container/" + button).GetComponent<Button>().onClick.Invoke();
-        }
     }
 }

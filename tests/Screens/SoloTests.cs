@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests.Screens
 {
@@ -47,7 +48,7 @@ namespace Tests.Screens
             tracks.ListContent.GetChild(1).GetComponent<Button>().onClick.Invoke();
             Assert.True(tracks.LockedPanel.activeSelf);
             tracks.UnlockRaceTrack();
-            Assert.Equal("You don`t have enough trophies to unlock this track!", Message);
+            Assert.Equal("You don`t have enough trophies to unlock this track!", LastMessage());
             PlayerData.CupsTransaction(20, true);
             tracks.UnlockRaceTrack();
             Assert.True(PlayerData.IsTrackUnlocked(race.Track) && tracks.UnlockedPanel.activeSelf);
@@ -78,7 +79,7 @@ namespace Tests.Screens
             backstage.SetPenaltiesOnOff(false);
             backstage.ChangeNumberOfPlayers(4);
             backstage.ChangeNumberOfPlayers(40);
-            Assert.Equal("You can set " + TrackData.Script.Regions[0].Divisions[0].Drivers.Length + " players max for this race.", Message);
+            Assert.Equal("You can set " + TrackData.Script.Regions[0].Divisions[0].Drivers.Length + " players max for this race.", LastMessage());
             Assert.Equal(new object[] { RaceSetupData.RaceDifficulty.Hard, 5, false, 4 }, new object[] { RaceSetUp.CurrentRace.Difficulty, RaceSetUp.CurrentRace.NumberOfLaps, RaceSetUp.CurrentRace.Penalties, RaceSetUp.CurrentRace.NumberOfOpponents });
 
             backstage.StartRace_Click();

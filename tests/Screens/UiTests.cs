@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests.Screens
 {
@@ -31,7 +32,7 @@ namespace Tests.Screens
             browser.ChooseDriverPicture_Click();
             Assert.True(go.transform.Find("ChoosePicture").gameObject.activeSelf);
             browser.ChoosePictureFromDevice_Click();
-            Until(() => Message == "Profile picture changed successfully.");
+            Until(() => LastMessage() == "Profile picture changed successfully.");
 
             Assert.Equal(new[] { 200, 150 }, new[] { PlayerData.PlayerImage.texture.width, PlayerData.PlayerImage.texture.height });
             Assert.Same(PlayerData.PlayerImage, menu.PlayerPicture.GetComponent<Image>().sprite);
@@ -45,7 +46,7 @@ namespace Tests.Screens
                 go.SetActive(true);
                 Environment.SetEnvironmentVariable("PICKER_IMAGE_PATH", path);
                 browser.ChoosePictureFromDevice_Click();
-                Until(() => Message == "Unable to load picture.");
+                Until(() => LastMessage() == "Unable to load picture.");
                 Assert.Equal(status, browser.Status);
                 Assert.False(go.activeSelf);
             }
@@ -73,7 +74,7 @@ namespace Tests.Screens
             Assert.False(menu.TwitterPanel.activeSelf);
 
             menu.EarnCredits();
-            Assert.Equal("Please wait video will be loaded soon.", Message);
+            Assert.Equal("Please wait video will be loaded soon.", LastMessage());
             Assert.True(AdmobAdListener.ForCredits && AdmobAd.InterstitialsShown == 0);
             AdmobAdListener.ReadyForTest = true;
             menu.EarnCredits();
@@ -83,7 +84,7 @@ namespace Tests.Screens
             File.WriteAllBytes(file, new Texture2D(40, 30).EncodeToPNG());
             string uploaded = null;
             menu.StartCoroutine(menu.UploadFile(file, (ok, text) => uploaded = ok + " " + text));
-            Assert.Equal("Uploading image...", Message);
+            Assert.Equal("Uploading image...", LastMessage());
             Until(() => uploaded != null);
             Assert.StartsWith("False ", uploaded);
             var written = new Texture2D(2, 2);
@@ -115,12 +116,12 @@ namespace Tests.Screens
             notes.NewReleaseNote_Click();
             Assert.Equal(Application.version, notes.ReleaseNoteTittle.GetComponent<InputField>().text);
             notes.CreateReleaseNote_Click();
-            Assert.Equal("Please insert all required  fields.", Message);
+            Assert.Equal("Please insert all required  fields.", LastMessage());
             DialogBox.CloseCurrentDialog();
             notes.ReleaseNoteTittle.GetComponent<InputField>().text = "2.0";
             notes.RelaeseNoteDetails.GetComponent<InputField>().text = "Faster cars";
             notes.CreateReleaseNote_Click();
-            Until(() => notes.VersionsList.transform.childCount == 2 && Shown.childCount == 0);
+            Until(() => notes.VersionsList.transform.childCount == 2 && Shown().childCount == 0);
             Assert.Equal("Update: 2.0", Text(notes.VersionsList.transform.GetChild(0).gameObject, "Text"));
             lock (Server.World.Lock)
                 Assert.Equal(new[] { "0.9", "2.0" }, Server.World.Items("Networking.ReleaseNote").Select(i => (string)i.Item["Title"]));
