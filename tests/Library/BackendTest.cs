@@ -99,6 +99,13 @@ namespace Tests.Library
             return Task.Run(() => connection.InvokeCoreAsync<JObject>(method, args)).Result;
         }
 
+        /// <summary>Stores an item as the library does (typed by the class's full name, keyed by its GetKey).</summary>
+        public void Store(ServerlessBackend.Data.DataBase item)
+        {
+            var key = item.GetKey();
+            Assert.True((bool)Call("StoreData", item.GetType().FullName, key == null ? null : key.ToString(), JSON.Serialize(item), true, 0L)["Success"]);
+        }
+
         public void Dispose()
         {
             connection.DisposeAsync().AsTask().Wait();

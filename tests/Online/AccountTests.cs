@@ -40,7 +40,7 @@ namespace Tests.Online
             StartGame("guest01");
             LoadPlayer();
             using (var bob = Player("bob", "Bob"))
-                Store(bob, new PlayerDataSerializable { PlayerId = "anna@race.com", PlayerPassword = "secret" });
+                bob.Store(new PlayerDataSerializable { PlayerId = "anna@race.com", PlayerPassword = "secret" });
 
             Assert.Equal(UserManagerStatus.UserFound, IsRegistered("anna@race.com"));
             Assert.Equal(UserManagerStatus.UserNotFound, IsRegistered("carl@race.com"));

@@ -30,7 +30,7 @@ namespace Tests.Online
                 StartGame("anna");
                 LoadPlayer();
 
-                Store(bob, Request("bob", "anna", FriendRequestStatus.Sent));
+                bob.Store(Request("bob", "anna", FriendRequestStatus.Sent));
                 Tell(bob, "anna", Friend, Received);
                 var request = Notification(NotificationType.FrindRequest);
                 Assert.Equal("Friend request from Bob", request.Message);
@@ -87,9 +87,9 @@ namespace Tests.Online
         {
             using (var bob = Player("bob", "Bob"))
             {
-                Store(bob, Request("bob", "anna", FriendRequestStatus.Sent));
-                Store(bob, Request("anna", "carl", FriendRequestStatus.Accepted));
-                Store(bob, new PlayerDataSerializable { PlayerId = "carl", FirstName = "Carl", LastName = "Doe" });
+                bob.Store(Request("bob", "anna", FriendRequestStatus.Sent));
+                bob.Store(Request("anna", "carl", FriendRequestStatus.Accepted));
+                bob.Store(new PlayerDataSerializable { PlayerId = "carl", FirstName = "Carl", LastName = "Doe" });
 
                 StartGame("anna");
 
@@ -123,9 +123,9 @@ namespace Tests.Online
         {
             using (var bob = Player("bob", "Bob"))
             {
-                Store(bob, Request("bob", "anna", FriendRequestStatus.Sent));
-                Store(bob, Request("anna", "carl", FriendRequestStatus.Sent));
-                Store(bob, Request("bob", "carl", FriendRequestStatus.Sent));
+                bob.Store(Request("bob", "anna", FriendRequestStatus.Sent));
+                bob.Store(Request("anna", "carl", FriendRequestStatus.Sent));
+                bob.Store(Request("bob", "carl", FriendRequestStatus.Sent));
                 StartGame("anna");
 
                 FriendManager.DeleteAllUserRequests();

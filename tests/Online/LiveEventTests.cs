@@ -37,8 +37,8 @@ namespace Tests.Online
                 Assert.True(Call<bool>(cb => LiveEventManager.SaveLiveEventResult(5, cb)));
                 Assert.Equal(15, (int)Items<LiveEventResult>().Single()["Points"]);
 
-                Store(bob, new LiveEventResult { LiveEventId = next._id, PlayerId = "bob", Name = "Bob", Points = 20 });
-                Store(bob, new LiveEventResult { LiveEventId = "older", PlayerId = "carl", Name = "Carl", Points = 50 });
+                bob.Store(new LiveEventResult { LiveEventId = next._id, PlayerId = "bob", Name = "Bob", Points = 20 });
+                bob.Store(new LiveEventResult { LiveEventId = "older", PlayerId = "carl", Name = "Carl", Points = 50 });
                 var scores = Call<List<LiveEventResult>>(cb => LiveEventManager.GetLastLiveEventScores(0, 10, cb));
                 Assert.Equal(new[] { "bob", "anna" }, scores.Select(s => s.PlayerId));
                 Assert.Equal(new[] { 20, 15 }, scores.Select(s => s.Points));

@@ -46,7 +46,7 @@ namespace Tests.Online
         {
             using (var bob = Player("bob", "Bob"))
             {
-                Store(bob, new ReleaseNote { Title = Application.version, Body = "this one" });
+                bob.Store(new ReleaseNote { Title = Application.version, Body = "this one" });
                 StartGame("anna");
                 var gui = Panel();
 
@@ -54,7 +54,7 @@ namespace Tests.Online
                 Wait(1);
                 Assert.Empty(NotificationsGUI.NotificationsData);
 
-                Store(bob, new ReleaseNote { Title = "9.9", Body = "newer" });
+                bob.Store(new ReleaseNote { Title = "9.9", Body = "newer" });
                 gui.CheckForUpdates();
                 gui.CheckForUpdates();
                 Until(() => NotificationsGUI.NotificationsData.Count > 0);
@@ -68,7 +68,7 @@ namespace Tests.Online
         {
             using (var bob = Player("bob", "Bob"))
             {
-                Store(bob, new FriendRequest { FromUserId = "bob", ToUserId = "anna", Status = FriendRequestStatus.Sent });
+                bob.Store(new FriendRequest { FromUserId = "bob", ToUserId = "anna", Status = FriendRequestStatus.Sent });
                 StartGame("anna");
                 LoadPlayer();
                 var gui = Panel();

@@ -82,13 +82,6 @@ namespace Tests.Online
             return user;
         }
 
-        /// <summary>Stores an item as the library does (typed by the class's full name, keyed by its GetKey).</summary>
-        protected static void Store<T>(SecondUser user, T item) where T : ServerlessBackend.Data.DataBase
-        {
-            var key = item.GetKey();
-            Assert.True((bool)user.Call("StoreData", typeof(T).FullName, key == null ? null : key.ToString(), JSON.Serialize(item), true, 0L)["Success"]);
-        }
-
         protected List<JObject> Items<T>()
         {
             lock (Server.World.Lock)

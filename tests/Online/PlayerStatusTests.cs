@@ -14,8 +14,8 @@ namespace Tests.Online
             var picture = new byte[] { 1, 2, 3 };
             using (var bob = Player("bob", "Bob"))
             {
-                Store(bob, new BinaryData { _id = "carl-picture", Data = picture });
-                Store(bob, new PlayerDataSerializable { PlayerId = "carl@race.com", FirstName = "Carl", LastName = "Doe", PlayerPictureId = "carl-picture" });
+                bob.Store(new BinaryData { _id = "carl-picture", Data = picture });
+                bob.Store(new PlayerDataSerializable { PlayerId = "carl@race.com", FirstName = "Carl", LastName = "Doe", PlayerPictureId = "carl-picture" });
                 StartGame("anna");
                 LoadPlayer();
 

@@ -81,7 +81,7 @@ namespace Tests.Screens
         protected void Store(ServerlessBackend.Data.DataBase item)
         {
             using (var admin = new SecondUser(Server, "admin"))
-                Assert.True((bool)admin.Call("StoreData", item.GetType().FullName, item.GetKey().ToString(), ServerlessBackend.JSON.Serialize(item), true, 0L)["Success"]);
+                admin.Store(item);
         }
 
         /// <summary>The first scene's SBInit, connected with the user id kept in PlayerPrefs.</summary>
