@@ -11,8 +11,7 @@ namespace Tests
 		[Fact]
 		public void FirstSceneConnectsAndKeepsTheUserIdAcrossRuns()
 		{
-			Player.Program.LoadFirstScene();
-			Until(() => ConnectionManager.IsConnected);
+			StartGame();
 			var userId = ConnectionManager.UserId;
 			Assert.Equal(userId, PlayerPrefs.GetString("UserId"));
 			Assert.Equal(1, UsersOnServer(u => u.UserId == userId));
@@ -23,8 +22,7 @@ namespace Tests
 			var client = new GameObject("SB").AddComponent<Client>();
 			client.ConnectionUrl = Server.Url;
 			client.AppKey = "test-app";
-			Player.Program.LoadFirstScene();
-			Until(() => ConnectionManager.IsConnected);
+			StartGame();
 			Assert.Equal(userId, ConnectionManager.UserId);
 		}
 	}

@@ -68,6 +68,17 @@ namespace Tests.Library
             Assert.True(Client.IsConnected);
         }
 
+        /// <summary>Starts the game's first scene with the stored user id (none: a new one), until connected and given the server time.</summary>
+        protected GameObject StartGame(string userId = null)
+        {
+            if (userId != null)
+                PlayerPrefs.SetString("UserId", userId);
+            var scene = Player.Program.LoadFirstScene();
+            Until(() => Networking.ConnectionManager.IsConnected && UsersOnServer(u => u.UserId == Networking.ConnectionManager.UserId) == 1);
+            Until(() => Networking.ConnectionManager.ApplicationTime > 1000000);
+            return scene;
+        }
+
         protected int UsersOnServer(Func<global::Backend.User, bool> which)
         {
             lock (Server.World.Lock)

@@ -39,17 +39,6 @@ namespace Tests.Online
                 Logs.Add(condition);
         }
 
-        /// <summary>Starts the game as its first scene does, with the stored user id (none: a new one), until connected and given the server time.</summary>
-        protected SBInit StartGame(string userId)
-        {
-            if (userId != null)
-                PlayerPrefs.SetString("UserId", userId);
-            var init = new GameObject("SBInit").AddComponent<SBInit>();
-            Until(() => ConnectionManager.IsConnected && UsersOnServer(u => u.UserId == ConnectionManager.UserId) == 1);
-            Until(() => ConnectionManager.ApplicationTime > 1000000);
-            return init;
-        }
-
         /// <summary>Reads the player's data as the menus do and waits until it is loaded.</summary>
         protected static void LoadPlayer()
         {

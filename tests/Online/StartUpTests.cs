@@ -45,7 +45,7 @@ namespace Tests.Online
         [Fact]
         public void ReconnectsWhenTheApplicationComesBack()
         {
-            var init = StartGame("anna@race.com");
+            var init = StartGame("anna@race.com").GetComponent<SBInit>();
 
             Send(init, "OnApplicationPause", true);
             Until(() => UsersOnServer(u => u.UserId == "anna@race.com") == 0);

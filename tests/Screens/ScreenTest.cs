@@ -83,12 +83,5 @@ namespace Tests.Screens
             using (var admin = new SecondUser(Server, "admin"))
                 admin.Store(item);
         }
-
-        /// <summary>The first scene's SBInit, connected with the user id kept in PlayerPrefs.</summary>
-        protected static void StartGame()
-        {
-            new GameObject("SBInit").AddComponent<Networking.SBInit>();
-            Until(() => Networking.ConnectionManager.IsConnected);
-        }
     }
 }
