@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Networking;
@@ -13,7 +14,23 @@ namespace Tests
         const BindingFlags Statics = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
         const BindingFlags Members = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
-        /// <summary>Clears what the game keeps in statics: managers, player data, notifications, dialogs, menus, race, controls, ads, picker, billing.</summary>
+        /// <summary>What the game logged since the last Reset, and the exceptions among it.</summary>
+        public static readonly List<string> Logs = new List<string>(), Exceptions = new List<string>();
+
+        static Game()
+        {
+            Application.logMessageReceived += (text, stack, type) =>
+            {
+                lock (Logs)
+                {
+                    Logs.Add(text);
+                    if (type == LogType.Exception)
+                        Exceptions.Add(text);
+                }
+            };
+        }
+
+        /// <summary>Clears what the game keeps in statics (managers, player data, notifications, dialogs, menus, race, controls, ads, picker, billing) and the logs.</summary>
         public static void Reset()
         {
             foreach (var type in new[] { typeof(SBInit), typeof(PlayerData), typeof(FriendManager), typeof(Session), typeof(DialogBox), typeof(RaceSetUp), typeof(TrackData),
@@ -25,6 +42,11 @@ namespace Tests
                 f.SetValue(null, f.FieldType == typeof(bool) ? (object)false : null);
             NotificationsGUI.NotificationsData.Clear();
             Environment.SetEnvironmentVariable("PICKER_IMAGE_PATH", null);
+            lock (Logs)
+            {
+                Logs.Clear();
+                Exceptions.Clear();
+            }
         }
 
         /// <summary>A private or internal static field's value.</summary>

@@ -97,9 +97,9 @@ namespace Tests.Online
             scene.AddComponent<Testing.LiveEventTest>();
             scene.AddComponent<Testing.UpdateTest>();
 
-            Until(() => { lock (Logs) return Logs.Contains("NULL ITEM") && Logs.Contains("Body2"); });
-            Assert.Contains("Saved: True", Logs);
-            Assert.Contains("Saving note: True", Logs);
+            Until(() => { lock (Tests.Game.Logs) return Tests.Game.Logs.Contains("NULL ITEM") && Tests.Game.Logs.Contains("Body2"); });
+            Assert.Contains("Saved: True", Tests.Game.Logs);
+            Assert.Contains("Saving note: True", Tests.Game.Logs);
             Assert.Equal(DateTime.UtcNow.AddDays(-5).ToString("yyyy-MM-dd"), (string)Items<LiveEvent>().Single()["Date"]);
             Assert.Equal("Title2", (string)Items<ReleaseNote>().Single()["Title"]);
         }

@@ -18,25 +18,15 @@ namespace Tests.Online
     /// </summary>
     public abstract class OnlineTest : BackendTest, IDisposable
     {
-        protected readonly List<string> Logs = new List<string>();
-
         protected OnlineTest()
         {
             Tests.Game.Reset();
-            Application.logMessageReceived += OnLog;
         }
 
         void IDisposable.Dispose()
         {
-            Application.logMessageReceived -= OnLog;
             Dispose();
             Tests.Game.Reset();
-        }
-
-        void OnLog(string condition, string stackTrace, LogType type)
-        {
-            lock (Logs)
-                Logs.Add(condition);
         }
 
         /// <summary>Reads the player's data as the menus do and waits until it is loaded.</summary>

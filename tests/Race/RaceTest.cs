@@ -12,11 +12,8 @@ namespace Tests.Race
     /// <summary>PlayerTest plus the race statics; a test fails if game code logged an exception. Helpers build a race scene.</summary>
     public abstract class RaceTest : PlayerTest, IDisposable
     {
-        readonly List<string> exceptions = new List<string>();
-
         protected RaceTest()
         {
-            Application.logMessageReceived += Logged;
             Session.ResetState();
             Session.Penalties = false;
             GamePlay.NewRace();
@@ -25,17 +22,12 @@ namespace Tests.Race
             RaceSetUp.IsSetUp = false;
         }
 
-        void Logged(string text, string stack, LogType type)
-        {
-            if (type == LogType.Exception) exceptions.Add(text);
-        }
-
         public new virtual void Dispose()
         {
-            Application.logMessageReceived -= Logged;
+            var exceptions = Game.Exceptions.ToArray();
             Session.ResetState();
             base.Dispose();
-            Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+            Assert.True(exceptions.Length == 0, string.Join("\n", exceptions));
         }
 
         /// <summary>A component on a new object, its fields filled before Awake.</summary>

@@ -1,25 +1,17 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using Tests.Library;
 using UnityEngine;
 using UnityEngine.UI;
-using Xunit;
 
 namespace Tests.Screens
 {
     /// <summary>A screen test: the backend fixture, the game's static state cleared, and the scene built as the screens find it.</summary>
     public abstract class ScreenTest : BackendTest
     {
-        const BindingFlags Statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-
-        /// <summary>Exceptions the engine caught in the game's messages and coroutines.</summary>
-        protected readonly List<string> Exceptions = new List<string>();
-
         protected ScreenTest()
         {
             Game.Reset();
-            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) Exceptions.Add(text); };
         }
 
         protected static GameObject Child(GameObject parent, string path, params Type[] components)
