@@ -50,7 +50,7 @@ namespace Tests.Screens
             {
                 if (field.GetValue(screen) is UnityEngine.Object o && o != null) continue;
                 if (field.FieldType == typeof(GameObject))
-                    field.SetValue(screen, Child(go, field.Name, typeof(RectTransform), typeof(Text), typeof(Image)));
+                    field.SetValue(screen, Game.Ui(field.Name, go.transform));
                 else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Namespace == "UnityEngine.UI")
                     field.SetValue(screen, Child(go, field.Name, field.FieldType).GetComponent(field.FieldType));
             }
