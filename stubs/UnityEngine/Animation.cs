@@ -12,7 +12,6 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length;
-		public bool legacy = true;
 		public WrapMode wrapMode;
 		public void SampleAnimation(GameObject go, float time) { }
 	}
@@ -22,12 +21,9 @@ namespace UnityEngine
 		internal AnimationClip clipRef;
 		internal float startedAt = float.NegativeInfinity;
 		public AnimationClip clip { get { return clipRef; } }
-		public string name { get { return clipRef.name; } }
 		public float length { get { return clipRef.length; } }
 		public float speed { get; set; } = 1f;
 		public float time { get; set; }
-		public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
-		public float weight { get; set; } = 1f;
 		public bool enabled { get; set; }
 		public WrapMode wrapMode { get; set; }
 		internal bool Playing { get { return enabled && (wrapMode == WrapMode.Loop || clipRef.wrapMode == WrapMode.Loop || Time.time - startedAt < length / Mathf.Max(Mathf.Abs(speed), 1e-6f)); } }
@@ -41,8 +37,6 @@ namespace UnityEngine
 		[NonSerialized] Dictionary<string, AnimationState> states;
 
 		public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; } }
-		public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
-		public WrapMode wrapMode { get; set; }
 
 		Dictionary<string, AnimationState> States
 		{
@@ -59,15 +53,10 @@ namespace UnityEngine
 		}
 
 		public AnimationState this[string name] { get { return States.TryGetValue(name, out var s) ? s : null; } }
-		public int GetClipCount() { return States.Count; }
 		public AnimationClip GetClip(string name) { return this[name]?.clip; }
-		public void AddClip(AnimationClip clip, string newName) { var c = Instantiate(clip); c.name = newName; States[newName] = new AnimationState { clipRef = c }; }
-		public void RemoveClip(string clipName) { States.Remove(clipName); }
 
 		public bool isPlaying { get { return States.Values.Any(s => s.Playing); } }
-		public bool IsPlaying(string name) { return this[name]?.Playing ?? false; }
 		public bool Play() { return m_Animation != null && Play(m_Animation.name); }
-		public bool Play(PlayMode mode) { return Play(); }
 		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
 		public bool Play(string animation, PlayMode mode)
 		{
@@ -77,12 +66,8 @@ namespace UnityEngine
 			s.enabled = true; s.time = 0f; s.startedAt = Time.time;
 			return true;
 		}
-		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public void Stop() { foreach (var s in States.Values) { s.enabled = false; s.time = 0f; } }
 		public void Stop(string name) { var s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
-		public void Rewind() { foreach (var s in States.Values) s.time = 0f; }
-		public void Sample() { }
 		public IEnumerator GetEnumerator() { return States.Values.ToList().GetEnumerator(); }
 	}
 
@@ -91,21 +76,6 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-		public RuntimeAnimatorController runtimeAnimatorController;
-		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
-
-		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-		public void SetBool(string name, bool value) { parameters[name] = value; }
-		public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
-		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) && v is int i ? i : 0; }
-		public void SetTrigger(string name) { parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters.Remove(name); }
-		public void Play(string stateName) { }
-		public void Play(string stateName, int layer) { }
-		public void CrossFade(string stateName, float transitionDuration) { }
 	}
 
 	[Serializable]
@@ -125,21 +95,12 @@ namespace UnityEngine
 		public AnimationCurve() { m_Keys = new Keyframe[0]; }
 
 		public Keyframe[] keys { get { return (Keyframe[])m_Keys.Clone(); } set { m_Keys = (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); } }
-		public int length { get { return m_Keys.Length; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-		public WrapMode preWrapMode { get; set; }
-		public WrapMode postWrapMode { get; set; }
 
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			var t = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
 		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-		}
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 		public int AddKey(Keyframe key) { keys = m_Keys.Concat(new[] { key }).ToArray(); return Array.IndexOf(m_Keys, key); }
 
 		// Cubic Hermite between the surrounding keys, clamped outside them.
@@ -159,33 +120,17 @@ namespace UnityEngine
 	public class NavMeshPath
 	{
 		public Vector3[] corners { get; internal set; } = new Vector3[0];
-		public void ClearCorners() { corners = new Vector3[0]; }
 	}
 
 	public class NavMeshAgent : Behaviour
 	{
 		public float speed = 3.5f;
-		public float angularSpeed = 120f;
 		public float acceleration = 8f;
-		public float stoppingDistance;
-		public bool autoBraking = true;
-		public bool updatePosition = true;
-		public bool updateRotation = true;
-		public Vector3 velocity;
 
 		public Vector3 destination { get; set; }
 		public NavMeshPath path { get; set; } = new NavMeshPath();
 		public Vector3 steeringTarget { get { return destination; } }
-		public Vector3 nextPosition { get { return transform.position; } set { } }
-		public float remainingDistance { get { return Vector3.Distance(transform.position, destination); } }
-		public bool hasPath { get { return path.corners.Length > 0; } }
 		public bool isStopped { get; set; }
-		public bool SetDestination(Vector3 target) { destination = target; return true; }
 		public bool CalculatePath(Vector3 targetPosition, NavMeshPath path) { path.corners = new[] { transform.position, targetPosition }; return true; }
-		public bool SetPath(NavMeshPath path) { this.path = path; return true; }
-		public void ResetPath() { path = new NavMeshPath(); }
-		public void Stop() { isStopped = true; }
-		public void Resume() { isStopped = false; }
-		public bool Warp(Vector3 newPosition) { transform.position = newPosition; return true; }
 	}
 }

@@ -31,21 +31,9 @@ namespace UnityEngine
 			}
 		}
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
 
 		public static string version { get { return "1.0"; } }
-		public static string productName { get { return "Formula Career"; } }
-		public static string companyName { get { return "Formula Career"; } }
 		public static string identifier { get { return "com.formulacareer"; } }
-		public static string bundleIdentifier { get { return identifier; } }
-		public static string unityVersion { get { return "5.6.0f3"; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static bool runInBackground { get; set; } = true;
-		public static int targetFrameRate { get; set; } = -1;
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static RuntimePlatform platform
 		{
@@ -83,8 +71,6 @@ namespace UnityEngine
 					foreach (var mb in go.components.OfType<MonoBehaviour>().ToArray())
 						if (!mb.destroyed && mb.isActiveAndEnabled) Lifecycle.CallMessage(mb, "OnLevelWasLoaded", loadedLevel);
 		}
-		public static AsyncOperation LoadLevelAsync(string name) { LoadLevel(name); return new AsyncOperation(); }
-		public static AsyncOperation LoadLevelAsync(int index) { LoadLevel(index); return new AsyncOperation(); }
 
 		public static void Quit()
 		{

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
 	public class PlayerPrefsException : Exception
 	{
-		public PlayerPrefsException(string error) : base(error) { }
 	}
 
 	public static class PlayerPrefs
@@ -44,7 +43,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { Remove(key); Current.ints[key] = value; Save(); }
 		public static void SetFloat(string key, float value) { Remove(key); Current.floats[key] = value; Save(); }
 		public static void SetString(string key, string value) { Remove(key); Current.strings[key] = value; Save(); }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Current.ints.TryGetValue(key, out var v) ? v : defaultValue; }
 		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Current.floats.TryGetValue(key, out var v) ? v : defaultValue; }

@@ -12,14 +12,12 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
 	public class Material : Object
 	{
 		Dictionary<string, object> properties = new Dictionary<string, object>();
 
-		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source) { shader = source.shader; name = source.name; foreach (var p in source.properties) properties[p.Key] = p.Value; }
 		internal Material() { }
 
@@ -30,9 +28,6 @@ namespace UnityEngine
 		public Color GetColor(string name) { return properties.TryGetValue(name, out var v) && v is Color c ? c : Color.white; }
 		public void SetTexture(string name, Texture value) { properties[name] = value; }
 		public Texture GetTexture(string name) { return properties.TryGetValue(name, out var v) ? v as Texture : null; }
-		public void SetFloat(string name, float value) { properties[name] = value; }
-		public float GetFloat(string name) { return properties.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-		public bool HasProperty(string name) { return properties.ContainsKey(name); }
 		internal override void CopiedFrom(Object original) { properties = new Dictionary<string, object>(properties); }
 	}
 
@@ -42,9 +37,7 @@ namespace UnityEngine
 		[SerializeField] bool m_Enabled = true;
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isVisible { get { return false; } }
 		public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { m_Materials = new[] { value }; } }
-		public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); } }
 		public Material material
 		{
 			get
@@ -66,16 +59,9 @@ namespace UnityEngine
 			set { m_Materials = (Material[])value.Clone(); }
 		}
 		[NonSerialized] readonly HashSet<Material> owned = new HashSet<Material>();
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
-	public class SpriteRenderer : Renderer
-	{
-		public Sprite sprite;
-		public Color color = Color.white;
-	}
 
 	public class RenderTexture : Texture
 	{
@@ -86,72 +72,25 @@ namespace UnityEngine
 		public bool generateMips { get; set; } = true;
 		public bool useMipMap { get; set; }
 		public static RenderTexture active { get; set; }
-		public bool Create() { return true; }
-		public void Release() { }
 	}
 
 	public class WebCamTexture : Texture
 	{
 		public WebCamTexture() { }
-		public WebCamTexture(int requestedWidth, int requestedHeight) { width = requestedWidth; height = requestedHeight; }
 		public bool isPlaying { get; private set; }
-		public bool didUpdateThisFrame { get { return false; } }
-		public int videoRotationAngle { get { return 0; } }
-		public bool videoVerticallyMirrored { get { return false; } }
-		public void Play() { isPlaying = true; }
-		public void Pause() { isPlaying = false; }
-		public void Stop() { isPlaying = false; }
-		public Color[] GetPixels() { return new Color[width * height]; }
-		public Color32[] GetPixels32() { return new Color32[width * height]; }
 	}
 
 	public class Camera : Behaviour
 	{
 		public RenderTexture targetTexture;
-		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public float depth;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 1f);
-		public int cullingMask = -1;
-		public bool orthographic;
-		public float orthographicSize = 5f;
 
 		public static Camera main { get { return GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>(); } }
-		public static Camera current { get { return main; } }
-		public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
 		public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
 		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
-		public float aspect { get { return (float)pixelWidth / pixelHeight; } }
 		public void Render() { }
-		public Vector3 WorldToScreenPoint(Vector3 position) { return Vector3.zero; }
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return transform.position; }
-		public Vector3 WorldToViewportPoint(Vector3 position) { return Vector3.zero; }
-		public Vector3 ViewportToWorldPoint(Vector3 position) { return transform.position; }
-		public Ray ScreenPointToRay(Vector3 position) { return new Ray(transform.position, transform.forward); }
 	}
 
 	public class Canvas : Behaviour
 	{
-		public RenderMode renderMode;
-		public Camera worldCamera;
-		public int sortingOrder;
-		public float scaleFactor = 1f;
-		public bool overrideSorting;
-		public Canvas rootCanvas { get { var all = GetComponentsInParent<Canvas>(); return all.Length > 0 ? all[all.Length - 1] : this; } }
-		public static void ForceUpdateCanvases() { }
-	}
-
-	public class CanvasGroup : Component
-	{
-		public float alpha = 1f;
-		public bool interactable = true;
-		public bool blocksRaycasts = true;
-	}
-
-	public class Light : Behaviour
-	{
-		public Color color = Color.white;
-		public float intensity = 1f;
 	}
 }

@@ -9,10 +9,6 @@ namespace UnityEngine.SceneManagement
 	{
 		internal string sceneName;
 		internal int index;
-		public string name { get { return sceneName; } }
-		public int buildIndex { get { return index; } }
-		public bool isLoaded { get { return true; } }
-		public bool IsValid() { return sceneName != null; }
 	}
 
 	public static class SceneManager
@@ -26,7 +22,5 @@ namespace UnityEngine.SceneManagement
 			Application.LoadLevel(sceneName);
 			sceneLoaded?.Invoke(GetActiveScene(), mode);
 		}
-		public static void LoadScene(int sceneBuildIndex) { Application.LoadLevel(sceneBuildIndex); sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single); }
-		public static AsyncOperation LoadSceneAsync(string sceneName) { LoadScene(sceneName); return new AsyncOperation(); }
 	}
 }

@@ -1,9 +1,5 @@
-// Stand-in for Unity's SocialPlatforms: the user profile shape, no platform behind it.
+// Stand-in for Unity's SocialPlatforms: the game only names the namespace (a using), so it holds one empty type.
 namespace UnityEngine.SocialPlatforms
 {
-	public interface IUserProfile
-	{
-		string userName { get; }
-		string id { get; }
-	}
+	public interface IUserProfile { }
 }
