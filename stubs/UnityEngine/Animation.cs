@@ -33,7 +33,6 @@ namespace UnityEngine
 	{
 		[SerializeField] AnimationClip m_Animation;
 		[SerializeField] AnimationClip[] m_Animations = new AnimationClip[0];
-		[SerializeField] bool m_PlayAutomatically = true;
 		[NonSerialized] Dictionary<string, AnimationState> states;
 
 		public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; } }
@@ -71,13 +70,6 @@ namespace UnityEngine
 		public IEnumerator GetEnumerator() { return States.Values.ToList().GetEnumerator(); }
 	}
 
-	public class RuntimeAnimatorController : Object { }
-
-	public class Animator : Behaviour
-	{
-		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-	}
-
 	[Serializable]
 	public struct Keyframe
 	{
@@ -101,7 +93,6 @@ namespace UnityEngine
 			var t = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
 		}
-		public int AddKey(Keyframe key) { keys = m_Keys.Concat(new[] { key }).ToArray(); return Array.IndexOf(m_Keys, key); }
 
 		// Cubic Hermite between the surrounding keys, clamped outside them.
 		public float Evaluate(float time)
@@ -130,7 +121,6 @@ namespace UnityEngine
 		public Vector3 destination { get; set; }
 		public NavMeshPath path { get; set; } = new NavMeshPath();
 		public Vector3 steeringTarget { get { return destination; } }
-		public bool isStopped { get; set; }
 		public bool CalculatePath(Vector3 targetPosition, NavMeshPath path) { path.corners = new[] { transform.position, targetPosition }; return true; }
 	}
 }

@@ -6,10 +6,6 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-	public class PlayerPrefsException : Exception
-	{
-	}
-
 	public static class PlayerPrefs
 	{
 		class Store

@@ -4,12 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
-	public class Font : Object { }
-
 	public class Shader : Object
 	{
 	}
@@ -77,16 +71,12 @@ namespace UnityEngine
 	public class WebCamTexture : Texture
 	{
 		public WebCamTexture() { }
-		public bool isPlaying { get; private set; }
 	}
 
 	public class Camera : Behaviour
 	{
 		public RenderTexture targetTexture;
 
-		public static Camera main { get { return GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>(); } }
-		public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
-		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
 		public void Render() { }
 	}
 

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
 	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
 	public enum AnisotropicFiltering { Disable, Enable, ForceEnable }
 	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
 
@@ -115,14 +114,6 @@ namespace UnityEngine
 			using (var ms = new MemoryStream())
 			{
 				new ImageWriter().WritePng(TopDownBytes(), width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
-				return ms.ToArray();
-			}
-		}
-		public byte[] EncodeToJPG(int quality)
-		{
-			using (var ms = new MemoryStream())
-			{
-				new ImageWriter().WriteJpg(TopDownBytes(), width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms, quality);
 				return ms.ToArray();
 			}
 		}

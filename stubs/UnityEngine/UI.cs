@@ -10,8 +10,6 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		[SerializeField] protected Color m_Color = Color.white;
-		[SerializeField] Material m_Material;
-		[SerializeField] bool m_RaycastTarget = true;
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 	}
@@ -23,12 +21,6 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic
 	{
 		[SerializeField] string m_Text = "";
-		[SerializeField] Font m_Font;
-		[SerializeField] int m_FontSize = 14;
-		[SerializeField] FontStyle m_FontStyle;
-		[SerializeField] TextAnchor m_Alignment;
-		[SerializeField] bool m_RichText = true;
-		[SerializeField] bool m_BestFit;
 
 		public Text() { m_Color = new Color(0.196f, 0.196f, 0.196f, 1f); }
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
@@ -36,42 +28,18 @@ namespace UnityEngine.UI
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
 		[SerializeField] Sprite m_Sprite;
-		[SerializeField] Type m_Type;
-		[SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
 		[SerializeField] float m_FillAmount = 1f;
-		[SerializeField] bool m_PreserveAspect;
-		Sprite m_OverrideSprite;
 
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 	}
 
-	public class RawImage : MaskableGraphic
-	{
-		[SerializeField] Texture m_Texture;
-		[SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
-	}
-
-	[Serializable]
-	public struct ColorBlock
-	{
-		public Color normalColor, highlightedColor, pressedColor, disabledColor;
-		public float colorMultiplier, fadeDuration;
-		public static ColorBlock defaultColorBlock { get { return new ColorBlock { normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1f, fadeDuration = 0.1f }; } }
-	}
-
 	public class Selectable : UIBehaviour
 	{
 		[SerializeField] bool m_Interactable = true;
-		[SerializeField] Graphic m_TargetGraphic;
-		[SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		public virtual bool IsInteractable() { return m_Interactable; }
 	}
 
 	public class Button : Selectable
@@ -106,7 +74,6 @@ namespace UnityEngine.UI
 
 	public class ToggleGroup : UIBehaviour
 	{
-		[SerializeField] bool m_AllowSwitchOff;
 		IEnumerable<Toggle> Toggles { get { return FindObjectsOfType<Toggle>().Where(t => t.group == this); } }
 		internal void NotifyToggleOn(Toggle on) { foreach (var t in Toggles.ToArray()) if (t != on) t.isOn = false; }
 	}
@@ -138,7 +105,6 @@ namespace UnityEngine.UI
 		[Serializable] public class ScrollEvent : UnityEvent<float> { }
 
 		[SerializeField] float m_Value;
-		[SerializeField] float m_Size = 0.2f;
 		[SerializeField] int m_NumberOfSteps;
 		[SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
 
@@ -149,26 +115,13 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class ScrollRect : UIBehaviour
-	{
-		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
-
-		[SerializeField] RectTransform m_Content;
-		[SerializeField] Vector2 m_NormalizedPosition;
-	}
-
 	public class InputField : Selectable
 	{
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
 		[SerializeField] string m_Text = "";
 		[SerializeField] Text m_TextComponent;
-		[SerializeField] Graphic m_Placeholder;
 		[SerializeField] int m_CharacterLimit;
-		[SerializeField] ContentType m_ContentType;
-		[SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
 		public string text
@@ -195,7 +148,6 @@ namespace UnityEngine.UI
 			[SerializeField] Sprite m_Image;
 			public OptionData() { }
 			public OptionData(string text) { m_Text = text; }
-			public OptionData(Sprite image) { m_Image = image; }
 			public string text { get { return m_Text; } set { m_Text = value; } }
 			public Sprite image { get { return m_Image; } set { m_Image = value; } }
 		}
