@@ -1,4 +1,4 @@
-// Stand-in for Unity's animation (Animation, AnimationClip, Animator, AnimationCurve) and NavMeshAgent: they keep state, nothing moves.
+// Stand-in for Unity's animation (Animation, AnimationClip, AnimationCurve) and NavMeshAgent: they keep state, nothing moves.
 using System;
 using System.Collections;
 using System.Collections.Generic;

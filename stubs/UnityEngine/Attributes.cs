@@ -1,4 +1,4 @@
-// Stand-in for Unity's script attributes (SerializeField, RequireComponent, inspector hints).
+// Stand-in for Unity's script attributes (SerializeField, RequireComponent, Header, Range).
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for Unity's audio (AudioSource, AudioClip, AudioListener): they keep their settings and play nothing.
+// Stand-in for Unity's audio (AudioSource, AudioClip): they keep their settings and play nothing.
 namespace UnityEngine
 {
 	public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's Component and Behaviour: the owner GameObject, its shortcuts, and the enabled flag.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {

@@ -1,21 +1,11 @@
-// Stand-in for Unity's EventSystems: the selected object, pointer event data and the handler interfaces (no real input).
-using System;
-using System.Collections.Generic;
-using UnityEngine.Events;
-
+// Stand-in for Unity's EventSystems: the UI behaviour base and pointer event data (no real input).
 namespace UnityEngine.EventSystems
 {
-	public abstract class UIBehaviour : MonoBehaviour
-	{
-	}
+	public abstract class UIBehaviour : MonoBehaviour { }
 
-	public abstract class AbstractEventData
-	{
-	}
+	public abstract class AbstractEventData { }
 
-	public class BaseEventData : AbstractEventData
-	{
-	}
+	public class BaseEventData : AbstractEventData { }
 
 	public class PointerEventData : BaseEventData
 	{

@@ -1,8 +1,7 @@
-// Stand-in for Unity's GameObject: names, tags, active state, components, Find by name or tag, messages.
+// Stand-in for Unity's GameObject: names, tags, active state, components, Find by name, messages.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {

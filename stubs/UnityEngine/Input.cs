@@ -1,6 +1,4 @@
 // Stand-in for Unity's Input and Screen: no keys, no touches, a fixed screen.
-using System;
-
 namespace UnityEngine
 {
 	public struct Touch

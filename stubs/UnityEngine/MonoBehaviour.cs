@@ -1,7 +1,6 @@
 // Stand-in for Unity's MonoBehaviour: coroutines, Invoke and the message methods the engine calls (see Lifecycle).
 using System;
 using System.Collections;
-using System.Linq;
 
 namespace UnityEngine
 {

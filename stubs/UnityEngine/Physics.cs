@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics objects (Rigidbody, colliders, collisions, rays): data only, queries hit nothing.
+// Stand-in for Unity's physics objects (Rigidbody, colliders, collisions): data only.
 
 namespace UnityEngine
 {

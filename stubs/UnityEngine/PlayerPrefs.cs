@@ -1,5 +1,4 @@
 // Stand-in for Unity's PlayerPrefs: typed keys kept in PlayerPrefs.json in Application.persistentDataPath.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;

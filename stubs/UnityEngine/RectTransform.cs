@@ -1,6 +1,4 @@
 // Stand-in for Unity's RectTransform: a Transform with the UI layout values it keeps.
-using System;
-
 namespace UnityEngine
 {
 	public class RectTransform : Transform

@@ -1,4 +1,4 @@
-// Stand-in for Unity's rendering objects (Camera, Renderer, Material, Shader, RenderTexture, WebCamTexture, Canvas, Font): data only, nothing is drawn.
+// Stand-in for Unity's rendering objects (Camera, Renderer, Material, Shader, RenderTexture, WebCamTexture, Canvas): data only, nothing is drawn.
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,0 @@
-// Stand-in for Unity's Bounds value type.
-using System;
-
-namespace UnityEngine
-{
-}
