@@ -10,13 +10,10 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		internal class Invocation { public MonoBehaviour owner; public string method; public float at, repeat; }
-
 		static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
 		static readonly List<(Object obj, float at)> pendingDestroys = new List<(Object, float)>();
-		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static readonly Stopwatch clock = Stopwatch.StartNew();
 		internal static float levelLoadTime;
 		static double lastFrame;
@@ -31,7 +28,7 @@ namespace UnityEngine
 		internal static IEnumerable<GameObject> SceneObjects() { return objects.Where(g => !g.destroyed).ToArray(); }
 		internal static void QueueDestroy(Object obj, float delay) { pendingDestroys.Add((obj, Time.time + delay)); }
 
-		/// <summary>One frame: time, FixedUpdate, Start then Update, Invokes, coroutines, LateUpdate, destroys, then posted actions.</summary>
+		/// <summary>One frame: time, FixedUpdate, Start then Update, coroutines, LateUpdate, destroys, then posted actions.</summary>
 		public static void Frame()
 		{
 			var now = clock.Elapsed.TotalSeconds;
@@ -57,7 +54,6 @@ namespace UnityEngine
 				if (mb.isActiveAndEnabled) Lifecycle.CallMessage(mb, "Start");
 			}
 			foreach (var mb in Live()) if (mb.started) Lifecycle.CallMessage(mb, "Update");
-			RunInvokes();
 			Coroutines.RunDue();
 			foreach (var mb in Live()) if (mb.started) Lifecycle.CallMessage(mb, "LateUpdate");
 			RunDestroys();
@@ -75,16 +71,6 @@ namespace UnityEngine
 		{
 			foreach (var mb in behaviours.ToArray())
 				if (!mb.destroyed && mb.enableNotified && mb.isActiveAndEnabled) yield return mb;
-		}
-
-		static void RunInvokes()
-		{
-			foreach (var i in invokes.ToArray())
-			{
-				if (i.at > Time.time || !invokes.Contains(i)) continue;
-				if (i.repeat > 0f) i.at += i.repeat; else invokes.Remove(i);
-				if (!i.owner.destroyed) Lifecycle.CallMessage(i.owner, i.method);
-			}
 		}
 
 		static void RunDestroys()
@@ -118,7 +104,6 @@ namespace UnityEngine
 			objects.Clear();
 			behaviours.Clear();
 			Coroutines.running.Clear();
-			invokes.Clear();
 			pendingDestroys.Clear();
 			while (posted.TryDequeue(out _)) { }
 			Time.frameCount = 0;

@@ -80,7 +80,6 @@ namespace UnityEngine
 			if (mb.destroyed) return;
 			Disable(mb);
 			mb.StopAllCoroutines();
-			mb.CancelInvoke();
 			if (mb.awoken) CallMessage(mb, "OnDestroy");
 			mb.destroyed = true;
 			Engine.Unregister(mb);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's MonoBehaviour: coroutines, Invoke and the message methods the engine calls (see Lifecycle).
+// Stand-in for Unity's MonoBehaviour: coroutines and the message methods the engine calls (see Lifecycle).
 using System;
 using System.Collections;
 
@@ -30,7 +30,5 @@ namespace UnityEngine
 
 		public void StopCoroutine(string methodName) { Coroutines.Stop(c => c.owner == this && c.methodName == methodName); }
 		public void StopAllCoroutines() { Coroutines.Stop(c => c.owner == this); }
-
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
 	}
 }
