@@ -7,10 +7,7 @@ namespace UnityEngine
 		public Vector3 angularVelocity;
 	}
 
-	public class Collider : Component
-	{
-		public bool enabled = true;
-	}
+	public class Collider : Component { }
 
 	public class BoxCollider : Collider { }
 

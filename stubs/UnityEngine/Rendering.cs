@@ -28,9 +28,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		[SerializeField] Material[] m_Materials = new Material[0];
-		[SerializeField] bool m_Enabled = true;
 
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { m_Materials = new[] { value }; } }
 		public Material material
 		{
@@ -68,10 +66,7 @@ namespace UnityEngine
 		public static RenderTexture active { get; set; }
 	}
 
-	public class WebCamTexture : Texture
-	{
-		public WebCamTexture() { }
-	}
+	public class WebCamTexture : Texture { }
 
 	public class Camera : Behaviour
 	{
