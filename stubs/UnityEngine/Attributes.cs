@@ -28,7 +28,3 @@ namespace UnityEngine
 		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
 	}
 }
-
-namespace UnityEngine.Serialization
-{
-}

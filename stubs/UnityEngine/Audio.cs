@@ -3,9 +3,7 @@ namespace UnityEngine
 {
 	public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
 
-	public class AudioClip : Object
-	{
-	}
+	public class AudioClip : Object { }
 
 	public class AudioSource : Behaviour
 	{

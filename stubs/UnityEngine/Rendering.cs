@@ -4,9 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Shader : Object
-	{
-	}
+	public class Shader : Object { }
 
 	public class Material : Object
 	{
@@ -75,7 +73,5 @@ namespace UnityEngine
 		public void Render() { }
 	}
 
-	public class Canvas : Behaviour
-	{
-	}
+	public class Canvas : Behaviour { }
 }
