@@ -80,18 +80,14 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
 
-		[SerializeField] float m_MinValue;
-		[SerializeField] float m_MaxValue = 1f;
-		[SerializeField] bool m_WholeNumbers;
 		[SerializeField] protected float m_Value;
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-		public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value); } }
+		public virtual float value { get { return m_Value; } set { Set(value); } }
 
 		void Set(float input)
 		{
-			var v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-			if (m_WholeNumbers) v = Mathf.Round(v);
+			var v = Mathf.Clamp01(input);
 			if (m_Value == v) return;
 			m_Value = v;
 			m_OnValueChanged.Invoke(v);
@@ -103,12 +99,11 @@ namespace UnityEngine.UI
 		[Serializable] public class ScrollEvent : UnityEvent<float> { }
 
 		[SerializeField] float m_Value;
-		[SerializeField] int m_NumberOfSteps;
 		[SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
 
 		public float value
 		{
-			get { var v = m_Value; if (m_NumberOfSteps > 1) v = Mathf.Round(v * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1); return v; }
+			get { return m_Value; }
 			set { var v = Mathf.Clamp01(value); if (m_Value == v) return; m_Value = v; m_OnValueChanged.Invoke(this.value); }
 		}
 	}
@@ -118,8 +113,6 @@ namespace UnityEngine.UI
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
 		[SerializeField] string m_Text = "";
-		[SerializeField] Text m_TextComponent;
-		[SerializeField] int m_CharacterLimit;
 		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
 		public string text
@@ -128,10 +121,8 @@ namespace UnityEngine.UI
 			set
 			{
 				var v = value ?? "";
-				if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
 				if (m_Text == v) return;
 				m_Text = v;
-				if (m_TextComponent != null) m_TextComponent.text = v;
 				m_OnValueChanged.Invoke(v);
 			}
 		}
@@ -143,21 +134,17 @@ namespace UnityEngine.UI
 		public class OptionData
 		{
 			[SerializeField] string m_Text;
-			[SerializeField] Sprite m_Image;
 			public OptionData() { }
 			public OptionData(string text) { m_Text = text; }
 			public string text { get { return m_Text; } set { m_Text = value; } }
-			public Sprite image { get { return m_Image; } set { m_Image = value; } }
 		}
 		[Serializable] public class DropdownEvent : UnityEvent<int> { }
 
-		[SerializeField] Text m_CaptionText;
-		[SerializeField] Image m_CaptionImage;
 		[SerializeField] List<OptionData> m_Options = new List<OptionData>();
 		[SerializeField] int m_Value;
 		[SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-		public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
+		public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
 		public int value
 		{
 			get { return m_Value; }
@@ -166,16 +153,8 @@ namespace UnityEngine.UI
 				var v = Mathf.Clamp(value, 0, Mathf.Max(m_Options.Count - 1, 0));
 				if (m_Value == v) return;
 				m_Value = v;
-				RefreshShownValue();
 				m_OnValueChanged.Invoke(v);
 			}
-		}
-
-		public void RefreshShownValue()
-		{
-			var data = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)] : new OptionData();
-			if (m_CaptionText != null) m_CaptionText.text = data.text ?? "";
-			if (m_CaptionImage != null) m_CaptionImage.sprite = data.image;
 		}
 	}
 }
