@@ -32,7 +32,7 @@ namespace UnityEngine
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 
 		public static string version { get { return "1.0"; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		public static NetworkReachability internetReachability { get { return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; } }
 		public static RuntimePlatform platform
 		{
 			get
@@ -81,7 +81,8 @@ namespace UnityEngine
 		}
 
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
-		public static void CaptureScreenshot(string filename) { }
+		/// <summary>The renderer's stand-in: a blank PNG of the screen's size in the data folder.</summary>
+		public static void CaptureScreenshot(string filename) { File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(persistentDataPath).FullName, filename), new Texture2D(Screen.width, Screen.height).EncodeToPNG()); }
 
 		internal static void ResetState()
 		{

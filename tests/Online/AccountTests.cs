@@ -19,9 +19,9 @@ namespace Tests.Online
         }
 
         [Fact]
-        public void RegisteredPlayerIsFoundAndLogsInWithItsPassword()
+        public void RegisteredPlayerIsFoundAndLogsInWithItsPasswordFromAGuestSession()
         {
-            StartGame("anna@race.com");
+            StartGame("guest01");
             LoadPlayer();
             var anna = new PlayerDataSerializable { PlayerId = "anna@race.com", PlayerPassword = "secret", FirstName = "Anna" };
 
@@ -31,7 +31,11 @@ namespace Tests.Online
 
             Assert.Equal(UserManagerStatus.InvalidCredentials, Login("anna@race.com", "guess").Status);
             Assert.Equal(UserManagerStatus.UserFound, Login("anna@race.com", "secret").Status);
+            LoadPlayer();
             Assert.Equal("Anna", PlayerData.FirstName);
+            Assert.True(ConnectionManager.IsConnected);
+            lock (Server.World.Lock)
+                Assert.Equal(new[] { "anna@race.com" }, Server.World.Users.Values.Select(u => u.UserId));
         }
 
         [Fact]

@@ -46,6 +46,7 @@ namespace Tests.Online
         public void ReconnectsWhenTheApplicationComesBack()
         {
             var init = StartGame("anna@race.com").GetComponent<SBInit>();
+            Engine.Frame();
 
             Send(init, "OnApplicationPause", true);
             Until(() => UsersOnServer(u => u.UserId == "anna@race.com") == 0);
@@ -53,6 +54,7 @@ namespace Tests.Online
 
             Send(init, "OnApplicationFocus", true);
             Until(() => ConnectionManager.IsConnected && UsersOnServer(u => u.UserId == "anna@race.com") == 1);
+            Assert.Equal(0, OfflineDialogs());
         }
 
         [Fact]

@@ -23,7 +23,10 @@ namespace Tests.Race
             Put<FinishCamera>("FinishCamera", f => f.gameObject.AddComponent<Animation>().clip = new AnimationClip { name = "Intro", length = 60 }, track.transform).gameObject.AddComponent<Camera>();
             var race = RaceSetUp.CurrentRace;
             race.Track = RaceTrack.LONGBEACH_GRAND_PRIX;
-            race.Drivers.AddRange(new[] { Racer("You", true), Racer("Bot"), Racer("Late") });
+            var car = new VehicleSerializableData(Vehicle.VehicleModel.F1_Red_Bull_2015) { MaterialBody = "Custom", ColorBody = Color.red };
+            car.ChangeFrontWingsLevel(true);
+            race.Drivers.Add(new RaceSetupData.RacerData(car, true, "You"));
+            race.NumberOfOpponents = 3;
             Put<RaceSetUp>("RaceSetUp", r => r.AIVehicles = new[] { Vehicle.VehicleModel.F1_Dallara_2015 });
 
             Engine.Frame();
@@ -33,7 +36,7 @@ namespace Tests.Race
             Assert.True(RaceSetUp.IsSetUp);
             Assert.False(hud.LoadingMask.activeSelf);
             Assert.True(hud.GUIControls.activeSelf && !hud.BrakePanel.activeSelf);
-            Assert.Equal(new[] { "Player", "Bot" }, RaceSetUp.Vehicles.Select(v => v.name));
+            Assert.Equal(new[] { "Player", race.Drivers[1].Name }, RaceSetUp.Vehicles.Select(v => v.name));
             for (int i = 0; i < 2; i++)
                 Assert.Equal(track.GetStartingPosition(i).position, RaceSetUp.Vehicles[i].transform.position);
             var player = RaceSetUp.Vehicles[0];
@@ -43,8 +46,13 @@ namespace Tests.Race
             Assert.Same(player.transform, view.target);
             Assert.Same(player, controls.PlayerVehicle);
             Assert.Equal(0.06f, player.GetComponentInChildren<SteeringControl>().steerRate, 4);
+            Assert.Equal(Color.red, Paint(player, "Chasis/Body/BodyMesh").color);
+            Assert.Equal(new[] { false, true, false }, Enumerable.Range(1, 3).Select(i => player.transform.Find("Chasis/WingsFront/WingFront" + i).gameObject.activeSelf));
+            var colour = race.Drivers[1].Vehicle.MaterialBody;
+            Assert.Equal(new[] { "Body" + colour, "WingFront" + colour + "0", "WingBack" + colour + "0" },
+                new[] { "Chasis/Body/BodyMesh", "Chasis/WingsFront/WingFront1", "Chasis/WingsBack/WingBack1" }.Select(p => Paint(RaceSetUp.Vehicles[1], p).name.Replace("(Clone)", "")));
             Frames(3);
-            Assert.Equal(new[] { 4f, 2f }, player.GetComponentsInChildren<TireMarkCreate>().Select(t => t.slipThreshold));
+            Assert.Equal(new[] { 4f, 4f, 2f, 2f }, player.GetComponentsInChildren<TireMarkCreate>().Select(t => t.slipThreshold));
 
             var intro = Object.FindObjectOfType<FinishCamera>();
             Assert.True(intro.IsPlaying);
@@ -69,6 +77,11 @@ namespace Tests.Race
             var rows = Enumerable.Range(1, 3).Select(i => results.GetChild(i)).ToArray();
             Assert.Equal("YOU", rows[0].FindChild("Driver").FindChild("Text").GetComponent<Text>().text);
             Assert.False(rows[1].gameObject.activeSelf || rows[2].gameObject.activeSelf);
+        }
+
+        static Material Paint(GameObject car, string path)
+        {
+            return car.transform.Find(path).GetComponent<MeshRenderer>().sharedMaterial;
         }
 
         [Fact]

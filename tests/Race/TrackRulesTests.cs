@@ -81,8 +81,17 @@ namespace Tests.Race
         [Fact]
         public void AFastLapReplaysTheRecordedLapOnTheGhostInOrder()
         {
-            Scene(RaceSetupData.RaceType.FASTLAP);
-            var ghost = new GameObject("Ghost");
+            RaceSetUp.CurrentRace.Type = RaceSetupData.RaceType.FASTLAP;
+            track = Track(3, 1);
+            RaceScene();
+            RaceSetUp.CurrentRace.Drivers.Add(new RaceSetupData.RacerData(new VehicleSerializableData(Vehicle.VehicleModel.F1_Ferrari_2015), true, "You"));
+            Put<RaceSetUp>("RaceSetUp");
+            Assert.True(Engine.RunUntil(() => RaceSetUp.IsSetUp, 5));
+            Frames(2);
+            player = RaceSetUp.Vehicles[0];
+            var ghost = GameObject.Find("Ghost");
+            var start = track.GetStartingPosition(0).position;
+            Assert.Equal(start, ghost.transform.position);
             GamePlay.StartRace();
             while (!GamePlay.StartedRace) TimePasses();
 
@@ -95,14 +104,14 @@ namespace Tests.Race
                 if (step == 10) Pass(player, track, 0);
             }
             foreach (var cp in new[] { 1, 2, 0 }) Pass(player, track, cp);
-            Assert.Equal(Vector3.zero, ghost.transform.position);
+            Assert.Equal(start, ghost.transform.position);
 
             var replayed = new List<float>();
             player.transform.position = new Vector3(0, 0, 500);
             for (int i = 0; i < 20; i++)
             {
                 Engine.Frame();
-                if (ghost.transform.position.z != (replayed.Count == 0 ? 0 : replayed[replayed.Count - 1]))
+                if (ghost.transform.position.z != (replayed.Count == 0 ? start.z : replayed[replayed.Count - 1]))
                     replayed.Add(ghost.transform.position.z);
             }
             Assert.True(replayed.Count >= 5);

@@ -63,6 +63,35 @@ namespace Tests.Screens
             online.OnRegionValueChanged();
             Assert.Equal(new[] { "DIVISION" }.Concat(TrackData.Script.GetDivisions(1).Select(d => d.Name.ToUpper())), online.DropdownDivision.GetComponent<Dropdown>().options.Select(o => o.text));
             Assert.Equal(1, online.Region);
+
+            PlayerData.IsAdmin = true;
+            Func<GameObject, Dropdown> pick = go => go.GetComponent<Dropdown>() ?? go.AddComponent<Dropdown>();
+            foreach (var (dropdown, options) in new[] { (online.DropdownLaps, "LAPS 3"), (online.DropdownPlayers, "PLAYERS 4"), (online.DropdownPenalties, "PENALTIES ON"), (online.DropDownMonth, "MONTH JANUARY FEBRUARY") })
+                pick(dropdown).options = options.Split(' ').Select(o => new Dropdown.OptionData(o)).ToList();
+            pick(online.DropDownYear);
+            pick(online.DropDownDay);
+            online.ButtonLiveEvent_Click();
+            pick(online.DropdownRaceTrack).value = 1;
+            online.OnRaceTrackValueChanged();
+            foreach (var dropdown in new[] { online.DropdownLaps, online.DropdownPlayers, online.DropdownPenalties, online.DropDownYear })
+                pick(dropdown).value = 1;
+            pick(online.DropDownMonth).value = 2;
+            online.OnNumberOfLapsChanged();
+            online.OnNumberOfPlayersChanged();
+            online.OnPenaltiesValueChanged();
+            online.OnYearValueChanged();
+            online.OnMonthValueChanged();
+            pick(online.DropDownDay).value = 14;
+            online.OnDaysValueChanged();
+            online.ButtonCreateSession_Click();
+            Until(() => LastMessage() == "Live event created successfully.");
+            lock (Server.World.Lock)
+            {
+                var liveEvent = Server.World.Items(typeof(Networking.LiveEvent).FullName).Single().Item;
+                Assert.Equal(DateTime.UtcNow.Year + "-02-14", (string)liveEvent["Date"]);
+                Assert.Equal(new[] { online.SelectedTrack }, liveEvent["SessionModel"]["Tracks"].Select(t => (int)t));
+                Assert.Equal("3 4 True", liveEvent["SessionModel"]["NumberOfLaps"] + " " + liveEvent["SessionModel"]["NumberOfPlayers"] + " " + liveEvent["SessionModel"]["Penalties"]);
+            }
             Assert.Empty(Exceptions);
 
             Server.Stop();

@@ -80,15 +80,25 @@ namespace Tests.Screens
             menu.EarnCredits();
             Assert.Equal(1, AdmobAd.InterstitialsShown);
 
-            var file = Path.Combine(Directory.CreateDirectory(Application.persistentDataPath).FullName, "Screenshot.png");
-            File.WriteAllBytes(file, new Texture2D(40, 30).EncodeToPNG());
-            string uploaded = null;
-            menu.StartCoroutine(menu.UploadFile(file, (ok, text) => uploaded = ok + " " + text));
+            var hud = Build<RaceHUD>();
+            hud.gameObject.SetActive(true);
+            hud.RaceStatsPanel.SetActive(false);
+            hud.TakePicture();
+            Engine.Frame();
+            var shot = new Texture2D(2, 2);
+            Assert.True(shot.LoadImage(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Screenshot.png"))) && shot.width == Screen.width && shot.height == Screen.height);
+            hud.ShareToFacebook();
             Assert.Equal("Uploading image...", LastMessage());
-            Until(() => uploaded != null);
-            Assert.StartsWith("False ", uploaded);
-            var written = new Texture2D(2, 2);
-            Assert.True(written.LoadImage(File.ReadAllBytes(file)) && written.width == 40 && written.height == 30);
+            Until(() => LastMessage() == "Upload failed!");
+            using (var ftp = new FtpServer())
+            {
+                hud.TakePicture();
+                hud.ShareToFacebook();
+                Until(() => social.Shared.Count == 2);
+                var upload = ftp.Files.Single();
+                Assert.Equal("http://" + ftp.Host + "/SharedImages" + upload.Key, social.Shared[1].PictureLink);
+                Assert.True(shot.LoadImage(upload.Value) && shot.width == Screen.width);
+            }
 
             menu.ExitGame();
             Press("ButtonYes");

@@ -7,7 +7,7 @@ namespace Networking
 	{
 		public int Region { get; set; }
 		public int Division { get; set; }
-		public List<RaceTrack> Tracks { get; set; }
+		public List<RaceTrack> Tracks { get; set; } = new List<RaceTrack>();
 		public int NumberOfLaps { get; set; }
 		public int NumberOfPlayers { get; set; }
 		public bool Penalties { get; set; }

@@ -198,8 +198,9 @@ namespace ServerlessBackend
                             Connection.OnError -= Connection_OnError;
                             Connection.Close();
                             Connection = null;
+                            connected = false;
                         }
-                        else
+
                         {
                             Connection = new Connection(new Uri(SignalRUrl), Hub);
                             Connection.OnConnected += Connection_OnConnected;

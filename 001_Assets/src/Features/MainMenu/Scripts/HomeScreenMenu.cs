@@ -319,7 +319,7 @@ public class HomeScreenMenu : Menu {
         client.DeliveryMethod = SmtpDeliveryMethod.Network;
         client.UseDefaultCredentials = false;
         client.Credentials = new NetworkCredential("mailer@studio.example", "<SMTP_PASSWORD>");
-        client.Timeout = 100;
+        client.Timeout = 100000;
 
         ServicePointManager.ServerCertificateValidationCallback = (s, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
 
