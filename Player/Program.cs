@@ -1,8 +1,6 @@
-// The start: does Unity's part for the game's scripts. It sets the persistent data folder,
-// puts the first scene's objects in place (the SBInit object) and runs the frame loop until
-// Application.Quit or Ctrl+C.
+// The start: does Unity's part for the game's scripts. It puts the first scene's objects in
+// place (the SBInit object) and runs the frame loop until Application.Quit or Ctrl+C.
 using System;
-using System.IO;
 using UnityEngine;
 
 namespace Player
@@ -19,11 +17,6 @@ namespace Player
 
 		public static int Main(string[] args)
 		{
-			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")))
-			{
-				Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH",
-					Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".formula-career"));
-			}
 			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; Application.Quit(); };
 
 			LoadFirstScene();
