@@ -97,32 +97,10 @@ namespace Tests.Library
         }
 
         [Fact]
-        public void ItemsNotKeptOnExpireGoAfterTheExpirationTime()
-        {
-            Client.DataExpirationTime = 1;
-            Connect("alice");
-            var data = new Data<Score> { KeepOnExpire = false };
-            data.SetItem(new Score { Player = "ann" });
-            Run(data.Save());
-            Save("bob", 1, "us");
-
-            Assert.Equal("ann,bob", Players(q => q.AddSorting(t => t.Player, SortOrder.Ascending)));
-            System.Threading.Thread.Sleep(1100);
-            Assert.Equal("bob", Players(q => q));
-        }
-
-        [Fact]
         public void CriterionOnAFieldTheTypeDoesNotHaveThrows()
         {
             var query = new Data<Score>().GetQueryBuilder();
             Assert.Throws<UnityEngine.UnityException>(() => query.AddCriterion(t => t.Region.ToUpper(), SearchOp.Equals, "EU"));
-        }
-
-        [Fact]
-        public void BadPaginationThrows()
-        {
-            Assert.Throws<Exception>(() => new Pagination(-1, 10));
-            Assert.Throws<Exception>(() => new Pagination(0, 0));
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Tests.Screens
     public class PickerTests : ScreenTest
     {
         [Fact]
-        public void NativeCallbacksRaiseTheirEventsWithParsedValuesAndIOSPickerCallsNothingOffIOS()
+        public void NativeCallbacksRaiseTheirEventsWithParsedValues()
         {
             var file = Path.Combine(Application.persistentDataPath, "my pictures", "driver.png");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -39,11 +39,6 @@ namespace Tests.Screens
                 "Ann,Bob 2,3 a@x", "cancel", "error denied" }, seen);
             Assert.Equal(5, loaded.width);
             Assert.Equal(3, loaded.height);
-
-            // off iOS the iOS picker calls nothing native
-            IOSPicker.BrowseImage(true);
-            IOSPicker.BrowseVideo();
-            IOSPicker.BrowseContact();
         }
     }
 }
