@@ -99,12 +99,15 @@ namespace Tests
             return go;
         }
 
-        /// <summary>The object at the slash-separated path under root, made with Ui() where missing.</summary>
-        public static GameObject At(GameObject root, string path)
+        /// <summary>The object at the slash-separated path under root, made with Ui() where missing, with the given components added where missing.</summary>
+        public static GameObject At(GameObject root, string path, params Type[] components)
         {
             var t = root.transform;
             foreach (var part in path.Split('/'))
                 t = t.Find(part) ?? Ui(part, t).transform;
+            foreach (var c in components)
+                if (t.GetComponent(c) == null)
+                    t.gameObject.AddComponent(c);
             return t.gameObject;
         }
 

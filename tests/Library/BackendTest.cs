@@ -14,16 +14,16 @@ using Xunit;
 namespace Tests.Library
 {
     /// <summary>
-    /// Each test: a fresh engine, its own persistent data folder, the server stand-in on a free loopback port
-    /// and a Client on a GameObject pointed at it, as a scene would have it.
+    /// Each test: a fresh engine, its own persistent data folder, the game's statics reset, a Client on a GameObject
+    /// as a scene would have it and, unless the test starts without, the server stand-in on a free loopback port with the Client pointed at it.
     /// </summary>
     public abstract class BackendTest : IDisposable
     {
-        protected readonly global::Backend.Server Server;
+        protected global::Backend.Server Server;
         protected readonly Client Client;
         readonly string folder = Path.Combine(Path.GetTempPath(), "sb-tests-" + Guid.NewGuid().ToString("N"));
 
-        protected BackendTest()
+        protected BackendTest(bool server = true)
         {
             Engine.Reset();
             var statics = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
@@ -32,17 +32,26 @@ namespace Tests.Library
             ((IList)typeof(Client).GetField("OnConnectedErrorCallbacks", statics).GetValue(null)).Clear();
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
             JSON.SetJsonConverter(new Networking.JsonConverter());
-            Server = global::Backend.Server.Start("http://127.0.0.1:0", 0.5);
             Client = new GameObject("SB").AddComponent<Client>();
-            Client.ConnectionUrl = Server.Url;
             Client.AppKey = "test-app";
             Client.RequestTimeout = 5;
+            if (server)
+                StartServer();
+            Game.Reset();
+        }
+
+        /// <summary>Starts the server stand-in and points the Client at it.</summary>
+        protected void StartServer()
+        {
+            Server = global::Backend.Server.Start("http://127.0.0.1:0", 0.5);
+            Client.ConnectionUrl = Server.Url;
         }
 
         public void Dispose()
         {
-            Server.Dispose();
+            Server?.Dispose();
             Engine.Reset();
+            Game.Reset();
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
             if (Directory.Exists(folder))
                 Directory.Delete(folder, true);

@@ -16,19 +16,8 @@ namespace Tests.Online
     /// The game's online jobs against the server stand-in: the game side is started as its first scene does
     /// (an SBInit object); other players are SecondUser connections.
     /// </summary>
-    public abstract class OnlineTest : BackendTest, IDisposable
+    public abstract class OnlineTest : BackendTest
     {
-        protected OnlineTest()
-        {
-            Tests.Game.Reset();
-        }
-
-        void IDisposable.Dispose()
-        {
-            Dispose();
-            Tests.Game.Reset();
-        }
-
         /// <summary>Reads the player's data as the menus do and waits until it is loaded.</summary>
         protected static void LoadPlayer()
         {

@@ -1,33 +1,13 @@
-using System;
-using System.IO;
-using ServerlessBackend;
-using UnityEngine;
+using Tests.Library;
 
 namespace Tests.PlayerJobs
 {
-    /// <summary>Fresh engine, own persistent folder, a Client whose user id has no "@" (player data kept on the device only), game statics reset.</summary>
-    public abstract class PlayerTest : IDisposable
+    /// <summary>BackendTest without the server: a Client whose user id has no "@" (player data kept on the device only).</summary>
+    public abstract class PlayerTest : BackendTest
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N"));
-
-        protected PlayerTest()
+        protected PlayerTest() : base(server: false)
         {
-            Engine.Reset();
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
-            JSON.SetJsonConverter(new Networking.JsonConverter());
-            var client = new GameObject("SB").AddComponent<Client>();
-            client.AppKey = "test-app";
-            client.UserId = "driver";
-            Game.Reset();
-        }
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            Game.Reset();
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
+            Client.UserId = "driver";
         }
     }
 }

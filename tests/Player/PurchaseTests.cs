@@ -1,6 +1,5 @@
-using System;
 using System.Collections.Generic;
-using Tests.Library;
+using Tests.Online;
 using Xunit;
 using static Tests.Game;
 
@@ -24,22 +23,13 @@ namespace Tests.PlayerJobs
     }
 
     /// <summary>Purchases with the player's data saved on the server stand-in.</summary>
-    public class PurchaseSaveTests : BackendTest, IDisposable
+    public class PurchaseSaveTests : OnlineTest
     {
-        public PurchaseSaveTests() { Game.Reset(); }
-
-        public new void Dispose()
-        {
-            base.Dispose();
-            Game.Reset();
-        }
-
         [Fact]
         public void CompletedPurchaseAddsWhatItsIdSaysAndSaves()
         {
             Connect("ana@racing.test");
-            Assert.NotNull(PlayerData.playerData);
-            Until(() => StaticField(typeof(PlayerData), "PlayerDataIsLoading") == null);
+            LoadPlayer();
             Assert.Equal("", PlayerData.CreateDriver("ANA", "LOPEZ", "CANADA", "7", null));
             PlayerData.SpendFuel();
             PlayerData.SpendFuel();

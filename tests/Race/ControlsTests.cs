@@ -13,8 +13,8 @@ namespace Tests.Race
             var hud = RaceScene();
             var controls = GameControls.Script;
             controls.PlayerVehicle = new GameObject("Player", typeof(MobileInputGet));
-            controls.FirstPerson = Child(controls.PlayerVehicle.transform, "First Person Camera", typeof(Camera)).GetComponent<Camera>();
-            controls.Shoulder = Child(controls.PlayerVehicle.transform, "Shoulder Camera", typeof(Camera)).GetComponent<Camera>();
+            controls.FirstPerson = Game.At(controls.PlayerVehicle, "First Person Camera", typeof(Camera)).GetComponent<Camera>();
+            controls.Shoulder = Game.At(controls.PlayerVehicle, "Shoulder Camera", typeof(Camera)).GetComponent<Camera>();
             var cameras = new[] { controls.FirstPerson, controls.Shoulder, controls.ThirdPerson };
             Frames(1);
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Tests.Library;
-using Tests.PlayerJobs;
 using UnityEngine;
 using Xunit;
 
@@ -10,22 +9,7 @@ namespace Tests.Race
 {
     public class OnlineRaceTests : RaceTest
     {
-        /// <summary>The server stand-in and a connected Client, as BackendTest puts them in place.</summary>
-        sealed class Online : BackendTest
-        {
-            public global::Backend.Server Host { get { return Server; } }
-            public void Join(string userId) { Connect(userId); }
-        }
-
-        readonly Online online;
-
-        public OnlineRaceTests() { online = new Online(); }
-
-        public override void Dispose()
-        {
-            online.Dispose();
-            base.Dispose();
-        }
+        public OnlineRaceTests() { StartServer(); }
 
         /// <summary>What the player's game broadcast with that op code, null for other broadcasts.</summary>
         static JToken Sent(JArray broadcast, int code)
@@ -44,7 +28,7 @@ namespace Tests.Race
         [Fact]
         public void AnOnlineRaceRegistersTheOpponentsCarSendsTheFinishTimeAndSavesTheLiveEventResult()
         {
-            online.Join("driver");
+            Connect("driver");
             PlayerData.SelectVehicleModel(Vehicle.VehicleModel.F1_Dallara_2015);
             var cup = new Networking.LiveEvent { _id = "cup" };
             cup.SessionModel = new Networking.CreateGameModel { Region = 0, Division = 2, NumberOfLaps = 1, NumberOfPlayers = 2, SessionType = Networking.Models.SessionType.LiveEvent, Tracks = new System.Collections.Generic.List<RaceTrack> { RaceTrack.LONGBEACH_GRAND_PRIX } };
@@ -55,7 +39,7 @@ namespace Tests.Race
             var session = manager.GetType().GetField("room", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(manager);
             var room = (string)session.GetType().GetProperty("Name").GetValue(session);
 
-            using (var rival = new SecondUser(online.Host, "rival"))
+            using (var rival = new SecondUser(Server, "rival"))
             {
                 Assert.True((bool)rival.Call("JoinRoom", room)["Success"]);
                 var track = Track(3, 2);
@@ -86,7 +70,7 @@ namespace Tests.Race
                 Assert.Equal("OnlineMatchingMenu", Application.loadedLevelName);
                 float time = race.Drivers[0].TottalTime;
                 Assert.True(Engine.RunUntil(() => rival.Broadcasts.Any(b => (float?)Sent(b, 3) == time), 5));
-                Assert.True(Engine.RunUntil(() => { lock (online.Host.World.Lock) return online.Host.World.Data.Values.SelectMany(l => l).Any(i => (string)i.Item["LiveEventId"] == "cup" && (int)i.Item["Points"] == 25); }, 5));
+                Assert.True(Engine.RunUntil(() => { lock (Server.World.Lock) return Server.World.Data.Values.SelectMany(l => l).Any(i => (string)i.Item["LiveEventId"] == "cup" && (int)i.Item["Points"] == 25); }, 5));
             }
         }
     }

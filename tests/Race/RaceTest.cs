@@ -42,27 +42,20 @@ namespace Tests.Race
             return c;
         }
 
-        protected static GameObject Child(Transform parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name, components);
-            go.transform.SetParent(parent, false);
-            return go;
-        }
-
         /// <summary>Checkpoints 100 m apart along z (the first is the start line), starting positions behind it.</summary>
         protected static RaceData Track(int checkpoints, int positions)
         {
             var track = Put<RaceData>("Track");
-            var cps = Child(track.transform, "Checkpoints").transform;
+            var cps = Game.At(track.gameObject, "Checkpoints");
             for (int i = 0; i < checkpoints; i++)
             {
-                var cp = Child(cps, "Checkpoint" + i, typeof(BoxCollider));
+                var cp = Game.At(cps, "Checkpoint" + i, typeof(BoxCollider));
                 cp.tag = "Checkpoint " + (char)('a' + i);
                 cp.transform.position = new Vector3(0, 0, 100 * i);
             }
-            var pos = Child(track.transform, "Positions").transform;
+            var pos = Game.At(track.gameObject, "Positions");
             for (int i = 0; i < positions; i++)
-                Child(pos, "Position" + i).transform.position = new Vector3(i % 2 * 5, 0, -10 - 5 * i);
+                Game.At(pos, "Position" + i).transform.position = new Vector3(i % 2 * 5, 0, -10 - 5 * i);
             track.Initialize(RaceTrack.LONGBEACH_GRAND_PRIX);
             return track;
         }

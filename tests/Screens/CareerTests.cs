@@ -11,14 +11,14 @@ namespace Tests.Screens
         {
             var career = Load<CareerMenu>("CareerMenu");
             var regions = career.RegionsPanel;
-            Child(regions, "Regions/WorldRegions/Formula Next Championship/FormulaNextPrice", typeof(Text));
-            Child(regions, "Regions/WorldRegions/Formula World Championship/FormulaWorldPrice", typeof(Text));
+            At(regions, "Regions/WorldRegions/Formula Next Championship/FormulaNextPrice", typeof(Text));
+            At(regions, "Regions/WorldRegions/Formula World Championship/FormulaWorldPrice", typeof(Text));
             foreach (var region in new[] { "NorthAmerica/America", "Europe/Europe", "Asia/Asia" })
                 for (int i = 1; i <= 3; i++)
-                    Child(regions, string.Format("Regions/CareerRegions/{0}Region/Divisions/ButtonDivision{2}/{1}Division{2}Price", region.Split('/')[0], region.Split('/')[1], i), typeof(Text));
+                    At(regions, string.Format("Regions/CareerRegions/{0}Region/Divisions/ButtonDivision{2}/{1}Division{2}Price", region.Split('/')[0], region.Split('/')[1], i), typeof(Text));
             foreach (var column in new[] { "Id/Text", "Player/Text", "Team/Text", "Score/Text" })
-                Child(career.DriverItem, column, typeof(Text));
-            Child(career.DriverItem, "Flag/Image", typeof(Image));
+                At(career.DriverItem, column, typeof(Text));
+            At(career.DriverItem, "Flag/Image", typeof(Image));
             career.DriverItem.SetActive(false);
             career.FadeSpeed = 1;
             return Show(career);

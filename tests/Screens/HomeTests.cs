@@ -12,12 +12,12 @@ namespace Tests.Screens
         static HomeScreenMenu LoadHome()
         {
             var home = Load<HomeScreenMenu>("HomeMenu");
-            Child(home.SplashScreen, "Loading");
-            Child(home.SplashScreen, "CenterText", typeof(Text));
-            Child(home.ButtonSettings, "Close");
-            Child(home.HelpPanel, "Form/HelpTittle/Tittle", typeof(InputField));
-            Child(home.HelpPanel, "Form/HelpMessage/Message", typeof(InputField));
-            home.Panels = new[] { "Career", "Online", "Shop" }.Select(p => Child(home.MainPanel, p)).ToArray();
+            At(home.SplashScreen, "Loading");
+            At(home.SplashScreen, "CenterText", typeof(Text));
+            At(home.ButtonSettings, "Close");
+            At(home.HelpPanel, "Form/HelpTittle/Tittle", typeof(InputField));
+            At(home.HelpPanel, "Form/HelpMessage/Message", typeof(InputField));
+            home.Panels = new[] { "Career", "Online", "Shop" }.Select(p => At(home.MainPanel, p)).ToArray();
             return Show(home);
         }
 

@@ -26,18 +26,18 @@ namespace Tests.Screens
             PlayerData.FriendIds.AddRange(new[] { "a@x.com", "c@x.com" });
             var online = Load<OnlineMenu>("OnlineMenu");
             foreach (var panel in new[] { "RankingPanelMain", "RankingPanelExpanded", "WorldRankingDetails", "CountryRankingDetails", "FriendRankingDetails" })
-                Child(online.RankingPanel, panel);
+                At(online.RankingPanel, panel);
             foreach (var button in new[] { "ButtonJoin", "ButtonCreate", "ButtonSearchSession", "ButtonCreateSession" })
-                Child(online.CreateRacePanel, button);
-            Child(online.ButtonLiveEvent, "Text/Details", typeof(Text));
+                At(online.CreateRacePanel, button);
+            At(online.ButtonLiveEvent, "Text/Details", typeof(Text));
             foreach (var table in new[] { online.LiveEventTable, online.WorldRankingFullTable, online.CountryRankingFullTable, online.FriendRankingFullTable })
             {
-                Child(table, "LoadingText");
-                Child(table, "List", typeof(RectTransform));
-                Child(table, "ListItem", typeof(RectTransform));
+                At(table, "LoadingText");
+                At(table, "List", typeof(RectTransform));
+                At(table, "ListItem", typeof(RectTransform));
                 foreach (var column in new[] { "Id/IdValue", "Name/NameValue", "Points/PointsValue" })
-                    Child(table, "ListItem/" + column, typeof(Text));
-                Child(table, "ListItem/Flag/FlagValue", typeof(Image)).transform.parent.parent.gameObject.SetActive(false);
+                    At(table, "ListItem/" + column, typeof(Text));
+                At(table, "ListItem/Flag/FlagValue", typeof(Image)).transform.parent.parent.gameObject.SetActive(false);
             }
             foreach (var scroll in new[] { online.WorldRankingTableScroll, online.CountryRankingTableScroll, online.FriendRankingScroll })
                 scroll.AddComponent<Scrollbar>();

@@ -1,4 +1,3 @@
-using System;
 using System.Reflection;
 using Tests.Library;
 using UnityEngine;
@@ -6,44 +5,24 @@ using UnityEngine.UI;
 
 namespace Tests.Screens
 {
-    /// <summary>A screen test: the backend fixture, the game's static state cleared, and the scene built as the screens find it.</summary>
+    /// <summary>A screen test: the backend fixture and the scene built as the screens find it.</summary>
     public abstract class ScreenTest : BackendTest
     {
-        protected ScreenTest()
-        {
-            Game.Reset();
-        }
-
-        protected static GameObject Child(GameObject parent, string path, params Type[] components)
-        {
-            var t = parent.transform;
-            foreach (var part in path.Split('/'))
-            {
-                var next = t.Find(part);
-                if (next == null)
-                    (next = new GameObject(part).transform).SetParent(t);
-                t = next;
-            }
-            foreach (var c in components)
-                if (t.GetComponent(c) == null) t.gameObject.AddComponent(c);
-            return t.gameObject;
-        }
-
         /// <summary>Loads the level, puts the menu canvas and the screen (inactive) in place; each empty public GameObject or
         /// UI field the screen declares gets a child named after it (GameObjects with a RectTransform, a Text and an Image).</summary>
         protected static T Load<T>(string level) where T : MonoBehaviour
         {
             Application.LoadLevel(level);
             Engine.Frame();
-            var canvas = Child(new GameObject("Game"), "Canvas", typeof(Canvas));
+            var canvas = Game.At(new GameObject("Game"), "Canvas", typeof(Canvas));
             foreach (var p in new[] { "PlayerName", "PlayerLevel", "PlayerCredits/Credits", "PlayerCups/Cups" })
-                Child(canvas, "TopBar/PlayerInfo/" + p, typeof(Text));
-            Child(canvas, "TopBar/PlayerInfo/PlayerImage", typeof(Image));
-            Child(canvas, "TopBar/LoginPanel", typeof(LoginPanelMenu)).GetComponent<LoginPanelMenu>().LoginMethodPanel = Child(canvas, "TopBar/LoginPanel/LoginMethod");
-            Child(canvas, "TopBar/MusicPlayer");
-            Child(canvas, "TopBar/SystemSettingsPanel");
-            Child(canvas, "Loading").SetActive(false);
-            var go = Child(canvas, level, typeof(AudioSource));
+                Game.At(canvas, "TopBar/PlayerInfo/" + p, typeof(Text));
+            Game.At(canvas, "TopBar/PlayerInfo/PlayerImage", typeof(Image));
+            Game.At(canvas, "TopBar/LoginPanel", typeof(LoginPanelMenu)).GetComponent<LoginPanelMenu>().LoginMethodPanel = Game.At(canvas, "TopBar/LoginPanel/LoginMethod");
+            Game.At(canvas, "TopBar/MusicPlayer");
+            Game.At(canvas, "TopBar/SystemSettingsPanel");
+            Game.At(canvas, "Loading").SetActive(false);
+            var go = Game.At(canvas, level, typeof(AudioSource));
             go.SetActive(false);
             var screen = go.AddComponent<T>();
             foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
@@ -52,7 +31,7 @@ namespace Tests.Screens
                 if (field.FieldType == typeof(GameObject))
                     field.SetValue(screen, Game.Ui(field.Name, go.transform));
                 else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Namespace == "UnityEngine.UI")
-                    field.SetValue(screen, Child(go, field.Name, field.FieldType).GetComponent(field.FieldType));
+                    field.SetValue(screen, Game.At(go, field.Name, field.FieldType).GetComponent(field.FieldType));
             }
             return screen;
         }

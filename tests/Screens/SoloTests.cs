@@ -8,7 +8,7 @@ namespace Tests.Screens
 {
     public class SoloTests : ScreenTest
     {
-        static Toggle Toggle(GameObject group, string name) { return Child(group, name, typeof(Toggle)).GetComponent<Toggle>(); }
+        static Toggle Toggle(GameObject group, string name) { return At(group, name, typeof(Toggle)).GetComponent<Toggle>(); }
 
         [Fact]
         public void SoloModesTrackChoiceAndBackstageSettingsChangeTheRaceSetUp()
@@ -20,8 +20,8 @@ namespace Tests.Screens
             PlayerData.UnlockTrack(RaceTrack.LONGBEACH_GRAND_PRIX);
 
             var solo = Load<SoloModeMenu>("SoloMenu");
-            Child(solo.ButtonSimpleRace.gameObject, "Lock");
-            Child(solo.ButtonFastLap.gameObject, "Lock");
+            At(solo.ButtonSimpleRace.gameObject, "Lock");
+            At(solo.ButtonFastLap.gameObject, "Lock");
             Show(solo).FastLapMode_Click();
             Assert.True(solo.ButtonFastLap.interactable);
             Assert.Equal(new object[] { RaceSetupData.RaceType.FASTLAP, RaceTrack.LONGBEACH_GRAND_PRIX, 4, 1 }, new object[] { RaceSetUp.CurrentRace.Type, RaceSetUp.CurrentRace.Track, RaceSetUp.CurrentRace.NumberOfLaps, RaceSetUp.CurrentRace.NumberOfOpponents });
@@ -29,17 +29,17 @@ namespace Tests.Screens
             Assert.Equal(new object[] { RaceSetupData.RaceType.SINGLE, 3, 16, "BackStageMenu" }, new object[] { RaceSetUp.CurrentRace.Type, RaceSetUp.CurrentRace.NumberOfLaps, RaceSetUp.CurrentRace.NumberOfOpponents, Application.loadedLevelName });
 
             var tracks = Load<RaceTrackMenu>("RaceTrackMenu");
-            tracks.ListContent = Child(tracks.gameObject, "List", typeof(RectTransform)).GetComponent<RectTransform>();
+            tracks.ListContent = At(tracks.gameObject, "List", typeof(RectTransform)).GetComponent<RectTransform>();
             foreach (var item in new[] { tracks.RegionItem, tracks.RaceItem })
             {
-                Child(item, "Image", typeof(Image));
-                Child(item, "Name", typeof(Text));
-                Child(item, "Text", typeof(Text));
+                At(item, "Image", typeof(Image));
+                At(item, "Name", typeof(Text));
+                At(item, "Text", typeof(Text));
                 item.AddComponent<Button>();
                 item.SetActive(false);
             }
-            Child(tracks.RightPanel, "Text");
-            Child(tracks.LockedPanel, "ButtonUnlock/UnlockValue", typeof(Text));
+            At(tracks.RightPanel, "Text");
+            At(tracks.LockedPanel, "ButtonUnlock/UnlockValue", typeof(Text));
             Show(tracks);
             tracks.ListContent.GetChild(1).GetComponent<Button>().onClick.Invoke();
             Engine.Frame();
@@ -57,9 +57,9 @@ namespace Tests.Screens
 
             var backstage = Load<BackStageMenu>("BackStageMenu");
             backstage.PlayerVehicle.GetComponent<Image>().sprite = new Sprite { name = "none" };
-            Child(backstage.PlayerItem, "PlayerStatus", typeof(Image));
-            Child(backstage.PlayerItem, "PlayerImage", typeof(Image));
-            Child(backstage.PlayerItem, "PlayerName", typeof(Text)).transform.parent.gameObject.SetActive(false);
+            At(backstage.PlayerItem, "PlayerStatus", typeof(Image));
+            At(backstage.PlayerItem, "PlayerImage", typeof(Image));
+            At(backstage.PlayerItem, "PlayerName", typeof(Text)).transform.parent.gameObject.SetActive(false);
             var hard = Toggle(backstage.DifficultyToggleGroup, "Hard");
             var easy = Toggle(backstage.DifficultyToggleGroup, "Easy");
             var laps = Toggle(backstage.NumberOfLapsToggleGroup, "3");

@@ -17,12 +17,12 @@ namespace Tests.Screens
             Application.LoadLevel("CareerMenu");
             Engine.Frame();
             var menu = new GameObject("Game").AddComponent<Menu>();
-            menu.PlayerPicture = Child(menu.gameObject, "PlayerImage", typeof(Image));
+            menu.PlayerPicture = At(menu.gameObject, "PlayerImage", typeof(Image));
             menu.PlayerPicture.GetComponent<Image>().sprite = new Sprite { name = "NoImage" };
             new GameObject("PickerEventListener").AddComponent<PickerEventListener>();
             var go = new GameObject("ImageBrowser");
-            Child(go, "Main");
-            Child(go, "ChoosePicture").SetActive(false);
+            At(go, "Main");
+            At(go, "ChoosePicture").SetActive(false);
             var browser = go.AddComponent<ImageBrowser>();
             Engine.Frame();
             var file = Path.Combine(Application.persistentDataPath, "photo.png");
@@ -59,8 +59,8 @@ namespace Tests.Screens
             var social = new GameObject("SocialNetworks").AddComponent<SocialNetworksUtillity>();
             var menu = new GameObject("Game").AddComponent<Menu>();
             menu.TwitterPanel = new GameObject("Twitter");
-            menu.PinPanel = Child(menu.TwitterPanel, "Pin/Input", typeof(InputField)).transform.parent.gameObject;
-            menu.TweetPanel = Child(menu.TwitterPanel, "Tweet/Input", typeof(InputField)).transform.parent.gameObject;
+            menu.PinPanel = At(menu.TwitterPanel, "Pin/Input", typeof(InputField)).transform.parent.gameObject;
+            menu.TweetPanel = At(menu.TwitterPanel, "Tweet/Input", typeof(InputField)).transform.parent.gameObject;
 
             menu.ShareToFacebook();
             Assert.Equal(SocialNetworksUtillity.ShareLink, social.Shared.Single().Link);
@@ -102,11 +102,11 @@ namespace Tests.Screens
             PlayerData.IsAdmin = true;
             Store(new Networking.ReleaseNote { ID = "n1", Title = "0.9", Body = "First" });
             var notes = Load<ReleaseNotesGUI>("HomeMenu");
-            Child(notes.DetailsPanel, "Text", typeof(Text));
-            Child(notes.VersionsItem, "Text", typeof(Text));
-            Child(notes.VersionsItem, "Details", typeof(Text)).transform.parent.gameObject.SetActive(false);
+            At(notes.DetailsPanel, "Text", typeof(Text));
+            At(notes.VersionsItem, "Text", typeof(Text));
+            At(notes.VersionsItem, "Details", typeof(Text)).transform.parent.gameObject.SetActive(false);
             notes.ReleaseNoteTittle.AddComponent<InputField>();
-            Child(notes.RelaeseNoteDetails, "Text", typeof(Text));
+            At(notes.RelaeseNoteDetails, "Text", typeof(Text));
             notes.RelaeseNoteDetails.AddComponent<InputField>();
             Show(notes);
 
