@@ -13,6 +13,7 @@ namespace Tests
 		{
 			StartGame();
 			var userId = ConnectionManager.UserId;
+			Assert.Equal(8, userId.Length);
 			Assert.Equal(userId, PlayerPrefs.GetString("UserId"));
 			Assert.Equal(1, UsersOnServer(u => u.UserId == userId));
 

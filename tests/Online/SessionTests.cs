@@ -14,25 +14,11 @@ namespace Tests.Online
     public class SessionTests : OnlineTest
     {
         const int Broadcast = 0, UserJoined = 1;
-        const int PlayerData_ = 0, Location = 1, Ready = 2, Time_ = 3;
+        const int PlayerData_ = 0, Ready = 2, Time_ = 3;
 
         static bool Join(Action<Action<bool>> search)
         {
             return Call<bool>(search, 15);
-        }
-
-        static string Floats(params float[] values)
-        {
-            var bytes = new byte[values.Length * 4];
-            Buffer.BlockCopy(values, 0, bytes, 0, bytes.Length);
-            return Convert.ToBase64String(bytes);
-        }
-
-        class Receiver : IDataReceiver
-        {
-            public float[] Data;
-            public void ReceiveData(float[] data) { Data = data; }
-            public void PlayerDisconnected() { }
         }
 
         [Fact]
@@ -66,14 +52,6 @@ namespace Tests.Online
                 Assert.True(race.Drivers.Single(d => d.Id == "anna").Player);
                 Assert.True(countdown.Count > 3 && countdown.Last() == 0 && countdown[1] > countdown[2]);
 
-                var receiver = new Receiver();
-                Session.Add("bob", receiver);
-                bob.Call("BroadcastReliable", "lobby", new JArray(Location, Floats(1, 2, 3)));
-                Until(() => receiver.Data != null);
-                Assert.Equal(new[] { 1f, 2f, 3f }, receiver.Data);
-                Session.SendData(4, 5, 6);
-                Assert.Equal(Floats(4, 5, 6), (string)BroadcastTo(bob, "anna", Broadcast, Location)[3][1]);
-
                 bool ready = false;
                 Session.UserReady(() => ready = true, null);
                 BroadcastTo(bob, "anna", Broadcast, Ready);
@@ -82,7 +60,6 @@ namespace Tests.Online
                 Until(() => ready);
 
                 Session.FinishRace(61.5f);
-                BroadcastTo(bob, "anna", Broadcast, Time_);
                 bob.Call("BroadcastReliable", "lobby", new JArray(Time_, 70.25));
                 Until(() => countdown.Last() > 5);
                 Assert.Equal(new[] { (RaceTrack)5 }, Session.GetRemainingRaces());

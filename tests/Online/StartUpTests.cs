@@ -33,16 +33,6 @@ namespace Tests.Online
         }
 
         [Fact]
-        public void NewPlayerGetsAUserIdKeptForTheNextStart()
-        {
-            StartGame(null);
-
-            var id = PlayerPrefs.GetString("UserId");
-            Assert.Equal(8, id.Length);
-            Assert.Equal(id, ConnectionManager.UserId);
-        }
-
-        [Fact]
         public void ReconnectsWhenTheApplicationComesBack()
         {
             var init = StartGame("anna@race.com").GetComponent<SBInit>();

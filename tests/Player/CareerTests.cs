@@ -37,10 +37,11 @@ namespace Tests.PlayerJobs
 
             Assert.True(menu.LicencePanel1.activeSelf);
             Assert.Equal(CountryData.Script.Countries.Length, menu.Nationality.options.Count);
-            menu.FirstName.text = "ANA";
+            menu.FirstName.text = "ana";
             menu.LastName.text = "LOPEZ";
             menu.Nationality.value = 1;
             menu.Number.text = "100";
+            Engine.Frame();
             menu.CreateDriverLicence1_Click();
             Assert.Equal("Invalid number range.", LastMessage());
             Press("ButtonOk");
@@ -48,7 +49,7 @@ namespace Tests.PlayerJobs
 
             menu.Number.text = "7";
             menu.CreateDriverLicence1_Click();
-            Assert.True(menu.LicencePanel2.activeSelf);
+            Assert.True(menu.LicencePanel2.activeSelf && menu.ButtonCreateLicence.activeSelf);
             menu.CreateLicence_Click();
             Assert.Equal("Driver license successfully created.", LastMessage());
             Assert.True(PlayerData.IsLicenced);
@@ -56,6 +57,10 @@ namespace Tests.PlayerJobs
 
             Press("ButtonOk");
             Assert.Equal("You are about to start test race.", LastMessage());
+            menu.FadeSpeed = 1;
+            Press("ButtonOk");
+            Until(() => Application.loadedLevelName == TrackData.Script.GetSceneName(RaceTrack.LONGBEACH_GRAND_PRIX));
+            Assert.Empty(Exceptions);
         }
 
         [Fact]
@@ -78,6 +83,7 @@ namespace Tests.PlayerJobs
             PlayerData.NumberOfRaces = 1;
             var menu = StartCareerMenu();
             Assert.True(menu.TeamPanel.activeSelf);
+            Assert.Equal("CAREER>TEAM NAME", menu.Location.GetComponent<Text>().text);
 
             menu.TeamName.text = "";
             menu.CreateTeam_Click();
@@ -86,6 +92,7 @@ namespace Tests.PlayerJobs
             menu.CreateTeam_Click();
             Assert.Equal("LOPEZ RACING", PlayerData.TeamName);
             Assert.Equal("Please select your starting region.", LastMessage());
+            Assert.True(menu.RegionsPanel.activeSelf);
             for (int region = 0; region < 3; region++)
                 Assert.Equal(new[] { false, false, true }, Enumerable.Range(0, 3).Select(d => PlayerData.IsDivisionUnlocked(region, d)));
             Assert.False(PlayerData.IsDivisionUnlocked(3, 0));
@@ -109,6 +116,9 @@ namespace Tests.PlayerJobs
             Assert.Equal((0, 2, 0), (PlayerData.SelectedRegion, PlayerData.CurrentDivision, PlayerData.CurrentRace));
             Assert.True(PlayerData.IsCareerStarted);
             Assert.Equal("Please purchase your first vehicle.", LastMessage());
+            Press("ButtonOk");
+            Assert.Equal("VehicleDealerMenu", Application.loadedLevelName);
+            Assert.Empty(Exceptions);
         }
 
         static bool Finished(int region, int division) { return CallStatic<bool>(typeof(PlayerData), "IsDivisionFinished", region, division); }

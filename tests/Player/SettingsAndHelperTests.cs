@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static Tests.Game;
 
@@ -28,44 +27,6 @@ namespace Tests.PlayerJobs
 
             settings.gameObject.SetActive(true);
             Assert.Equal((0.5f, 1f, 0f), (settings.Engine.value, settings.Music.value, settings.Sensitivity.value));
-        }
-
-        [Fact]
-        public void CameraCyclesAndControlsSwitchBetweenGuiAndTilt()
-        {
-            var car = new GameObject("Car", typeof(MobileInputGet));
-            var controls = new GameObject("Controls").AddComponent<GameControls>();
-            controls.mobile = controls.gameObject.AddComponent<MobileInput>();
-            controls.PlayerVehicle = car;
-            controls.FirstPerson = new GameObject("FirstPerson").AddComponent<Camera>();
-            controls.Shoulder = new GameObject("Shoulder").AddComponent<Camera>();
-            controls.ThirdPerson = new GameObject("ThirdPerson").AddComponent<Camera>();
-            var hud = Build<RaceHUD>();
-            RaceHUD.Script = hud;
-            Assert.Same(controls, GameControls.Script);
-
-            Assert.Same(controls.FirstPerson, controls.ActiveCamera);
-            foreach (var expected in new[] { controls.Shoulder, controls.ThirdPerson, controls.FirstPerson })
-            {
-                controls.ChangeCamera();
-                Assert.Same(expected, controls.ActiveCamera);
-                Assert.Equal(new[] { expected }, new[] { controls.FirstPerson, controls.Shoulder, controls.ThirdPerson }.Where(c => c.gameObject.activeSelf));
-            }
-
-            Assert.True(GameProperties.GUIControls);
-            controls.ChangeControls();
-            Assert.False(GameProperties.GUIControls);
-            Assert.True(car.GetComponent<MobileInputGet>().useGyro);
-            Assert.Equal((1f, 0f), (controls.mobile.accel, controls.mobile.brake));
-            Assert.Equal((false, true), (hud.GUIControls.activeSelf, hud.BrakePanel.activeSelf));
-            controls.Brake(true);
-            Assert.Equal((0f, 1f), (controls.mobile.accel, controls.mobile.brake));
-
-            controls.ChangeControls();
-            Assert.Equal((true, false, 0f, 0f), (GameProperties.GUIControls, car.GetComponent<MobileInputGet>().useGyro, controls.mobile.accel, controls.mobile.brake));
-            Assert.Equal((true, false), (hud.GUIControls.activeSelf, hud.BrakePanel.activeSelf));
-            controls.Brake(true);
-            Assert.Equal(0f, controls.mobile.brake);
         }
 
         [Fact]

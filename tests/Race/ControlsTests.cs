@@ -32,7 +32,9 @@ namespace Tests.Race
             hud.Brake(true);
             Assert.Equal(new[] { 0.5f, -1f, 0f }, new[] { input.accel, input.steer, input.brake });
 
+            Assert.True(GameProperties.GUIControls);
             hud.ChangeControls();
+            Assert.False(GameProperties.GUIControls);
             Assert.True(controls.PlayerVehicle.GetComponent<MobileInputGet>().useGyro);
             Assert.Equal(new[] { 1f, 0f }, new[] { input.accel, input.brake });
             Assert.True(hud.BrakePanel.activeSelf && !hud.GUIControls.activeSelf);
@@ -40,6 +42,7 @@ namespace Tests.Race
             Assert.Equal(new[] { 0f, 1f }, new[] { input.accel, input.brake });
 
             hud.ChangeControls();
+            Assert.True(GameProperties.GUIControls);
             Assert.False(controls.PlayerVehicle.GetComponent<MobileInputGet>().useGyro);
             Assert.Equal(new[] { 0f, 0f }, new[] { input.accel, input.brake });
             Assert.True(hud.GUIControls.activeSelf && !hud.BrakePanel.activeSelf);

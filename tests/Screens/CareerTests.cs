@@ -24,61 +24,6 @@ namespace Tests.Screens
             return Show(career);
         }
 
-        [Fact]
-        public void LicenceIntroRaceTeamAndRegionChoiceWithPrices()
-        {
-            StartGame();
-            var career = LoadCareer();
-            Assert.True(career.LicencePanel1.activeSelf);
-            Assert.Equal(RaceTrack.LONGBEACH_GRAND_PRIX, RaceSetUp.CurrentRace.Track);
-
-            career.CreateDriverLicence1_Click();
-            Assert.Equal("Enter first name.", LastMessage());
-            career.FirstName.text = "ann";
-            career.LastName.text = "lee";
-            career.Nationality.value = 3;
-            career.Number.text = "7";
-            Engine.Frame();
-            career.CreateDriverLicence1_Click();
-            Assert.True(career.LicencePanel2.activeSelf && career.ButtonCreateLicence.activeSelf);
-            career.CreateLicence_Click();
-            Assert.Equal("Driver license successfully created.", LastMessage());
-            Assert.Equal("ANN", PlayerData.FirstName);
-            Press();
-            Assert.Equal("You are about to start test race.", LastMessage());
-            Press();
-            Until(() => Application.loadedLevelName == TrackData.Script.GetSceneName(RaceTrack.LONGBEACH_GRAND_PRIX));
-
-            PlayerData.NumberOfRaces = 1;
-            career = LoadCareer();
-            Assert.True(career.TeamPanel.activeSelf);
-            Assert.Equal("CAREER>TEAM NAME", Text(career.Location));
-            career.CreateTeam_Click();
-            Assert.Equal("Enter team name.", LastMessage());
-            career.TeamName.text = "Red";
-            career.CreateTeam_Click();
-            Assert.Equal("Please select your starting region.", LastMessage());
-            Assert.True(career.RegionsPanel.activeSelf);
-            var price = TrackData.Script.Regions[0].Divisions[0].UnlockPrice;
-            Assert.Equal(price + " credits", Text(career.AmericaDivision1Text));
-            Assert.Equal("Free entrance", Text(career.AmericaDivision3Text));
-
-            var credits = PlayerData.Credits;
-            career.ChooseRegionDivision_Click("America Division1");
-            Assert.Equal("You need to pay " + price + " credits to unlock this division.", LastMessage());
-            Press("ButtonYes");
-            Assert.Equal("You have unlocked\n" + TrackData.Script.Regions[0].Divisions[0].Name, LastMessage());
-            Assert.Equal(credits - (ulong)price, PlayerData.Credits);
-            Assert.True(PlayerData.IsDivisionUnlocked(0, 0));
-
-            career.ChooseRegionDivision_Click("Europe Division3");
-            Assert.Equal("Please purchase your first vehicle.", LastMessage());
-            Assert.Equal(new[] { 1, 2 }, new[] { PlayerData.SelectedRegion, PlayerData.CurrentDivision });
-            Press();
-            Assert.Equal("VehicleDealerMenu", Application.loadedLevelName);
-            Assert.Empty(Exceptions);
-        }
-
         internal static void Buy(Vehicle.VehicleModel model)
         {
             var car = PlayerData.GetVehicleData(model);
