@@ -22,7 +22,7 @@ namespace Tests.Race
             RaceSetUp.IsSetUp = false;
         }
 
-        public new virtual void Dispose()
+        public new void Dispose()
         {
             var exceptions = Game.Exceptions.ToArray();
             Session.ResetState();
