@@ -16,23 +16,24 @@ namespace Tests.Library
             Client.Disconnect();
             Assert.False(Client.IsConnected);
             Until(() => UsersOnServer(u => true) == 0);
+
+            Run(Client.Connect("bob", null, null));
+            Assert.Equal(1, UsersOnServer(u => u.UserId == "bob"));
         }
 
         [Fact]
-        public void ConnectionFailureEndsInErrorCallbacksAfterRequestTimeout()
+        public void ConnectionFailureEndsInErrorCallbacksBeforeRequestTimeout()
         {
             Server.Stop();
-            Client.RequestTimeout = 1;
             bool errorCallback = false, connectedCallback = false, onError = false;
             Client.OnError = () => onError = true;
             Client.UserId = "alice";
             var start = DateTime.Now;
 
             Run(Client.Connect("alice", () => errorCallback = true, () => connectedCallback = true));
-            Until(() => onError); // the refused connection may be reported after the timeout on a busy machine
 
             Assert.True(errorCallback && onError && !connectedCallback && !Client.IsConnected);
-            Assert.True((DateTime.Now - start).TotalSeconds >= 1);
+            Assert.True((DateTime.Now - start).TotalSeconds < Client.RequestTimeout);
         }
 
         [Fact]

@@ -12,6 +12,12 @@ namespace Tests.Library
         {
             public string Name;
             public int Level;
+            public Kart Ride;
+        }
+
+        public class Kart
+        {
+            public int Speed;
         }
 
         [Fact]
@@ -25,8 +31,10 @@ namespace Tests.Library
             using (var bob = new SecondUser(Server, "bob"))
             {
                 bob.Call("SetUserProperties", "{\"Type\":\"" + typeof(Props).FullName + "\",\"Props.Name\":\"bob\",\"Props.Level\":7}");
-                Run(user.SetProperties(new Props { Name = "alice", Level = 2 }));
+                Run(user.SetProperties(new Props { Name = "alice", Level = 2, Ride = new Kart { Speed = 9 } }));
                 Assert.True(user.LastOpResult.Success);
+                Run(user.GetUsersInfo(new[] { "alice" }));
+                Assert.Equal(9, user.Result.Single().Properties.Ride.Speed);
 
                 Run(user.GetUsersCount());
                 Assert.Equal("2", user.LastOpResult.Result);

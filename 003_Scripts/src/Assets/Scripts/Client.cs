@@ -207,6 +207,7 @@ namespace ServerlessBackend
                             Connection.OnClosed += Connection_OnClosed;
                             Connection.OnError += Connection_OnError;
 
+                            UserId = userId;
                             SetNewAuthProvider();
 
                             Connection.Open();
@@ -296,6 +297,7 @@ namespace ServerlessBackend
         {
             Log("SB Connection error: " + error, 0);
             if (this.OnError != null) this.OnError();
+            if (!connected) Connection = null;
             connected = false;
         }
 
@@ -324,6 +326,7 @@ namespace ServerlessBackend
             // Destroy the previous instance if one already exists
             if (Instance != null && this != Instance)
             {
+                Instance.Disconnect();
                 Destroy(Instance.gameObject);
             }
 

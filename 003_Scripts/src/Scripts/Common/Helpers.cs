@@ -71,6 +71,10 @@ namespace ServerlessBackend.Common
 
 			public List<string> GetFilesInDir ()
 			{
+				if (!Directory.Exists (basePath)) {
+					return new List<string> ();
+				}
+
 				return Directory.GetFiles (basePath).ToList ();
 			}
 

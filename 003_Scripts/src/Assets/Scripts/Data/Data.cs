@@ -293,6 +293,13 @@ namespace ServerlessBackend.Data
         {
             client.Log("op executed: " + LastOpResult.LastOp, 2);
 
+            if (rm == null)
+            {
+                LastOpResult.Success = false;
+                State = Progress.ResponseReceived;
+                return;
+            }
+
             var result = rm.ReturnValue as Dictionary<string, object>;
 
             var success = bool.Parse(result["Success"].ToString());

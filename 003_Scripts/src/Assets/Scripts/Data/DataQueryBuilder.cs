@@ -117,7 +117,7 @@ namespace ServerlessBackend.Search
                 throw new Exception("Sorting already added");
 
             SortingFilter = this.ConvertExpressionToString(filter);
-            SortingExpression = filter;
+            SortingExpression = Expression.Lambda<Func<TProperties, object>>(Expression.Convert(filter.Body, typeof(object)), filter.Parameters);
 
             SortOrder = sortOrder;
 

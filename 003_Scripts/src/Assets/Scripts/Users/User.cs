@@ -244,6 +244,7 @@ namespace ServerlessBackend.Users
             if (rm == null)
             {
                 LastOpResult.Success = false;
+                State = Progress.ResponseReceived;
                 return;
             }
 
@@ -285,6 +286,7 @@ namespace ServerlessBackend.Users
             }
             catch (Exception e)
             {
+                LastOpResult.Success = false;
                 client.Log("Failed to parse data from the find function", 0);
                 client.Log(e, 0);
             }

@@ -190,8 +190,10 @@ namespace ServerlessBackend.Rooms {
                     yield return null;
                 }
 
-                joined = false;
-                Users = new HashSet<string>();
+                if (LastOpResult.Success) {
+                    joined = false;
+                    Users = new HashSet<string>();
+                }
             }
 
             ResetState();
@@ -309,6 +311,7 @@ namespace ServerlessBackend.Rooms {
 
             if (rm == null) {
                 LastOpResult.Success = false;
+                State = Progress.ResponseReceived;
                 return;
             }
 
@@ -324,7 +327,7 @@ namespace ServerlessBackend.Rooms {
 
             switch (LastOpResult.LastOp) {
                 case Operation.JoinRandomRoom:
-                    joined = bool.Parse(LastOpResult.Result);
+                    joined = success && bool.Parse(LastOpResult.Result);
                     break;
                 case Operation.CreateRoom:
                 case Operation.JoinRoom:
@@ -356,6 +359,7 @@ namespace ServerlessBackend.Rooms {
                     }
                 }
             } catch (Exception ex) {
+                LastOpResult.Success = false;
                 client.Log("Failed to parse data from the find function", 0);
                 client.Log(ex, 0);
             }
@@ -397,7 +401,7 @@ namespace ServerlessBackend.Rooms {
             var broadcastType = EnumExtensions.GetBroadcastType(Convert.ToInt32(message.Arguments[2]));
 
             client.Log("Received broadcast for " + roomName, 2);
-            if (roomName != Name && LastOpResult.LastOp != Operation.JoinRandomRoom) {
+            if (roomName != Name && (LastOpResult == null || LastOpResult.LastOp != Operation.JoinRandomRoom)) {
                 return;
             }
             client.Log("Broadcast received", 2);

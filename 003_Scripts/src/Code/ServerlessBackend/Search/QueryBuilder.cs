@@ -26,7 +26,7 @@ namespace ServerlessBackend.Search {
 
             RoomCriterion<TPublic, TFilter, TValue> crit = new RoomCriterion<TPublic, TFilter, TValue>();
             if (!ValidValueType(epress, value, typeof(TPublic))) {
-                ThrowException(crit.Key);
+                ThrowException(epress);
             }
 
             epress = AddTypeToExpressionString(epress, typeof(TPublic));

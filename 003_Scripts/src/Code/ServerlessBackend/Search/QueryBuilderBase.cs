@@ -88,8 +88,11 @@ namespace ServerlessBackend.Search {
 
                     field.SetValue(obj, elmt);
                     newDict.Remove(val);
+                } else if (!IsPrimitive(type) && newDict.Keys.Any(k => k.StartsWith(val + type.Name + "."))) {
+                    object member = field.GetValue(obj) ?? Activator.CreateInstance(type);
+                    FromDictionary(member, val, newDict);
+                    field.SetValue(obj, member);
                 }
-                FromDictionary(obj, val, newDict);
             }
 
             foreach (PropertyInfo prop in properties) {
@@ -100,8 +103,11 @@ namespace ServerlessBackend.Search {
                     object elmt = ConvertToType(newDict[val], type);
                     prop.SetValue(obj, elmt, null);
                     newDict.Remove(val);
+                } else if (!IsPrimitive(type) && newDict.Keys.Any(k => k.StartsWith(val + type.Name + "."))) {
+                    object member = prop.GetValue(obj, null) ?? Activator.CreateInstance(type);
+                    FromDictionary(member, val, newDict);
+                    prop.SetValue(obj, member, null);
                 }
-                FromDictionary(obj, val, newDict);
             }
         }
 

@@ -22,7 +22,7 @@ namespace ServerlessBackend.Search {
 
             UserCriterion<TProperties, TValue> crit = new UserCriterion<TProperties, TValue>();
             if (!ValidValueType(epress, value, typeof(TProperties))) {
-                ThrowException(crit.Key);
+                ThrowException(epress);
             }
 
             epress = AddTypeToExpressionString(epress, typeof(TProperties));
