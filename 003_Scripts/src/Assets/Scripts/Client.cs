@@ -297,7 +297,6 @@ namespace ServerlessBackend
         {
             Log("SB Connection error: " + error, 0);
             if (this.OnError != null) this.OnError();
-            if (!connected) Connection = null;
             connected = false;
         }
 
