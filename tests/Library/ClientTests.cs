@@ -16,6 +16,9 @@ namespace Tests.Library
             Client.Disconnect();
             Assert.False(Client.IsConnected);
             Until(() => UsersOnServer(u => true) == 0);
+
+            Run(Client.Connect("bob", null, null));
+            Assert.Equal(1, UsersOnServer(u => u.UserId == "bob"));
         }
 
         [Fact]

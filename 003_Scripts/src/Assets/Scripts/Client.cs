@@ -207,6 +207,7 @@ namespace ServerlessBackend
                             Connection.OnClosed += Connection_OnClosed;
                             Connection.OnError += Connection_OnError;
 
+                            UserId = userId;
                             SetNewAuthProvider();
 
                             Connection.Open();
@@ -324,6 +325,7 @@ namespace ServerlessBackend
             // Destroy the previous instance if one already exists
             if (Instance != null && this != Instance)
             {
+                Instance.Disconnect();
                 Destroy(Instance.gameObject);
             }
 
