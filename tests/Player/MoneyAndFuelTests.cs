@@ -65,8 +65,11 @@ namespace Tests.PlayerJobs
         {
             PlayerData.Fuel = 1;
             Assert.Equal(1, FuelAfter(2.99));
-            Assert.Equal(2, FuelAfter(7));
+            Assert.Equal(2, FuelAfter(4));
             Assert.Equal(2, PlayerData.Fuel);
+            PlayerData.Fuel = 0;
+            Assert.Equal(2, FuelAfter(7));
+            Assert.Equal("02:00", HelperFunctions.GetRefilTimeFromSeconds(PlayerData.FuleRefillTime));
             Assert.Equal(3, FuelAfter(4));
             Assert.Equal(3, FuelAfter(4));
             PlayerData.Fuel = 9;

@@ -40,6 +40,12 @@ namespace Tests.Race
             Assert.True(GamePlay.RaceTime > 0f);
             Assert.Equal(GamePlay.RaceTime, LapCounter.GetLapTime(player));
 
+            var agent = ai.GetComponent<NavMeshAgent>();
+            agent.destination = ai.transform.position + new Vector3(5, 0, 0);
+            agent.speed = ai.Speed * 0.1f - 0.1f;
+            Game.Call(ai.GetComponent<AIAnimator>(), "FixedUpdate");
+            Assert.Equal(ai.Speed * 0.1f, agent.speed, 3);
+
             hud.Exit_Click();
             Assert.True(GamePlay.FinishedRace);
             Assert.True(RaceSetUp.CurrentRace.Drivers[0].Dnf);

@@ -216,9 +216,10 @@ public static class PlayerData
 			DateTime then = DateTime.FromFileTimeUtc (playerData.FuelRefilledTimestamp);
 			DateTime now = DateTime.UtcNow;
 			if (now - then > REFUEL_TIME) {
-				playerData.FuelBars += (1 / playerData.MaxFuelBars) + 1;
+				int bars = (int)((now - then).Ticks / REFUEL_TIME.Ticks);
+				playerData.FuelBars += bars;
 				playerData.FuelBars = Mathf.Clamp (playerData.FuelBars, 0, playerData.MaxFuelBars);
-				playerData.FuelRefilledTimestamp = now.ToFileTimeUtc ();
+				playerData.FuelRefilledTimestamp = then.AddTicks (bars * REFUEL_TIME.Ticks).ToFileTimeUtc ();
 				SavePlayerData ();
 			}
 			return playerData.FuelBars;

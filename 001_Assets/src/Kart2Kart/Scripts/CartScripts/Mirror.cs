@@ -2,13 +2,22 @@ using UnityEngine;
 
 public class Mirror : MonoBehaviour
 {
+	RenderTexture texture;
+	Material material;
+
 	// Use this for initialization
 	void Start ()
 	{
-		RenderTexture texture = new RenderTexture(160, 90, 24);
+		texture = new RenderTexture(160, 90, 24);
 		this.GetComponentInChildren<Camera>().targetTexture = texture;
-		Material material = new Material(this.GetComponentInChildren<MeshRenderer>().material);
+		material = new Material(this.GetComponentInChildren<MeshRenderer>().sharedMaterial);
 		material.mainTexture = texture;
 		this.GetComponentInChildren<MeshRenderer>().material = material;
+	}
+
+	void OnDestroy ()
+	{
+		Destroy(texture);
+		Destroy(material);
 	}
 }

@@ -555,7 +555,7 @@ public class RaceHUD : Menu
 
 				int position = LapCounter.GetPosition (PlayerVehicle.gameObject);
 
-                speed = PlayerVehicle.velMag * 2.2f;
+                speed = PlayerVehicle.velMag * 3.6f;
 
 				CurrentSpeed.text = speed.ToString ("0") + " KPH";
 				CurrentPosition.text = "POS: " + (position).ToString () + "/" + RaceSetUp.Vehicles.Count.ToString ();

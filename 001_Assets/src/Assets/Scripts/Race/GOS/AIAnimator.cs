@@ -31,7 +31,7 @@ public class AIAnimator : MonoBehaviour {
 			w.transform.Rotate (Mathf.Sqrt(agent.speed), 0, 0,Space.Self);
 		
 		//angles
-		float steer = lastRotation - transform.eulerAngles.y;
+		float steer = Mathf.DeltaAngle(transform.eulerAngles.y, lastRotation);
 		lastRotation = transform.eulerAngles.y;
 		steer = Mathf.Clamp (steer * 2, -this.MaxAngle, this.MaxAngle);
 		currentAngle = Mathf.MoveTowards (currentAngle, steer, SteeringSpeed);
@@ -54,9 +54,9 @@ public class AIAnimator : MonoBehaviour {
 
 		//physic
 		if (agent.speed < s) // acceleration
-            s = Mathf.MoveTowards(agent.speed, GetComponent<AIVehicle>().Speed, Acceleration);
+            s = Mathf.MoveTowards(agent.speed, s, Acceleration);
 		else //brake
-            s = Mathf.MoveTowards(agent.speed, GetComponent<AIVehicle>().Speed, -Brake);
+            s = Mathf.MoveTowards(agent.speed, s, Brake);
 
 		//sound
         float r = Mathf.Clamp01(agent.speed / GetComponent<AIVehicle>().Speed);
