@@ -49,6 +49,14 @@ namespace Tests.PlayerJobs
             Until(() => stored != null);
             var saved = Assert.Single(stored);
             Assert.Equal(("ANA", 5, 152500UL, 15UL), (saved.FirstName, saved.MaxFuelBars, saved.Credits, saved.Cups));
+
+            bool told = false;
+            PlayerData.SavePlayerData();
+            PlayerData.SavePlayerData(() => told = true);
+            Client.UserId = "guest";
+            Until(() => told);
+            Client.UserId = "ana@racing.test";
+            Until(() => !(bool)StaticField(typeof(PlayerData), "savePlayerDataInProgress"));
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Tests.PlayerJobs
         {
             Assert.Equal("1'234'567", HelperFunctions.FormatMoney(1234567));
             Assert.Equal("0", HelperFunctions.FormatMoney(0));
-            Assert.Equal("01:23.045", HelperFunctions.GetTimeFromSeconds(83.456f));
+            Assert.Equal("01:23.45", HelperFunctions.GetTimeFromSeconds(83.456f));
             Assert.Equal("02:05", HelperFunctions.GetRefilTimeFromSeconds(new TimeSpan(2, 5, 59)));
             Assert.Equal(new[] { 25, 18, 15, 12, 10, 6, 2, 0, 0 }, new[] { 0, 1, 2, 3, 4, 5, 6, 7, -1 }.Select(p => CallStatic<int>(typeof(HelperFunctions), "GetPoints", p)));
         }

@@ -72,6 +72,20 @@ namespace Tests.PlayerJobs
             Assert.Equal(Model.F1_Dallara_2015, Call(garage, "GetNextModel", Model.F1_E_Formula_2015));
             Assert.Equal(Model.F1_E_Formula_2015, Call(garage, "GetPreviousModel", Model.F1_Dallara_2015));
             Assert.Equal(Model.F1_Dallara_2015, Call(garage, "GetPreviousModel", Model.F1_Ferrari_2015));
+
+            foreach (var panel in new[] { garage.EngineUpgradePanel, garage.AccelerationUpgradePanel, garage.BrakesUpgradePanel, garage.ChassisUpgradePanel, garage.BodyColorPanel, garage.FrontWingsColorPanel, garage.BackWingsColorPanel, garage.TiresColorPanel })
+                foreach (var part in new[] { "Details", "Arrow" }.Concat(Enumerable.Range(0, 5).Select(i => "Upgrade/LevelIndicator/" + i))) At(panel, part);
+            garage.MoneyUpgradePrice.transform.SetParent(At(garage.gameObject, "Prices").transform);
+            garage.CupUpgradePrice.transform.SetParent(garage.MoneyUpgradePrice.transform.parent);
+            garage.UpgradeMoveSpeed = 1000;
+            garage.EngineUpgradePanel.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 5000);
+            garage.gameObject.SetActive(true);
+            Engine.Frame();
+            garage.AccelerationButtonClick();
+            Engine.RunUntil(() => false, 0.05f);
+            garage.AccelerationButtonClick();
+            var accel = garage.AccelerationUpgradePanel.GetComponent<RectTransform>();
+            Assert.True(Engine.RunUntil(() => accel.anchoredPosition == Vector2.zero, 5));
         }
 
         [Fact]

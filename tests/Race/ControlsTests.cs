@@ -59,8 +59,12 @@ namespace Tests.Race
             GameControls.Script.FirstPerson = new GameObject("Cockpit", typeof(Camera)).GetComponent<Camera>();
             GameControls.Script.Shoulder = new GameObject("Shoulder", typeof(Camera)).GetComponent<Camera>();
 
+            typeof(Time).GetProperty("fixedTime").SetValue(null, 600f);
+            Time.timeScale = 5;
             intro.PlayAnimations();
             Assert.True(intro.IsPlaying && !fade.gameObject.activeSelf);
+            Assert.True(Engine.RunUntil(() => fade.gameObject.activeSelf, 10));
+            Assert.True(fade.color.a < 0.5f);
             Assert.True(Engine.RunUntil(() => fade.gameObject.activeSelf && fade.color.a >= 1, 10));
             Assert.True(Engine.RunUntil(() => !intro.gameObject.activeSelf, 10));
             Assert.False(fade.gameObject.activeSelf);

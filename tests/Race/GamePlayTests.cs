@@ -49,6 +49,7 @@ namespace Tests.Race
             hud.Exit_Click();
             Assert.True(GamePlay.FinishedRace);
             Assert.True(RaceSetUp.CurrentRace.Drivers[0].Dnf);
+            Assert.Equal(new[] { 1, 0 }, RaceSetUp.CurrentRace.Drivers.Select(d => d.Position));
 
             GamePlay.NewRace();
             Assert.False(GamePlay.StartedRace || GamePlay.FinishedRace);
@@ -75,9 +76,28 @@ namespace Tests.Race
 
             TimePasses();
             Assert.True(GamePlay.FinishedRace);
-            Assert.All(RaceSetUp.CurrentRace.Drivers.Skip(1), d => Assert.Equal(2, d.Position));
+            Assert.Equal(new[] { 1, 2 }, RaceSetUp.CurrentRace.Drivers.Skip(1).Select(d => d.Position));
             Assert.False(cars[2].activeSelf);
             Assert.True(cars[1].activeSelf);
+        }
+
+        [Fact]
+        public void TheWheelsSteerFromTheirLastAngleAndRollBackwardsWhenReversing()
+        {
+            var car = new GameObject("Car", typeof(Rigidbody));
+            var wheels = car.AddComponent<VehicleAnimator>();
+            wheels.Wheels = new[] { Game.At(car, "Wheel").transform };
+            wheels.SteerWheels = new[] { Game.At(car, "SteerWheel").transform };
+            wheels.steerSpeed = 40;
+            car.GetComponent<Rigidbody>().angularVelocity = new Vector3(0, 0.5f, 0);
+            car.transform.eulerAngles = new Vector3(10, 0, 0);
+            foreach (var (step, angle) in new[] { (1, 40), (2, 65) })
+            {
+                car.transform.position = new Vector3(0.1f * step, 0, -step);
+                Game.Call(wheels, "FixedUpdate");
+                Assert.True(wheels.SteerWheels[0].localEulerAngles == new Vector3(0, angle, 0), wheels.SteerWheels[0].localEulerAngles.ToString());
+            }
+            Assert.InRange(wheels.Wheels[0].localEulerAngles.x, 300f, 359f);
         }
     }
 }

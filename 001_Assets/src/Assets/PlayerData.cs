@@ -740,11 +740,13 @@ public static class PlayerData
 
 	private static bool savePlayerDataAgain = false;
 	private static bool savePlayerDataInProgress = false;
+	private static Action savePlayerDataAgainCallback = null;
 
 	public static void SavePlayerData (Action callback = null)
 	{
 		if (savePlayerDataInProgress) {
 			savePlayerDataAgain = true;
+			savePlayerDataAgainCallback += callback;
 		} else {
 			DoSavePlayerData (callback);
 		}
@@ -758,6 +760,7 @@ public static class PlayerData
 		}
 	
 		if (!Networking.ConnectionManager.UserId.Contains ("@") || storage.GetItem () == null || Networking.ConnectionManager.UserId != storage.GetItem ().PlayerId) {
+			savePlayerDataInProgress = false;
 			if (callback != null) {
 				callback ();
 			}
@@ -768,6 +771,8 @@ public static class PlayerData
 		Action innerCallback = () => {
 			if (savePlayerDataAgain) {
 				savePlayerDataAgain = false;
+				callback += savePlayerDataAgainCallback;
+				savePlayerDataAgainCallback = null;
 				DoSavePlayerData(callback);
 			} else {
 				savePlayerDataInProgress = false;

@@ -62,7 +62,7 @@ public static class HelperFunctions
     public static string GetTimeFromSeconds(float seconds)
     {
         TimeSpan t = TimeSpan.FromSeconds(seconds);
-        return string.Format("{0}:{1}.{2}", t.Minutes.ToString("00"), t.Seconds.ToString("00"), (t.Milliseconds / 10).ToString("000"));
+        return string.Format("{0}:{1}.{2}", t.Minutes.ToString("00"), t.Seconds.ToString("00"), (t.Milliseconds / 10).ToString("00"));
     }
 
     public static string GetRefilTimeFromSeconds(TimeSpan time)

@@ -62,7 +62,7 @@ public class GarageMenuCamera : MonoBehaviour
             Destroy(animator);
         }
 
-        animator = new GameObject("Animator", typeof(MonoBehaviour));
+        animator = new GameObject("Animator", typeof(ServerlessBackend.Coroutiner));
     }
 
     private IEnumerator PlayAnimation(string clip, bool forward)

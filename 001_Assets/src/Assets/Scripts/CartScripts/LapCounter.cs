@@ -59,7 +59,7 @@ public class LapCounter : MonoBehaviour
 
 	public static void SimulateFinish()
 	{
-		finishingPosition = stats.Max(t => t.Data.Position) + 1;
+		finishingPosition = stats.Max(t => t.Data.Dnf ? -1 : t.Data.Position) + 1;
 		float prevTime = stats.Max(t => t.TottalTime);
 		List<VCData> tieBreakers = stats.Where(t => t.Data.Position == -1).OrderBy(t => LapCounter.GetPosition(t.Vehicle)).ToList();
 		for(int i = 0; i < tieBreakers.Count; i++)
@@ -129,7 +129,7 @@ public class LapCounter : MonoBehaviour
 
 	public static void VehicleFinish(GameObject vehicle, bool dnf)
 	{
-		int finalCount = stats.Select(t => t.Data.Position != -1).Count() - 1;
+		int finalCount = finishingPosition + stats.Where(t => t.Data.Position == -1).Count() - 1;
 		VCData finishedCar = stats.Single(t => t.Vehicle == vehicle);
 		finishedCar.Data.Position = finalCount;
 		finishedCar.Data.TottalTime = GamePlay.RaceTime;

@@ -14,7 +14,7 @@ public class VehicleAnimator : MonoBehaviour
         float y = Mathf.Sqrt(Vector3.Distance(transform.position, lastPosition) * Mathf.Rad2Deg);
         float angle = Mathf.Atan2(transform.position.x - lastPosition.x, transform.position.z - lastPosition.z) * Mathf.Rad2Deg;
         Debug.Log(angle);
-        if (Mathf.DeltaAngle(angle, transform.eulerAngles.y) > 120)
+        if (Mathf.Abs(Mathf.DeltaAngle(angle, transform.eulerAngles.y)) > 120)
         {
             y *= -1;
             steer.y = Mathf.MoveTowardsAngle(steer.y, 90 - Mathf.Clamp(GetComponent<Rigidbody>().angularVelocity.y * 50, -45, 45), steerSpeed);
@@ -31,7 +31,6 @@ public class VehicleAnimator : MonoBehaviour
         {
             wheel.localEulerAngles = steer;
         }
-        steer = transform.eulerAngles;
         lastPosition = transform.position;
     }
 }

@@ -649,7 +649,7 @@ public class GarageMenu:Menu {
             default:
                 throw new UnityException("Only Acceleration, Brakes and Chasis can be passed as arguments!");
         }
-        while (move.GetComponent<RectTransform>().anchoredPosition!=target) {
+        while (move.GetComponent<RectTransform>().anchoredPosition!=target && (currentPanel==panel)!=toStart) {
             move.GetComponent<RectTransform>().anchoredPosition=Vector2.MoveTowards(move.GetComponent<RectTransform>().anchoredPosition, target, UpgradeMoveSpeed*Time.smoothDeltaTime);
             yield return null;
         }

@@ -194,7 +194,7 @@ public class PlayerDataSerializable : DataBase
         return "Firstname: " + this.FirstName + ";"
             + " Lastname: " + this.LastName + ";"
             + " Email: " + this.PlayerId + ";"
-            + " Password: " + this.PlayerPassword + ";"
+            + " Password: ***;"
             + " FacebookID: " + this.FacebookId + ";";
     }
 }

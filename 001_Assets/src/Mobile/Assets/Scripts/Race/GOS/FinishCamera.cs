@@ -12,7 +12,7 @@ public class FinishCamera : MonoBehaviour {
     float FadeSpeed;
 	void Awake () {
 		gameObject.SetActive (false);
-		this.FadeSpeed = 0.005f;
+		this.FadeSpeed = 0.3f;
 	    this.FadePanel = GameObject.Find(RACE_CANVAS_NAME).transform.FindChild(FADE_PANEL_NAME).gameObject;
         this.FadePanel.SetActive(false);
 		//store initial camera position and rotation
@@ -48,15 +48,15 @@ public class FinishCamera : MonoBehaviour {
             while (FadePanel.GetComponent<Image>().color.a < 1)
             {
 
-                FadePanel.GetComponent<Image>().color = new Color(FadePanel.GetComponent<Image>().color.r, FadePanel.GetComponent<Image>().color.g, FadePanel.GetComponent<Image>().color.b, FadePanel.GetComponent<Image>().color.a + Time.fixedTime * FadeSpeed);
+                FadePanel.GetComponent<Image>().color = new Color(FadePanel.GetComponent<Image>().color.r, FadePanel.GetComponent<Image>().color.g, FadePanel.GetComponent<Image>().color.b, FadePanel.GetComponent<Image>().color.a + Time.deltaTime * FadeSpeed);
                 yield return null;
             }
             FadePanel.GetComponent<Image>().color = Color.white;
 
-            FadeSpeed = 0.008f;
+            FadeSpeed = 0.48f;
             while (FadePanel.GetComponent<Image>().color.a > 0)
             {
-                FadePanel.GetComponent<Image>().color = new Color(FadePanel.GetComponent<Image>().color.r, FadePanel.GetComponent<Image>().color.g, FadePanel.GetComponent<Image>().color.b, FadePanel.GetComponent<Image>().color.a - Time.fixedTime * FadeSpeed);
+                FadePanel.GetComponent<Image>().color = new Color(FadePanel.GetComponent<Image>().color.r, FadePanel.GetComponent<Image>().color.g, FadePanel.GetComponent<Image>().color.b, FadePanel.GetComponent<Image>().color.a - Time.deltaTime * FadeSpeed);
                 yield return null;
             }
 
