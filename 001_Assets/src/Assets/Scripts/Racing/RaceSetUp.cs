@@ -71,6 +71,13 @@ public class RaceSetUp : MonoBehaviour
         LapCounter.Initalize(Vehicles.ToArray(), CurrentRace.Drivers.ToArray(), raceData.Checkpoints);
         Resources.UnloadUnusedAssets();
 
+
+        if (raceData.FinishCamera != null)
+        {
+            GameControls.Script.TurnOffCameras();
+            raceData.FinishCamera.GetComponent<FinishCamera>().PlayAnimations();
+        }
+        
         RaceHUD.Script.DisplayControls(GameProperties.GUIControls);
         FindObjectOfType<RaceHUD>().ShowLoadingPanel(false);
 
