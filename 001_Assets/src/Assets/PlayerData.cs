@@ -216,9 +216,10 @@ public static class PlayerData
 			DateTime then = DateTime.FromFileTimeUtc (playerData.FuelRefilledTimestamp);
 			DateTime now = DateTime.UtcNow;
 			if (now - then > REFUEL_TIME) {
-				playerData.FuelBars += (1 / playerData.MaxFuelBars) + 1;
+				int bars = (int)((now - then).Ticks / REFUEL_TIME.Ticks);
+				playerData.FuelBars += bars;
 				playerData.FuelBars = Mathf.Clamp (playerData.FuelBars, 0, playerData.MaxFuelBars);
-				playerData.FuelRefilledTimestamp = now.ToFileTimeUtc ();
+				playerData.FuelRefilledTimestamp = then.AddTicks (bars * REFUEL_TIME.Ticks).ToFileTimeUtc ();
 				SavePlayerData ();
 			}
 			return playerData.FuelBars;
@@ -739,11 +740,13 @@ public static class PlayerData
 
 	private static bool savePlayerDataAgain = false;
 	private static bool savePlayerDataInProgress = false;
+	private static Action savePlayerDataAgainCallback = null;
 
 	public static void SavePlayerData (Action callback = null)
 	{
 		if (savePlayerDataInProgress) {
 			savePlayerDataAgain = true;
+			savePlayerDataAgainCallback += callback;
 		} else {
 			DoSavePlayerData (callback);
 		}
@@ -757,6 +760,7 @@ public static class PlayerData
 		}
 	
 		if (!Networking.ConnectionManager.UserId.Contains ("@") || storage.GetItem () == null || Networking.ConnectionManager.UserId != storage.GetItem ().PlayerId) {
+			savePlayerDataInProgress = false;
 			if (callback != null) {
 				callback ();
 			}
@@ -767,6 +771,8 @@ public static class PlayerData
 		Action innerCallback = () => {
 			if (savePlayerDataAgain) {
 				savePlayerDataAgain = false;
+				callback += savePlayerDataAgainCallback;
+				savePlayerDataAgainCallback = null;
 				DoSavePlayerData(callback);
 			} else {
 				savePlayerDataInProgress = false;
