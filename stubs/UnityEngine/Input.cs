@@ -9,6 +9,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static bool GetKey(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static float GetAxis(string axisName) { return 0f; }
 		public static string[] GetJoystickNames() { return new string[0]; }
 		public static Touch[] touches { get { return new Touch[0]; } }

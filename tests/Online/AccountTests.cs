@@ -51,6 +51,8 @@ namespace Tests.Online
             Assert.Equal(UserManagerStatus.UserNotFound, IsRegistered("anna"));
             Assert.Equal(UserManagerStatus.UserNotFound, Login("carl@race.com", "secret").Status);
             Assert.Equal(UserManagerStatus.Error, Login("anna", "secret").Status);
+            PlayerPrefs.SetString("UserId", "bob@race.com");
+            Assert.Equal(UserManagerStatus.UserNotFound, IsRegistered("carl@race.com"));
         }
 
         [Fact]

@@ -89,13 +89,14 @@ namespace Tests.Online
             {
                 bob.Store(Request("bob", "anna", FriendRequestStatus.Sent));
                 bob.Store(Request("anna", "carl", FriendRequestStatus.Accepted));
+                bob.Store(Request("anna", "dave", FriendRequestStatus.Accepted));
                 bob.Store(new PlayerDataSerializable { PlayerId = "carl", FirstName = "Carl", LastName = "Doe" });
 
                 StartGame("anna");
 
                 Assert.Equal("Friend request from Bob", Notification(NotificationType.FrindRequest).Message);
                 Assert.Equal("Carl Doe has accepted your friend request", Notification(NotificationType.Message).Message);
-                Assert.Equal(new[] { "carl" }, PlayerData.FriendIds);
+                Assert.Equal(new[] { "carl", "dave" }, PlayerData.FriendIds);
                 Until(() => Items<FriendRequest>().Count == 1);
             }
         }
@@ -113,6 +114,7 @@ namespace Tests.Online
                 var online = Call<List<PlayerStatus>>(cb => FriendManager.Instance.GetOnlineFriends(null, cb));
                 Assert.Equal("Bob", online.Single().Name);
                 Assert.Empty(Call<List<PlayerStatus>>(cb => FriendManager.Instance.GetOnlineFriends(new ServerlessBackend.Search.Pagination(1, 1), cb)));
+                Assert.Empty(Call<List<PlayerStatus>>(cb => FriendManager.Instance.GetOnlineFriends(new ServerlessBackend.Search.Pagination(2, 1), cb)));
                 Assert.Equal(new[] { "bob" }, Call<List<string>>(FriendManager.Instance.GetOnlineFriendIds));
                 Assert.Equal(1, Call<int>(FriendManager.Instance.GetFriendsOnlineCount));
             }

@@ -16,6 +16,20 @@ namespace Tests.Online
             return model;
         }
 
+        /// <summary>Runs the steps with the player's clock in the given time zone.</summary>
+        static void InZone(string zone, Action steps)
+        {
+            var tz = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+            try { steps(); }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", tz);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
         [Fact]
         public void TodaysEventIsJoinedAndItsScoresAddUp()
         {
@@ -24,6 +38,7 @@ namespace Tests.Online
                 StartGame("anna");
                 LoadPlayer();
 
+                Assert.True(Call<bool>(cb => LiveEventManager.CreateLiveEvent(Event(DateTime.Now.AddDays(-3)), cb)));
                 Assert.True(Call<bool>(cb => LiveEventManager.CreateLiveEvent(Event(DateTime.Now), cb)));
                 var next = Call<LiveEvent>(LiveEventManager.GetNextLiveEvent);
                 Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), next.Date);
@@ -42,7 +57,21 @@ namespace Tests.Online
                 var scores = Call<List<LiveEventResult>>(cb => LiveEventManager.GetLastLiveEventScores(0, 10, cb));
                 Assert.Equal(new[] { "bob", "anna" }, scores.Select(s => s.PlayerId));
                 Assert.Equal(new[] { 20, 15 }, scores.Select(s => s.Points));
+
+                Assert.False(Call<bool>(cb => { LiveEventManager.SaveLiveEventResult(5, cb); ConnectionManager.Disconnect(); }));
             }
+        }
+
+        [Fact]
+        public void TodaysEventIsNextWhereverThePlayerIs()
+        {
+            StartGame("anna");
+            InZone(DateTime.UtcNow.Hour < 12 ? "Etc/GMT+12" : "Etc/GMT-12", () =>
+            {
+                Assert.True(Call<bool>(cb => LiveEventManager.CreateLiveEvent(Event(DateTime.Now.AddDays(-1)), cb)));
+                Assert.True(Call<bool>(cb => LiveEventManager.CreateLiveEvent(Event(DateTime.Now), cb)));
+                Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), Call<LiveEvent>(LiveEventManager.GetNextLiveEvent)?.Date);
+            });
         }
 
         [Fact]
@@ -52,9 +81,10 @@ namespace Tests.Online
             {
                 StartGame("anna");
                 LoadPlayer();
+                CreateRoom(bob, "full", 12, SessionType.LiveEvent, 1, 2, "3", Now, 1);
                 CreateRoom(bob, "event", 13, SessionType.LiveEvent, 1, 2, "3", Now);
 
-                Assert.True(Call<bool>(cb => LiveEventManager.JoinLiveEvent(Event(DateTime.Now), cb)));
+                InZone("America/New_York", () => Assert.True(Call<bool>(cb => LiveEventManager.JoinLiveEvent(Event(DateTime.Now), cb))));
                 Assert.Equal(new[] { "bob", "anna" }, RoomUsers("event"));
             }
         }

@@ -65,7 +65,7 @@ namespace Tests.Online
         protected static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); } }
 
         /// <summary>Creates a room as the game's SessionManager describes its games.</summary>
-        protected static void CreateRoom(SecondUser host, string name, int gameId, SessionType type, int region, int division, string tracks, long hostTime)
+        protected static void CreateRoom(SecondUser host, string name, int gameId, SessionType type, int region, int division, string tracks, long hostTime, int maxUsers = 8)
         {
             const string k = "CreateGameModelSerializable.";
             var game = new JObject
@@ -74,7 +74,7 @@ namespace Tests.Online
                 [k + "Tracks"] = tracks, [k + "HostTime"] = hostTime, [k + "GameType"] = 0, [k + "SessionType"] = (int)type, [k + "Penalties"] = true,
                 ["Public"] = "Networking.SessionManager+CreateGameModelSerializable", ["Private"] = "Networking.SessionManager+RoomPrivateProperties"
             };
-            var room = new JObject { ["Name"] = name, ["MaxUsers"] = 8, ["IsVisible"] = true, ["PublicProperties"] = game, ["PrivateProperties"] = new JObject() };
+            var room = new JObject { ["Name"] = name, ["MaxUsers"] = maxUsers, ["IsVisible"] = true, ["PublicProperties"] = game, ["PrivateProperties"] = new JObject() };
             Assert.True((bool)host.Call("createRoom", room.ToString())["Success"]);
         }
 

@@ -41,6 +41,12 @@ namespace Tests.Online
 
                 var annaRacer = BroadcastTo(bob, "anna", Broadcast, PlayerData_);
                 Assert.Equal(Vehicle.VehicleModel.F1_Ferrari_2015, JSON.Deserialize<OnlineRacer>((string)annaRacer[3][1]).Vehicle.Model);
+                using (var carl = Player("carl", "Carl"))
+                {
+                    carl.Call("joinRoom", "lobby");
+                    carl.Call("BroadcastReliable", "lobby", new JArray(PlayerData_, JSON.Serialize(new OnlineRacer { UserId = "carl", Name = "Carl" })));
+                    carl.Call("leaveRoom", "lobby");
+                }
                 var bobRacer = new OnlineRacer { UserId = "bob", Name = "Bob", Vehicle = new VehicleSerializableData(Vehicle.VehicleModel.F1_Dallara_2015) };
                 bob.Call("BroadcastReliable", "lobby", new JArray(PlayerData_, JSON.Serialize(bobRacer)));
                 Assert.True(Engine.RunUntil(() => RaceSetUp.CurrentRace != null, 15));
@@ -53,7 +59,8 @@ namespace Tests.Online
                 Assert.True(countdown.Count > 3 && countdown.Last() == 0 && countdown[1] > countdown[2]);
 
                 bool ready = false;
-                Session.UserReady(() => ready = true, null);
+                object results = null;
+                Session.UserReady(() => ready = true, r => results = r);
                 BroadcastTo(bob, "anna", Broadcast, Ready);
                 Assert.False(ready);
                 bob.Call("BroadcastReliable", "lobby", new JArray(Ready, 0));
@@ -62,6 +69,7 @@ namespace Tests.Online
                 Session.FinishRace(61.5f);
                 bob.Call("BroadcastReliable", "lobby", new JArray(Time_, 70.25));
                 Until(() => countdown.Last() > 5);
+                Assert.Equal(new[] { "anna", "bob" }, ((List<PlayerResult>)results).Select(r => r.UserId).OrderBy(i => i));
                 Assert.Equal(new[] { (RaceTrack)5 }, Session.GetRemainingRaces());
 
                 Session.ResetState();
@@ -137,6 +145,20 @@ namespace Tests.Online
 
             Assert.False(answered);
             Assert.Null(RoomProperties(n => true));
+        }
+
+        [Fact]
+        public void FailedSearchAnswersOnce()
+        {
+            StartGame("anna");
+            LoadPlayer();
+            ConnectionManager.Disconnect();
+            var answers = new List<bool>();
+
+            Session.JoinPublicGame(1, 2, 3, answers.Add);
+            Wait(4);
+
+            Assert.Equal(new[] { false }, answers);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Networking
 					FriendManager.DeleteAllUserRequests();
 				}
 			}
-			if (Input.GetKey(KeyCode.U))
+			if (Input.GetKeyDown(KeyCode.U))
 			{
 				if (Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl))
 				{

@@ -27,7 +27,7 @@ namespace Networking
 		{
 			DateTime? result = null;
 			DateTime dateResult;
-			if (string.IsNullOrEmpty(Date) == false && DateTime.TryParseExact(Date, DateFormat, null, System.Globalization.DateTimeStyles.AssumeUniversal, out dateResult))
+			if (string.IsNullOrEmpty(Date) == false && DateTime.TryParseExact(Date, DateFormat, null, System.Globalization.DateTimeStyles.AssumeLocal, out dateResult))
 			{
 				result = dateResult;
 			}

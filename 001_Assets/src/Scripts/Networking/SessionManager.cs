@@ -215,8 +215,8 @@ namespace Networking
 					{
 						var tracks = result.PublicProperties.GetTracks();
 
-						if (model.SessionType == SessionType.LiveEvent ||
-							(result.MaxUsers != result.CurrentUsers &&
+						if (result.MaxUsers != result.CurrentUsers &&
+							(model.SessionType == SessionType.LiveEvent ||
 								((model.SessionType != SessionType.LiveEvent && tracks.Contains(model.Track)) ||
 								 SearchScopeAllowsJoin(model, publicGameScope, result))))
 						{
@@ -245,6 +245,7 @@ namespace Networking
 				{
 					Debug.LogError("Did not get room result");
 					onGameFound(false);
+					return;
 				}
 
 				if (didNotJoinAnyRooms)
@@ -436,7 +437,7 @@ namespace Networking
 
 			if (room != null && room.Users.Count > 1)
 			{
-				while (room != null && room.Users.Count != racers.Count)
+				while (room != null && room.Users.Count != racers.Count(t => room.Users.Contains(t.UserId)))
 					yield return null;
 
 				if(phase != GamePhase.InGame)

@@ -38,7 +38,7 @@ namespace Networking
 			var eventData = new Data<LiveEvent>();
 			var queryBuilder = eventData.GetQueryBuilder();
 			LiveEvent newEvent = new LiveEvent();
-			newEvent.SetDate(DateTime.UtcNow);
+			newEvent.SetDate(DateTime.Now);
 			queryBuilder
 				.AddCriterion(t => t.Date, SearchOp.GreaterOrEqual, newEvent.Date)
 				.AddSorting(t => t.Date, SortOrder.Ascending)
@@ -93,6 +93,7 @@ namespace Networking
 			var eventQueryBuilder = eventData.GetQueryBuilder();
 			eventQueryBuilder.AddPagination(new Pagination(0, 1));
 			eventQueryBuilder.AddCriterion(t => t.Date, SearchOp.LessOrEqual, new LiveEvent().Date);
+			eventQueryBuilder.AddSorting(t => t.Date, SortOrder.Descending);
 			Coroutiner.RunCoroutine(
 				new System.Collections.IEnumerator[]
 				{
@@ -140,7 +141,7 @@ namespace Networking
 				eventData.Find(queryBuilder, true),
 				() =>
 				{
-					var result = new Data<LiveEventResult>();
+					Data<LiveEventResult> result = null;
 					if (eventData.LastOpResult.Success)
 					{
 						result = eventData.Result.FirstOrDefault();

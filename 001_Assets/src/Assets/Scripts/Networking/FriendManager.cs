@@ -69,8 +69,7 @@ namespace Networking
                 {
                     PlayerData.AddFriend(request.GetItem().ToUserId);
                     this.NotifyUserFriendRequest(request.GetItem().ToUserId, ConnectionManager.UserId, FriendNotificationType.FriendRequestAccepted);
-                    this.DeleteAllRequests(requestsFromSelf);
-                    break;
+                    this.DeleteAllRequests(new List<Data<FriendRequest>> { request });
                 }
             }
         }
@@ -107,12 +106,6 @@ namespace Networking
             var statuses = new List<PlayerStatus>();
             var friendIds = PlayerData.FriendIds;
             
-            if (friendIds.Count == 0)
-            {
-                callback(statuses);
-                return;
-            }
-            
             int responsesReceived = 0;
 
             if (pagination != null)
@@ -121,6 +114,12 @@ namespace Networking
                 pagination.PerPage = pagination.PerPage <= 0 ? 1 : pagination.PerPage;
 
                 friendIds = friendIds.Skip(pagination.Page * pagination.PerPage).Take(pagination.PerPage).ToList();
+            }
+            
+            if (friendIds.Count == 0)
+            {
+                callback(statuses);
+                return;
             }
 
             foreach (var friendId in friendIds)
@@ -362,8 +361,10 @@ namespace Networking
 
         IEnumerator DoConfirmFriendRequest(string userId)
         {
-            this.DeleteAllRequests(ConnectionManager.UserId, userId);
-            this.DeleteAllRequests(userId, ConnectionManager.UserId);
+            List<Data<FriendRequest>> requests = new List<Data<FriendRequest>>();
+            yield return this.client.StartCoroutine(this.GetAllFriendRequests(ConnectionManager.UserId, userId, FriendRequestStatus.Any, requests));
+            yield return this.client.StartCoroutine(this.GetAllFriendRequests(userId, ConnectionManager.UserId, FriendRequestStatus.Any, requests));
+            this.DeleteAllRequests(requests);
 
             Data<FriendRequest> data = new Data<FriendRequest>();
                 data.SetItem(new FriendRequest()

@@ -36,6 +36,8 @@ public static class Session
         manager.UserReady(ready, delegate(List<PlayerResult> list, bool allRacesFinished)
         {
             UnityEngine.Debug.Log("all players finished, allRacesFinished: " + allRacesFinished);
+            if (p2 != null)
+                p2(list);
         });
     }
 

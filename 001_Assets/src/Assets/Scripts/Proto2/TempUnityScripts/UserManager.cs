@@ -16,7 +16,7 @@ static public class UserManager {
 		
 		UserManagerResult userData = new UserManagerResult(playerData, UserManagerStatus.None, false);
 		
-		if (SBInit.GetUserId().Contains("@")) {
+		if (SBInit.GetUserId().Contains("@") && SBInit.GetUserId().Equals(playerData.PlayerId, StringComparison.OrdinalIgnoreCase)) {
 			userData.Status = UserManagerStatus.UserFound;
 			callback(userData);
 			return;
@@ -74,6 +74,9 @@ static public class UserManager {
 					encData.Save(),
 					() => {
 						result.PlayerData = playerData;
+						if (!encData.LastOpResult.Success) {
+							result.Status = UserManagerStatus.Error;
+						}
 						callback(result);
 					});
 				break;
