@@ -268,7 +268,7 @@ public class Menu : MonoBehaviour
             clone.transform.localScale = Vector3.one;
 
             //set Player name
-            clone.transform.FindChild("PlayerName").GetComponent<Text>().text = player.Name.ToUpper();
+            clone.transform.FindChild("PlayerName").GetComponent<Text>().text = player.Name?.ToUpper();
 
             //set player image
             if (player.Image != null && player.Image.Length > 0)
@@ -293,7 +293,7 @@ public class Menu : MonoBehaviour
             clone.transform.FindChild("PlayerStatus").GetComponent<Image>().color = colorPlayerStatus;
 
             //set profile button
-            clone.transform.FindChild("ButtonInfo").gameObject.SetActive(clone.name != "UserId 0");
+            clone.transform.FindChild("ButtonInfo").gameObject.SetActive(!player.UserId.Contains("DummyUser"));
 
             clone.gameObject.SetActive(true);
             ctr++;
@@ -354,7 +354,7 @@ public class Menu : MonoBehaviour
         height = result.Count * height;
         list.GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);
 
-        var id = 1;
+        var id = 1 + itemsPerPage * currentPage;
         foreach (var player in result)
         {
             //create GameObject instance

@@ -30,7 +30,7 @@ namespace Tests.Screens
             foreach (var button in new[] { "ButtonJoin", "ButtonCreate", "ButtonSearchSession", "ButtonCreateSession" })
                 At(online.CreateRacePanel, button);
             At(online.ButtonLiveEvent, "Text/Details", typeof(Text));
-            foreach (var table in new[] { online.LiveEventTable, online.WorldRankingFullTable, online.CountryRankingFullTable, online.FriendRankingFullTable })
+            foreach (var table in new[] { online.LiveEventTable, online.WorldRankingTable, online.WorldRankingFullTable, online.CountryRankingFullTable, online.FriendRankingFullTable })
             {
                 At(table, "LoadingText");
                 At(table, "List", typeof(RectTransform));
@@ -52,6 +52,8 @@ namespace Tests.Screens
             Until(() => names(online.CountryRankingFullTable) == "1B X 2C X");
             online.FriendRankingDetailsClick();
             Until(() => names(online.FriendRankingFullTable) == "1C X 2A X");
+            online.ButtonPreviousPanel();
+            Until(() => names(online.WorldRankingTable) == "1B X 2C X 3A X");
             online.WorldRankingNextPageClick();
             Assert.Equal("Page 2", Text(online.WorldRankingPageText));
             Until(() => !online.WorldRankingFullTable.transform.Find("LoadingText").gameObject.activeSelf);
@@ -63,6 +65,8 @@ namespace Tests.Screens
             online.OnRegionValueChanged();
             Assert.Equal(new[] { "DIVISION" }.Concat(TrackData.Script.GetDivisions(1).Select(d => d.Name.ToUpper())), online.DropdownDivision.GetComponent<Dropdown>().options.Select(o => o.text));
             Assert.Equal(1, online.Region);
+            Call(online, "IsDataCorrect");
+            Assert.Contains(TrackData.Script.GetTracks(1, online.Division), t => (int)t.Track == online.SelectedTrack);
 
             PlayerData.IsAdmin = true;
             Func<GameObject, Dropdown> pick = go => go.GetComponent<Dropdown>() ?? go.AddComponent<Dropdown>();
@@ -98,6 +102,42 @@ namespace Tests.Screens
             Until(() => !Networking.ConnectionManager.IsConnected);
             Show(Load<MultiplayerMenu>("MultiplayerMenu")).GlobalClick();
             Assert.Equal("Failed to connect to game server, please check your Internet connection!", LastMessage());
+        }
+
+        [Fact]
+        public void PrivateGameKeepsTheAdminAndInvitesOnlyFriends()
+        {
+            StartGame();
+            PlayerData.CreateDriver("ANN", "LEE", "Canada", "7", null);
+            PlayerData.SelectVehicleModel(Vehicle.VehicleModel.F1_Dallara_2015);
+            Store(new PlayerDataSerializable { PlayerId = "bob", FirstName = "BOB", LastName = "X" });
+            Menu.MultiplayerType = MultiplayerPartyType.Private;
+            Session.SetCreateGame(1, 2, 13);
+            var matching = Load<MatchingMenu>("OnlineMatchingMenu");
+            foreach (var child in new[] { "PlayerName", "PlayerImage", "PlayerStatus", "ButtonInfo" })
+                At(matching.PlayerItem, child);
+            matching.RaceTrackButton.AddComponent<Button>();
+            At(matching.RaceTrackButton, "ActionIcon");
+            At(matching.RaceTrackButton, "TrackName");
+            At(matching.gameObject, "LockPanel");
+            At(matching.DriverInfoPanel, "MainPanel");
+            At(matching.DriverInfoPanel, "YesNoBox");
+            At(matching.transform.parent.gameObject, "TopBar/LoginPanel").SetActive(false); // a closed popup: its Menu.Start would reset the party type
+            Show(matching);
+
+            Func<string> rows = () => string.Join(" ", matching.PlayersList.transform.Cast<Transform>().Select(r => r.name.Replace("UserId ", "")));
+            string party = PlayerData.playerData.PlayerId + " bob DummyUser0";
+            matching.InviteFriendClick(new GameObject("UserId bob"));
+            Until(() => rows() == party);
+            matching.ChangeNumberOfPlayers(2);
+            Assert.Equal(party, rows());
+            using (var placeholder = new Tests.Library.SecondUser(Server, "DummyUser0"))
+            {
+                matching.CreateGame_Click();
+                Until(() => matching.JoinPanel.activeSelf);
+                Assert.False(Engine.RunUntil(() => placeholder.Messages.Any(), 1));
+            }
+            Assert.Empty(Exceptions);
         }
     }
 }

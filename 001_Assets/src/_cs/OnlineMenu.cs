@@ -348,8 +348,8 @@ public class OnlineMenu : Menu
                 previousPanel = OnlineMenuPanel.RankingPanelMain;
                 ShowPanel(OnlineMenuPanel.RankingPanelExpanded);
                 ClearList(WorldRankingTable2.transform.FindChild("List").gameObject);
-                query.AddSorting<int>(Expression.Lambda<Func<PlayerDataSerializable, int>>(Expression.Property(t, typeof(PlayerDataSerializable).GetMethod("get_FuelBars")),
-                  t), SortOrder.Ascending);
+                query.AddSorting<ulong>(Expression.Lambda<Func<PlayerDataSerializable, ulong>>(Expression.Property(t, typeof(PlayerDataSerializable).GetMethod("get_Experience")),
+                  t), SortOrder.Descending);
                 query.AddPagination(new Pagination(0, 10));
                 WorldRankingTable2.transform.FindChild("LoadingText").gameObject.SetActive(true);
                 Coroutiner.RunCoroutine(users.Find(query), () =>
@@ -367,8 +367,8 @@ public class OnlineMenu : Menu
                 previousPanel = OnlineMenuPanel.MainPanel;
                 ShowPanel(OnlineMenuPanel.RankingPanelMain);
                 ClearList(WorldRankingTable.transform.FindChild("List").gameObject);
-                query.AddSorting<int>(Expression.Lambda<Func<PlayerDataSerializable, int>>(Expression.Property(y, typeof(PlayerDataSerializable).GetMethod("get_FuelBars")),
-                 y), SortOrder.Ascending);
+                query.AddSorting<ulong>(Expression.Lambda<Func<PlayerDataSerializable, ulong>>(Expression.Property(y, typeof(PlayerDataSerializable).GetMethod("get_Experience")),
+                 y), SortOrder.Descending);
                 query.AddPagination(new Pagination(0, 10));
                 WorldRankingTable.transform.FindChild("LoadingText").gameObject.SetActive(true);
                 Coroutiner.RunCoroutine(users.Find(query), () =>
@@ -676,6 +676,7 @@ public class OnlineMenu : Menu
                 }
                 else
                 {
+                    DialogBox.CloseCurrentDialog();
                     DialogBox.ShowOneButtonDialog("Notification",
                         "Live event not found.",
                         null, "OK");
@@ -770,6 +771,7 @@ public class OnlineMenu : Menu
         if (PlayerData.IsAdmin)
         {
             IsLiveEvent = true;
+            previousPanel = OnlineMenuPanel.MainPanel;
             ShowPanel(OnlineMenuPanel.SelectionPanel);
             PopulateRegions();
             PopulateDivisions(-1);
@@ -826,7 +828,8 @@ public class OnlineMenu : Menu
 
         if (SelectedTrack < 0)
         {
-            SelectedTrack = Random.Range(0, TrackData.Script.GetTracks(Region, Division).Count);
+            var tracks = TrackData.Script.GetTracks(Region, Division);
+            SelectedTrack = (int)tracks[Random.Range(0, tracks.Count)].Track;
         }
 
         if (IsLiveEvent)

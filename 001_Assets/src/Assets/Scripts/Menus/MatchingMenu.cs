@@ -251,6 +251,7 @@ public class MatchingMenu : Menu
                 }
                 else
                 {
+                    PlayerData.Fuel++;
                     DialogBox.ShowOneButtonDialog("Notification", "Unable to create game!", null, "OK");
                 }            
             });
@@ -260,7 +261,7 @@ public class MatchingMenu : Menu
             List<string> players = new List<string>();
             foreach (PlayerStatus status in privatePartyPlayers)
             {
-                if (status.UserId != "0" && status.UserId != PlayerData.playerData.PlayerId)
+                if (!status.UserId.Contains("DummyUser") && status.UserId != PlayerData.playerData.PlayerId)
                 {
                     players.Add(status.UserId);
                 }
@@ -279,11 +280,12 @@ public class MatchingMenu : Menu
                 }
                 else
                 {
+                    PlayerData.Fuel++;
                     DialogBox.ShowOneButtonDialog("Notification", "Unable to create game!", null, "OK");
                 }                
             });
 
-            Destroy(PlayersList.transform.FindChild("UserId 0").gameObject);
+            Destroy(PlayersList.transform.FindChild("UserId DummyUser" + 0).gameObject);
         }
     }
 
@@ -404,6 +406,11 @@ public class MatchingMenu : Menu
                     FriendsScroll.GetComponent<Scrollbar>().value = 1;
                     FriendsTable.transform.FindChild("LoadingText").gameObject.SetActive(false);
                     FriendPageText.GetComponent<Text>().text = "Page " + (friendsPage + 1);
+                }
+                else
+                {
+                    FriendsTable.transform.FindChild("LoadingText").gameObject.SetActive(false);
+                    DialogBox.ShowOneButtonDialog("Notification", "Unable to load friends!", null, "OK");
                 }
             });            
         });
@@ -534,7 +541,7 @@ public class MatchingMenu : Menu
             for (int i = 0; i < Session.NumberOfPlayers - 1; i++)
             {
                 myStatus = new PlayerStatus();
-                myStatus.UserId = "0";
+                myStatus.UserId = "DummyUser" + i;
                 myStatus.Name = "PLAYER NAME";
                 myStatus.Status = false;
                 myStatus.Image = null;
@@ -545,9 +552,10 @@ public class MatchingMenu : Menu
         }
         else
         {
-            privatePartyPlayers = privatePartyPlayers.Skip(privatePartyPlayers.Count - Session.NumberOfPlayers).Take(Session.NumberOfPlayers).ToList();
+            privatePartyPlayers = privatePartyPlayers.Take(Session.NumberOfPlayers).Concat(privatePartyPlayers.Skip(Math.Max(Session.NumberOfPlayers, privatePartyPlayers.Count - 1))).ToList();
             DrawList(PlayersList, PlayerItem, privatePartyPlayers);    
         }
+        PlayersCount.text = "Players: " + 1 + "/" + Session.NumberOfPlayers;
     }
 
     public void DrawFriendsList(GameObject list, GameObject item, int itemsPerPage, int currentPage, List<ServerlessBackend.Data.Data<PlayerDataSerializable>> players)
