@@ -84,6 +84,8 @@ namespace Tests.PlayerJobs
             var menu = StartCareerMenu();
             Assert.True(menu.TeamPanel.activeSelf);
             Assert.Equal("CAREER>TEAM NAME", menu.Location.GetComponent<Text>().text);
+            menu.BackClicked();
+            Assert.Equal("SoloMenu", Application.loadedLevelName);
 
             menu.TeamName.text = "";
             menu.CreateTeam_Click();

@@ -32,8 +32,11 @@ namespace Tests.PlayerJobs
             var backstage = Build<BackStageMenu>();
             Assert.Equal(3, PlayerData.Fuel);
             Assert.Equal("03:00", HelperFunctions.GetRefilTimeFromSeconds(PlayerData.FuleRefillTime));
+            backstage.StartRace_Click();
+            backstage.StartRace_Click();
+            Assert.Equal(3, PlayerData.Fuel);
             for (int i = 0; i < 3; i++)
-                backstage.StartRace_Click();
+                Build<BackStageMenu>().StartRace_Click();
             Assert.Equal(0, PlayerData.Fuel);
             Assert.Null(LastMessage());
             backstage.StartRace_Click();

@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -85,7 +88,7 @@ namespace Tests.Screens
         [Fact]
         public void HelpMailRefusesEmptyFieldsAndReportsAFailedSend()
         {
-            StartGame();
+            StartGame("ann@x.com");
             var home = LoadHome();
             var form = home.HelpPanel.transform.Find("Form");
             DialogBox.CloseCurrentDialog();
@@ -100,6 +103,20 @@ namespace Tests.Screens
 
             Until(() => LastMessage() == "Something went wrong. Please check your Internet connection and try again.");
             Assert.Equal(2, Shown().childCount);
+
+            // A mail server that answers nothing: the game runs on until it hangs up.
+            using (var smtp = new TcpListener(IPAddress.Loopback, 587))
+            {
+                smtp.Start();
+                DialogBox.CloseCurrentDialog();
+                home.SendMail_Click();
+                var clock = Stopwatch.StartNew();
+                Until(() => smtp.Pending());
+                Engine.Frame();
+                Assert.True(clock.Elapsed.TotalSeconds < 5, "the game froze for " + clock.Elapsed);
+                smtp.AcceptTcpClient().Close();
+                Until(() => LastMessage() == "Something went wrong. Please check your Internet connection and try again.");
+            }
             Assert.Empty(Exceptions);
         }
     }

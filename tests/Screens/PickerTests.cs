@@ -32,11 +32,12 @@ namespace Tests.Screens
             listener.SendMessage("OnVideoSuccess", "/videos/v.mp4");
             listener.SendMessage("OnContactSuccess", "Ann~1;2~a@x;b@x");
             listener.SendMessage("OnAllContactSuccess", "Ann^Bob~1^2;3~a@x^b@x");
+            listener.SendMessage("OnAllContactSuccess", "Ann^Bob^Bob~1^2^3~a@x^b@x^c@x");
             listener.SendMessage("OnCancel", "");
             listener.SendMessage("OnError", "denied");
 
             Assert.Equal(new[] { "select " + file + " RIGHT", "load RIGHT", "video /videos/v.mp4", "Ann 1,2 a@x,b@x",
-                "Ann,Bob 2,3 a@x", "cancel", "error denied" }, seen);
+                "Ann,Bob 2,3 a@x", "Ann,Bob,Bob 2,3 a@x", "cancel", "error denied" }, seen);
             Assert.Equal(5, loaded.width);
             Assert.Equal(3, loaded.height);
         }

@@ -55,11 +55,16 @@ namespace Tests.Screens
             tracks.ChooseSelectedRaceAndGoBack_Click();
             Assert.Equal(race.Track, RaceSetUp.CurrentRace.Track);
 
-            var backstage = Load<BackStageMenu>("BackStageMenu");
-            backstage.PlayerVehicle.GetComponent<Image>().sprite = new Sprite { name = "none" };
-            At(backstage.PlayerItem, "PlayerStatus", typeof(Image));
-            At(backstage.PlayerItem, "PlayerImage", typeof(Image));
-            At(backstage.PlayerItem, "PlayerName", typeof(Text)).transform.parent.gameObject.SetActive(false);
+            BackStageMenu LoadBackstage()
+            {
+                var menu = Load<BackStageMenu>("BackStageMenu");
+                menu.PlayerVehicle.GetComponent<Image>().sprite = new Sprite { name = "none" };
+                At(menu.PlayerItem, "PlayerStatus", typeof(Image));
+                At(menu.PlayerItem, "PlayerImage", typeof(Image));
+                At(menu.PlayerItem, "PlayerName", typeof(Text)).transform.parent.gameObject.SetActive(false);
+                return menu;
+            }
+            var backstage = LoadBackstage();
             var hard = Toggle(backstage.DifficultyToggleGroup, "Hard");
             var easy = Toggle(backstage.DifficultyToggleGroup, "Easy");
             var laps = Toggle(backstage.NumberOfLapsToggleGroup, "3");
@@ -86,6 +91,10 @@ namespace Tests.Screens
             backstage.CountdownToStart = 0.2f;
             Until(() => Application.loadedLevelName == TrackData.Script.GetSceneName(race.Track));
             Engine.Frame();
+
+            RaceSetUp.CurrentRace = null;
+            Show(LoadBackstage());
+            Assert.Equal(RaceTrack.LONGBEACH_GRAND_PRIX, RaceSetUp.CurrentRace.Track);
             Assert.Empty(Exceptions);
         }
     }

@@ -34,7 +34,7 @@ namespace Tests.Screens
             browser.ChoosePictureFromDevice_Click();
             Until(() => LastMessage() == "Profile picture changed successfully.");
 
-            Assert.Equal(new[] { 200, 150 }, new[] { PlayerData.PlayerImage.texture.width, PlayerData.PlayerImage.texture.height });
+            Assert.Equal(new[] { 200, 100 }, new[] { PlayerData.PlayerImage.texture.width, PlayerData.PlayerImage.texture.height });
             Assert.Same(PlayerData.PlayerImage, menu.PlayerPicture.GetComponent<Image>().sprite);
             var saved = new Texture2D(2, 2);
             Assert.True(saved.LoadImage(PlayerData.playerData.GetPlayerPucture(false)) && saved.width == 200);
@@ -131,7 +131,8 @@ namespace Tests.Screens
             notes.ReleaseNoteTittle.GetComponent<InputField>().text = "2.0";
             notes.RelaeseNoteDetails.GetComponent<InputField>().text = "Faster cars";
             notes.CreateReleaseNote_Click();
-            Until(() => notes.VersionsList.transform.childCount == 2 && Shown().childCount == 0);
+            Until(() => notes.VersionsList.transform.childCount == 2 && Shown().childCount == 1);
+            Assert.Equal("Release note successfully created.", LastMessage());
             Assert.Equal("Update: 2.0", Text(notes.VersionsList.transform.GetChild(0).gameObject, "Text"));
             lock (Server.World.Lock)
                 Assert.Equal(new[] { "0.9", "2.0" }, Server.World.Items("Networking.ReleaseNote").Select(i => (string)i.Item["Title"]));

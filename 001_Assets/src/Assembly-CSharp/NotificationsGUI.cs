@@ -32,7 +32,7 @@ public class NotificationsGUI : MonoBehaviour
     {
         if ( Indicator != null )
         {
-            if ( NotificationsData.Count > 0 )
+            if ( NotificationsData.Count > 0 && !NotificationsPanel.activeSelf )
             {
                 Indicator.SetActive( true );
             }

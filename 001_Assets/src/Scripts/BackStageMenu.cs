@@ -38,7 +38,7 @@ public class BackStageMenu : Menu
         if (RaceSetUp.CurrentRace == null)
         {
             RaceSetUp.CurrentRace = new RaceSetupData();
-            var firstTrack = PlayerData.GetUnlockedTracks().SingleOrDefault();
+            var firstTrack = PlayerData.GetUnlockedTracks().FirstOrDefault();
             RaceSetUp.CurrentRace.Track = firstTrack;
             RaceSetUp.CurrentRace.NumberOfLaps = 3;
             RaceSetUp.CurrentRace.NumberOfOpponents = TrackData.Script.Regions[RaceSetUp.CurrentRace.Region].Divisions[RaceSetUp.CurrentRace.Division].Drivers.Length;
@@ -166,7 +166,10 @@ public class BackStageMenu : Menu
         {
             case RaceSetupData.RaceType.CAREER:
             case RaceSetupData.RaceType.MULTYPLAYER:
-                proceed = PlayerData.SpendFuel();
+                if (startClicked)
+                    PlayerData.Fuel++; // the cancel gives back the fuel its start took
+                else
+                    proceed = PlayerData.SpendFuel();
                 break;
             case RaceSetupData.RaceType.INTRO:
             case RaceSetupData.RaceType.FASTLAP:

@@ -293,7 +293,10 @@ public class PickerEventListener : MonoBehaviour
         {
             List<string> number = new List<string>();
             number.AddRange(contactNumbers[i].Split(';'));
-            numbers.Add(contactNameList[i], number);
+            if (numbers.ContainsKey(contactNameList[i]))
+                numbers[contactNameList[i]].AddRange(number);
+            else
+                numbers.Add(contactNameList[i], number);
         }
 
         Dictionary<string, List<string>> emails = new Dictionary<string, List<string>>();
@@ -302,7 +305,10 @@ public class PickerEventListener : MonoBehaviour
         {
             List<string> email = new List<string>();
             email.AddRange(contactEmails[i].Split(';'));
-            emails.Add(contactNameList[i], email);
+            if (emails.ContainsKey(contactNameList[i]))
+                emails[contactNameList[i]].AddRange(email);
+            else
+                emails.Add(contactNameList[i], email);
         }
 
         if (onAllContactInvoker != null)

@@ -256,7 +256,10 @@ public class CareerMenu : Menu
                 ButtonCreateLicence.SetActive(false);
                 break;
             default:
-                ShowPanel(Panel.MAIN);
+                if (PlayerData.SelectedRegion < 0)
+                    LoadLevel("SoloMenu");
+                else
+                    ShowPanel(Panel.MAIN);
                 ButtonCreateLicence.SetActive(false);
                 break;
 		}
@@ -300,6 +303,8 @@ public class CareerMenu : Menu
 
 	private IEnumerator StartIntroRace ()
 	{
+		// The licence may have been created since Start set up the race: the player's entry takes its name and nationality
+		SetupIntroRace ();
 		FadePanel.SetActive (true);
 		while (FadePanel.GetComponent<Image>().color.a < 1)
 		{
@@ -307,7 +312,7 @@ public class CareerMenu : Menu
 					FadePanel.GetComponent<Image>().color.r,
 				    FadePanel.GetComponent<Image>().color.g,
 				    FadePanel.GetComponent<Image>().color.b,
-					FadePanel.GetComponent<Image>().color.a + (Time.fixedTime * FadeSpeed));
+					FadePanel.GetComponent<Image>().color.a + (Time.deltaTime * FadeSpeed));
 			yield return null;
 		}
 		LoadLevel(TrackData.Script.GetSceneName(RaceTrack.LONGBEACH_GRAND_PRIX));

@@ -50,9 +50,9 @@ public class ReleaseNotesGUI : MonoBehaviour {
         ClearList(VersionsList); 
         ReleaseNotesManager.GetAllReleaseNotes((List<ReleaseNote> releaseNotes) => {
 
+            DialogBox.CloseCurrentDialog();
             if (releaseNotes.Count > 0)
             {
-                DialogBox.CloseCurrentDialog();
                 releaseNotes.Reverse();
                 foreach (ReleaseNote item in releaseNotes)
                 {
@@ -115,9 +115,8 @@ public class ReleaseNotesGUI : MonoBehaviour {
             {
                 DialogBox.ShowOneButtonDialog("Warning", "Something went wrong. Please check your Internet connection and try again.", null, "OK");
             }
+            ShowMainPanel();
         });
-
-        ShowMainPanel();       
     }
 
     public void ClearList(GameObject list)

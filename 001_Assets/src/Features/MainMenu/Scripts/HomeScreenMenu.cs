@@ -324,10 +324,20 @@ public class HomeScreenMenu : Menu {
         ServicePointManager.ServerCertificateValidationCallback = (s, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
 
         bool result;
+        var from = PlayerData.Id;
+        var send = System.Threading.Tasks.Task.Run(async () =>
+        {
+            using (MailMessage mail = new MailMessage(from, "support@studio.example", "Formula Career inqiry: " + tittle, message))
+                await client.SendMailAsync(mail);
+        });
+        // The mail goes out in the background; the game runs on until it is sent or has failed
+        while (!send.IsCompleted)
+            yield return null;
+        client.Dispose();
+
         try
         {
-            MailMessage mail = new MailMessage(PlayerData.Id, "support@studio.example", "Formula Career inqiry: " + tittle, message);
-            client.Send(mail);
+            send.GetAwaiter().GetResult();
             result = true;
 
             DialogBox.CloseCurrentDialog();

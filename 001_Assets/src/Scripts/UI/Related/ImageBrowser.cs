@@ -25,6 +25,14 @@ public class ImageBrowser : MonoBehaviour
         PickerEventListener.onCancel += OnCancel;
     }
 
+    void OnDestroy()
+    {
+        PickerEventListener.onImageSelect -= OnImageSelect;
+        PickerEventListener.onImageLoad -= OnImageLoad;
+        PickerEventListener.onError -= OnError;
+        PickerEventListener.onCancel -= OnCancel;
+    }
+
     void Start()
     {
         target = null;
@@ -39,7 +47,7 @@ public class ImageBrowser : MonoBehaviour
 
     void Update() { }
 
-    void OnEnabled()
+    void OnEnable()
     {
         gameObject.transform.FindChild("Main").gameObject.SetActive(true);
         gameObject.transform.FindChild("ChoosePicture").gameObject.SetActive(false);
@@ -62,6 +70,12 @@ public class ImageBrowser : MonoBehaviour
 
     void OnImageLoad(string imagePath, Texture2D tex, ImageOrientation orientation)
     {
+        // The picture could not be read or decoded: report a failure, not the previous picture
+        if (Status == ImageBrowserStatus.Error)
+        {
+            OnError(imagePath);
+            return;
+        }
         Status = ImageBrowserStatus.Finished;
 
         if (target != null && ImageLoadSuccessfulCallBack != null)
@@ -107,7 +121,11 @@ public class ImageBrowser : MonoBehaviour
             try
             {
                 Status = ImageBrowserStatus.Loading;
-                image.LoadImage(File.ReadAllBytes(imagePath));
+                if (!image.LoadImage(File.ReadAllBytes(imagePath)))
+                {
+                    Status = ImageBrowserStatus.Error;
+                    return;
+                }
                 Status = ImageBrowserStatus.Processing;
                 
                 var threshold = 256;
@@ -119,11 +137,14 @@ public class ImageBrowser : MonoBehaviour
                 if (currentWidth > threshold)
                     widthFactor = image.width / threshold + 1;
 
-                if (currentHeight >= threshold)
+                if (currentHeight > threshold)
                     heightFactor = image.height / threshold + 1;
 
-                //scale texture
-                image = ScaleTexture(image, image.width / (int)widthFactor, image.height / (int)heightFactor);
+                //scale texture by the larger factor, keeping its aspect ratio, and release the full-size one
+                var factor = (int)Mathf.Max(widthFactor, heightFactor);
+                var source = image;
+                image = ScaleTexture(source, source.width / factor, source.height / factor);
+                Destroy(source);
 
                 ImageData = image.EncodeToPNG();
                 Image = image;
