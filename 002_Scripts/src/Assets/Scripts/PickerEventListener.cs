@@ -127,7 +127,7 @@ public class PickerEventListener : MonoBehaviour
         [MethodImpl(MethodImplOptions.Synchronized)]
         add { AddHandler_onContactSelect(value); }
         [MethodImpl(MethodImplOptions.Synchronized)]
-        remove { RemoveHandler_onVonContactSelect(value); }
+        remove { RemoveHandler_onContactSelect(value); }
     }
 
     /// <summary>
@@ -226,7 +226,7 @@ public class PickerEventListener : MonoBehaviour
     }
 
     [MethodImpl(MethodImplOptions.Synchronized)]
-    static void RemoveHandler_onVonContactSelect(PickerEvent.OnContactSelect value)
+    static void RemoveHandler_onContactSelect(PickerEvent.OnContactSelect value)
     {
         onContactSelectInvoker -= value;
     }
@@ -322,16 +322,16 @@ public class PickerEventListener : MonoBehaviour
         string[] paths = path.Split('#');
         int imageRotationInt = int.Parse(paths[0]);
 
-        string s = paths[1];
+        string imagePath = paths[1];
 
         if (onImageSelectInvoker != null)
         {
-            onImageSelectInvoker(s, (ImageAndVideoPicker.ImageOrientation) imageRotationInt);
+            onImageSelectInvoker(imagePath, (ImageAndVideoPicker.ImageOrientation) imageRotationInt);
         }
 
         if (onImageLoadInvoker != null)
         {
-            StartCoroutine(LoadImage(s, imageRotationInt));
+            StartCoroutine(LoadImage(imagePath, imageRotationInt));
         }
     }
 
@@ -359,17 +359,17 @@ public class PickerEventListener : MonoBehaviour
         }
     }
 
-    IEnumerator LoadImage(string s, int imgRotation)
+    IEnumerator LoadImage(string imagePath, int imgRotation)
     {
-        WWW w = new WWW("file://" + s.Replace(" ", "%20"));
-        yield return w;
-        w.LoadImageIntoTexture(texture);
-        w.Dispose();
-        w = null;
+        WWW www = new WWW("file://" + imagePath.Replace(" ", "%20"));
+        yield return www;
+        www.LoadImageIntoTexture(texture);
+        www.Dispose();
+        www = null;
 
         if (onImageLoadInvoker != null)
         {
-            onImageLoadInvoker(s, texture, (ImageAndVideoPicker.ImageOrientation) imgRotation);
+            onImageLoadInvoker(imagePath, texture, (ImageAndVideoPicker.ImageOrientation) imgRotation);
         }
 
         yield return true;
