@@ -46,10 +46,10 @@ public class StatsUI : MonoBehaviour
         StopAllCoroutines();
 
         //****This is only for showing how good the car is
-        topSpeed.fillAmount = (float)newData.TopSpeed;
-        acceleration.fillAmount = (float)newData.Acceleration;
-        braking.fillAmount = (float)newData.Braking;
-        steering.fillAmount = (float)newData.Steering;
+        topSpeed.fillAmount = newData.TopSpeed;
+        acceleration.fillAmount = newData.Acceleration;
+        braking.fillAmount = newData.Braking;
+        steering.fillAmount = newData.Steering;
         topSpeed.color = Same;
         acceleration.color = Same;
         braking.color = Same;
@@ -58,7 +58,7 @@ public class StatsUI : MonoBehaviour
 
     private void CompareStats(Image basic, float oldData, float newData)
     {
-        basic.fillAmount = (float)oldData;
+        basic.fillAmount = oldData;
         basic.color = Same;
 
         StartCoroutine("ShowingStats", new Stats(basic, newData));
@@ -69,15 +69,15 @@ public class StatsUI : MonoBehaviour
         StopAllCoroutines();
 
         //****This is for showing how much the car is improved after upgrades 
-        CompareUpgradeStats(topSpeed, (float)oldData.TopSpeed, (float)newData.TopSpeed);
-        CompareUpgradeStats(acceleration, (float)oldData.Acceleration, (float)newData.Acceleration);
-        CompareUpgradeStats(braking, (float)oldData.Braking, (float)newData.Braking);
-        CompareUpgradeStats(steering, (float)oldData.Steering, (float)newData.Steering);
+        CompareUpgradeStats(topSpeed, oldData.TopSpeed, newData.TopSpeed);
+        CompareUpgradeStats(acceleration, oldData.Acceleration, newData.Acceleration);
+        CompareUpgradeStats(braking, oldData.Braking, newData.Braking);
+        CompareUpgradeStats(steering, oldData.Steering, newData.Steering);
     }
 
     private void CompareUpgradeStats(Image basic, float oldData, float newData)
     {
-        basic.fillAmount = (float)oldData;
+        basic.fillAmount = oldData;
 
         if (oldData > newData)
         {
@@ -95,16 +95,16 @@ public class StatsUI : MonoBehaviour
         }
     }
 
-    private IEnumerator ShowingStats(Stats s)
+    private IEnumerator ShowingStats(Stats stats)
     {
         bool changed = true;
 
         while (changed)
         {
             changed = false;
-            if (s.image.fillAmount != s.data)
+            if (stats.image.fillAmount != stats.data)
             {
-                s.image.fillAmount = Mathf.MoveTowards((float)s.image.fillAmount, s.data, CHANGE_SPEED * Time.deltaTime);
+                stats.image.fillAmount = Mathf.MoveTowards(stats.image.fillAmount, stats.data, CHANGE_SPEED * Time.deltaTime);
                 changed = true;
             }
             yield return null;
