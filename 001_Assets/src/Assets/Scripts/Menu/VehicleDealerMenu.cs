@@ -218,9 +218,9 @@ public class VehicleDealerMenu : Menu
 
                 currentVehicle.SetActive(true);
 
-                var playerData = PlayerData.GetVehicleData(shownModel);
-                Vehicle.ChangeAllColors(currentVehicle, playerData);
-                Vehicle.SetUpBodyParts(currentVehicle, playerData);
+                var vehicleData = PlayerData.GetVehicleData(shownModel);
+                Vehicle.ChangeAllColors(currentVehicle, vehicleData);
+                Vehicle.SetUpBodyParts(currentVehicle, vehicleData);
 
                 UpdateUI();
             }
