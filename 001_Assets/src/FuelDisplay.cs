@@ -34,9 +34,9 @@ public class FuelDisplay : MonoBehaviour {
 
     void Update()
     {
-        float f = PlayerData.Fuel;
-        float m = PlayerData.MaxFuel;
-        Fuel.GetComponent<Image>().fillAmount = f/m;
+        float fuel = PlayerData.Fuel;
+        float maxFuel = PlayerData.MaxFuel;
+        Fuel.GetComponent<Image>().fillAmount = fuel/maxFuel;
         RefilTime.GetComponent<Text>().text = HelperFunctions.GetRefilTimeFromSeconds(PlayerData.FuleRefillTime);
         SetFuelBar();
 
