@@ -373,26 +373,26 @@ public class GarageMenu:Menu {
     /// Called from editor when a component of the custom color is changed
     /// </summary>
     public void UpdateCustomColor() {
-        Color n = new Color(RedSlider.value,GreenSlider.value,BlueSlider.value);
-        PreviewColor.color = n;
+        Color customColor = new Color(RedSlider.value,GreenSlider.value,BlueSlider.value);
+        PreviewColor.color = customColor;
         ulong price = 1000;
         ulong cups = 1;
         string message = "CHANGING COLOR";
         switch (currentColorPart) {
             case ColorPart.BODY:
-                upgradeData.ColorBody = n;
+                upgradeData.ColorBody = customColor;
                 Vehicle.ChangeBodyColor(currentVehicle, upgradeData.MaterialBody, upgradeData.ColorBody,upgradeData.Model);
                 break;
             case ColorPart.FRONT_WINGS:
-                upgradeData.ColorFrontWings = n;
+                upgradeData.ColorFrontWings = customColor;
                 Vehicle.ChangeFrontWingsColor(currentVehicle, upgradeData.MaterialFrontWings, upgradeData.ColorFrontWings,upgradeData.Model, upgradeData.FrontWing);
                 break;
             case ColorPart.BACK_WINGS:
-                upgradeData.ColorBackWings = n;
+                upgradeData.ColorBackWings = customColor;
                 Vehicle.ChangeBacktWingsColor(currentVehicle, upgradeData.MaterialBackWings,upgradeData.ColorBackWings,upgradeData.Model, upgradeData.BackWing);
                 break;
             case ColorPart.RIMS:
-                upgradeData.ColorRims = n;
+                upgradeData.ColorRims = customColor;
                 Vehicle.ChangeRimsColor(currentVehicle, upgradeData.MaterialRims, upgradeData.ColorRims);
                 break;
         }
@@ -903,9 +903,9 @@ public class GarageMenu:Menu {
         if (currentVehicle != null) Destroy(currentVehicle);
         shownModel = model;
         for (int i = 0; i < VehiclesParent.childCount; i++) {
-            GameObject c = VehiclesParent.GetChild(i).gameObject;
+            GameObject vehicle = VehiclesParent.GetChild(i).gameObject;
             if (i == (int)model) {
-                currentVehicle = Instantiate(c) as GameObject;
+                currentVehicle = Instantiate(vehicle) as GameObject;
                 currentVehicle.transform.position = ShowPosition;
                 currentVehicle.transform.eulerAngles = ShowRotation;
                 currentVehicle.SetActive(true);
@@ -913,7 +913,7 @@ public class GarageMenu:Menu {
                 Vehicle.ChangeAllColors(currentVehicle, data);
                 Vehicle.SetUpBodyParts(currentVehicle, data);
             } else {
-                c.SetActive(false);
+                vehicle.SetActive(false);
             }
         }
     }
