@@ -288,8 +288,7 @@ public class CareerMenu : Menu
 		RaceSetUp.CurrentRace.Track = RaceTrack.LONGBEACH_GRAND_PRIX;
 		RaceSetUp.CurrentRace.Type = RaceSetupData.RaceType.INTRO;
 		RaceSetUp.CurrentRace.Difficulty = RaceSetupData.RaceDifficulty.Easy;
-        string countryName = PlayerData.Nationality;
-		RaceSetUp.CurrentRace.Drivers.Add(new RaceSetupData.RacerData(new VehicleSerializableData(Vehicle.VehicleModel.F1_Dallara_2015), true, PlayerData.FirstName + " " + PlayerData.LastName, "/", countryName, null));
+		RaceSetUp.CurrentRace.Drivers.Add(new RaceSetupData.RacerData(new VehicleSerializableData(Vehicle.VehicleModel.F1_Dallara_2015), true, PlayerData.FirstName + " " + PlayerData.LastName, "/", PlayerData.Nationality, null));
 		foreach (var driver in drivers)
 		{
 			RaceSetUp.CurrentRace.Drivers.Add(driver.GetRacerStatisticData());
