@@ -152,7 +152,7 @@ public static class Vehicle
 
         if (!string.IsNullOrEmpty(data.MaterialBackWings))
         {
-            ChangeBacktWingsColor(vehicle, data.MaterialBackWings, data.ColorBackWings, data.Model, data.BackWing);
+            ChangeBackWingsColor(vehicle, data.MaterialBackWings, data.ColorBackWings, data.Model, data.BackWing);
         }
     }
 
@@ -173,7 +173,7 @@ public static class Vehicle
         }
         if (!string.IsNullOrEmpty(data.MaterialBackWings))
         {
-            ChangeBacktWingsColor(vehicle, data.MaterialBackWings, data.ColorBackWings, data.Model, data.BackWing);
+            ChangeBackWingsColor(vehicle, data.MaterialBackWings, data.ColorBackWings, data.Model, data.BackWing);
         }
         if (!string.IsNullOrEmpty(data.MaterialRims))
         {
@@ -213,7 +213,7 @@ public static class Vehicle
         }
     }
 
-    public static void ChangeBacktWingsColor(GameObject vehicle, string material, Color color, VehicleModel model, int partNo)
+    public static void ChangeBackWingsColor(GameObject vehicle, string material, Color color, VehicleModel model, int partNo)
     {
         if (vehicle.transform.FindChild("Container") != null)
         {

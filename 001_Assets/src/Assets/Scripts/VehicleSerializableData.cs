@@ -270,7 +270,7 @@ public class VehicleSerializableData
 
     public bool IncrementTopSpeed(int value)
     {
-        int newValue = Mathf.Clamp(TopSpeedUpgradeStage + value, 0, 5);
+        int newValue = Mathf.Clamp(TopSpeedUpgradeStage + value, 0, VehicleData.MAX_LEVEL);
         if (newValue != TopSpeedUpgradeStage)
         {
             TopSpeedUpgradeStage = newValue;
@@ -282,7 +282,7 @@ public class VehicleSerializableData
 
     public bool IncrementAcceleration(int value)
     {
-        int newValue = Mathf.Clamp(AccelerationUpgradeStage + value, 0, 5);
+        int newValue = Mathf.Clamp(AccelerationUpgradeStage + value, 0, VehicleData.MAX_LEVEL);
         if (newValue != AccelerationUpgradeStage)
         {
             AccelerationUpgradeStage = newValue;
@@ -294,7 +294,7 @@ public class VehicleSerializableData
 
     public bool IncrementSteering(int value)
     {
-        int newValue = Mathf.Clamp(SteeringUpgradeStage + value, 0, 5);
+        int newValue = Mathf.Clamp(SteeringUpgradeStage + value, 0, VehicleData.MAX_LEVEL);
         if (newValue != SteeringUpgradeStage)
         {
             SteeringUpgradeStage = newValue;
@@ -306,7 +306,7 @@ public class VehicleSerializableData
 
     public bool IncrementBraking(int value)
     {
-        int newValue = Mathf.Clamp(BrakingUpgradeStage + value, 0, 5);
+        int newValue = Mathf.Clamp(BrakingUpgradeStage + value, 0, VehicleData.MAX_LEVEL);
         if (newValue != BrakingUpgradeStage)
         {
             BrakingUpgradeStage = newValue;

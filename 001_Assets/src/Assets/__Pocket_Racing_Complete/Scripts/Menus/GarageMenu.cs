@@ -352,7 +352,7 @@ public class GarageMenu:Menu {
             case ColorPart.BACK_WINGS:
                 newData.MaterialBackWings = material;
                 newColor = newData.ColorBackWings;
-                Vehicle.ChangeBacktWingsColor(currentVehicle, material, newData.ColorBackWings,shownModel, newData.BackWing);
+                Vehicle.ChangeBackWingsColor(currentVehicle, material, newData.ColorBackWings,shownModel, newData.BackWing);
                 break;
             case ColorPart.RIMS:
                 newData.MaterialRims = material;
@@ -389,7 +389,7 @@ public class GarageMenu:Menu {
                 break;
             case ColorPart.BACK_WINGS:
                 upgradeData.ColorBackWings = n;
-                Vehicle.ChangeBacktWingsColor(currentVehicle, upgradeData.MaterialBackWings,upgradeData.ColorBackWings,upgradeData.Model, upgradeData.BackWing);
+                Vehicle.ChangeBackWingsColor(currentVehicle, upgradeData.MaterialBackWings,upgradeData.ColorBackWings,upgradeData.Model, upgradeData.BackWing);
                 break;
             case ColorPart.RIMS:
                 upgradeData.ColorRims = n;
