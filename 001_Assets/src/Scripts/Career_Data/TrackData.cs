@@ -295,7 +295,7 @@ public class TrackData : MonoBehaviour
         public RaceEvent Event;
     }
 
-    internal AIDriver[] GetDrivers(RaceTrack lONGBEACH_GRAND_PRIX)
+    internal AIDriver[] GetDrivers(RaceTrack track)
     {
         var regions = Script.Regions.Where(t => t.Divisions.Count(k => k.Races.Count(l => l == RaceTrack.LONGBEACH_GRAND_PRIX) > 0) > 0).ToArray();
 

@@ -11,12 +11,12 @@ public class VehicleAnimator : MonoBehaviour
 
     void FixedUpdate()
     {
-        float y = Mathf.Sqrt(Vector3.Distance(transform.position, lastPosition) * Mathf.Rad2Deg);
+        float wheelRotation = Mathf.Sqrt(Vector3.Distance(transform.position, lastPosition) * Mathf.Rad2Deg);
         float angle = Mathf.Atan2(transform.position.x - lastPosition.x, transform.position.z - lastPosition.z) * Mathf.Rad2Deg;
         Debug.Log(angle);
         if (Mathf.Abs(Mathf.DeltaAngle(angle, transform.eulerAngles.y)) > 120)
         {
-            y *= -1;
+            wheelRotation *= -1;
             steer.y = Mathf.MoveTowardsAngle(steer.y, 90 - Mathf.Clamp(GetComponent<Rigidbody>().angularVelocity.y * 50, -45, 45), steerSpeed);
         }
         else
@@ -25,7 +25,7 @@ public class VehicleAnimator : MonoBehaviour
         }
         foreach (Transform wheel in Wheels)
         {
-            wheel.transform.Rotate(y, 0, 0, Space.Self);
+            wheel.transform.Rotate(wheelRotation, 0, 0, Space.Self);
         }
         foreach (Transform wheel in SteerWheels)
         {

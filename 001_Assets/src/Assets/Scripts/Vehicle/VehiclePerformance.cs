@@ -146,9 +146,9 @@ public class VehiclePerformance : MonoBehaviour
         }
     }
 
-    private bool IsFrontWheel(Wheel w)
+    private bool IsFrontWheel(Wheel wheel)
     {
-        return (w.transform.parent.name.Contains("FL") || w.transform.parent.name.Contains("FR"));
+        return (wheel.transform.parent.name.Contains("FL") || wheel.transform.parent.name.Contains("FR"));
     }
 
     public IEnumerator SetUpPerformance(VehicleSerializableData data)

@@ -203,15 +203,15 @@ public class RaceHUD : Menu
 			AchivementsPanel.transform.FindChild ("ButtonTakePicture").gameObject.SetActive (false);
 
 
-            int level_index = 0;
-            int track_index = 0;
-            string tracking_event = string.Empty;
-            string level_name = string.Empty;
+            int region_index = 0;
+            int division_index = 0;
+            string region_name = string.Empty;
+            string division_name = string.Empty;
 
             TrackData.Script.GetRegionAndDivisionByTrack(RaceSetUp.CurrentRace.Track,
-                out level_index, out track_index, out tracking_event, out level_name);
+                out region_index, out division_index, out region_name, out division_name);
 
-            int credits = TrackData.Script.Regions[level_index].Divisions[track_index].RacePrize;
+            int credits = TrackData.Script.Regions[region_index].Divisions[division_index].RacePrize;
             credits /= 100;
             PlayerData.CreditsTransaction((ulong)credits, true);
             PlayerData.NumberOfRaces++;

@@ -27,8 +27,8 @@ public class AIAnimator : MonoBehaviour {
 
 	void FixedUpdate(){
 		//will rotate wheels depending on speed
-		foreach (GameObject w in Wheels)
-			w.transform.Rotate (Mathf.Sqrt(agent.speed), 0, 0,Space.Self);
+		foreach (GameObject wheel in Wheels)
+			wheel.transform.Rotate (Mathf.Sqrt(agent.speed), 0, 0,Space.Self);
 		
 		//angles
 		float steer = Mathf.DeltaAngle(transform.eulerAngles.y, lastRotation);
@@ -37,11 +37,11 @@ public class AIAnimator : MonoBehaviour {
 		currentAngle = Mathf.MoveTowards (currentAngle, steer, SteeringSpeed);
 		//wheels for steering
 		Vector3 steeringWheelsRotation = new Vector3 (0, 90 - currentAngle, 0);
-		foreach (GameObject w in SteeringWheels)
-			w.transform.localEulerAngles = steeringWheelsRotation;
+		foreach (GameObject wheel in SteeringWheels)
+			wheel.transform.localEulerAngles = steeringWheelsRotation;
 
 
-        float s = GetComponent<AIVehicle>().Speed;
+        float targetSpeed = GetComponent<AIVehicle>().Speed;
 
         if (Vector3.Distance(agent.steeringTarget, transform.position) < 8f)
         {
@@ -49,28 +49,28 @@ public class AIAnimator : MonoBehaviour {
             Vector2 directionToTarget = new Vector2(targetPos.x - transform.position.x, agent.steeringTarget.z - transform.position.z);
             float steeringToTargetAngle = Mathf.Atan2(directionToTarget.x, directionToTarget.y) * Mathf.Rad2Deg;
 
-            s = GetComponent<AIVehicle>().Speed * this.SteerToSpeedRatio.Evaluate(Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, steeringToTargetAngle)));
+            targetSpeed = GetComponent<AIVehicle>().Speed * this.SteerToSpeedRatio.Evaluate(Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, steeringToTargetAngle)));
         }
 
 		//physic
-		if (agent.speed < s) // acceleration
-            s = Mathf.MoveTowards(agent.speed, s, Acceleration);
+		if (agent.speed < targetSpeed) // acceleration
+            targetSpeed = Mathf.MoveTowards(agent.speed, targetSpeed, Acceleration);
 		else //brake
-            s = Mathf.MoveTowards(agent.speed, s, Brake);
+            targetSpeed = Mathf.MoveTowards(agent.speed, targetSpeed, Brake);
 
 		//sound
-        float r = Mathf.Clamp01(agent.speed / GetComponent<AIVehicle>().Speed);
-		if (r < 0.4) { //low speed
+        float speedRatio = Mathf.Clamp01(agent.speed / GetComponent<AIVehicle>().Speed);
+		if (speedRatio < 0.4) { //low speed
 			Motor.pitch -= PitchStep;
 			if (Motor.pitch < PitchMin) 
 				Motor.pitch = PitchMin;
-		} else if (r > 0.6) { //high speed
+		} else if (speedRatio > 0.6) { //high speed
 			Motor.pitch += PitchStep;
 			if (Motor.pitch > PitchMax)
 				Motor.pitch = PitchStepBackMax[Random.Range(0,PitchStepBackMax.Length)];
 		}
 
-		agent.speed = s;
+		agent.speed = targetSpeed;
 	}
 
 	void Awake(){

@@ -52,13 +52,13 @@ public class AIVehicle : MonoBehaviour
 	}
 
 	//changing behabiour means that AI vehicle should be faster
-	public void SetBehaviour( int n){
-		behaviour = (AIDriveBehaviour)(n-1);
+	public void SetBehaviour( int level){
+		behaviour = (AIDriveBehaviour)(level-1);
 		this.Speed += Speed * BehaviourAdjusting();
 
-		AIAnimator a = GetComponent<AIAnimator> ();
-		a.Acceleration += a.Acceleration * BehaviourAdjusting ();
-		a.Brake += a.Brake * BehaviourAdjusting ();
+		AIAnimator animator = GetComponent<AIAnimator> ();
+		animator.Acceleration += animator.Acceleration * BehaviourAdjusting ();
+		animator.Brake += animator.Brake * BehaviourAdjusting ();
 	}
 
 	private float BehaviourAdjusting(){

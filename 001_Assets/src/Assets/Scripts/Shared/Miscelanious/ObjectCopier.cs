@@ -20,12 +20,12 @@ public static class ObjectCopier
         if (Object.ReferenceEquals(source, null)) return default(T);
         
         IFormatter formatter = new BinaryFormatter();
-        Stream Stream = new MemoryStream();
-        using (Stream)
+        Stream stream = new MemoryStream();
+        using (stream)
         {
-            formatter.Serialize(Stream, source);
-            Stream.Seek(0, SeekOrigin.Begin);
-            return (T)formatter.Deserialize(Stream);
+            formatter.Serialize(stream, source);
+            stream.Seek(0, SeekOrigin.Begin);
+            return (T)formatter.Deserialize(stream);
         }
     }
 }
