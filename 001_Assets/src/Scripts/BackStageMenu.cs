@@ -307,7 +307,7 @@ public class BackStageMenu : Menu
 
     public void SetPenaltiesOnOff(bool state)
     {
-        RaceSetUp.CurrentRace.Penalties = (bool)state;
+        RaceSetUp.CurrentRace.Penalties = state;
     }
 
     public void ChangeNumberOfPlayers(int numberOfPlayers)

@@ -11,7 +11,6 @@ public static class ListExtensions
         if (listB == null)
             return listA ?? new List<T>();
 
-        var outres = listA.Except(listB).Union(listB.Except(listA));
-        return outres.ToList();
+        return listA.Except(listB).Union(listB.Except(listA)).ToList();
     }
 }

@@ -240,9 +240,8 @@ public class TrackData : MonoBehaviour
             var races = new List<TrackData.RaceData>();
             foreach(var division in this.Divisions)
             {
-                foreach(var rt in division.Races)
+                foreach(var track in division.Races)
                 {
-                    var track = rt;
                     if (races.Count(t => t.Track == track) == 0)
                     {
                         TrackData.RaceData race = TrackData.Script.GetRaceTrackData(track);

@@ -22,8 +22,7 @@ public class LapCounter : MonoBehaviour
 
 	internal static Vector3 GetStartingCheckpoint()
 	{
-		Vector3 position = checkpoints[1].transform.position;
-		return position;
+		return checkpoints[1].transform.position;
 	}
 
 	public static Vector3 GetNextCheckpoint(GameObject checkpoint)
