@@ -240,9 +240,8 @@ public class TrackData : MonoBehaviour
             var races = new List<TrackData.RaceData>();
             foreach(var division in this.Divisions)
             {
-                foreach(var rt in division.Races)
+                foreach(var track in division.Races)
                 {
-                    var track = rt;
                     if (races.Count(t => t.Track == track) == 0)
                     {
                         TrackData.RaceData race = TrackData.Script.GetRaceTrackData(track);
@@ -295,7 +294,7 @@ public class TrackData : MonoBehaviour
         public RaceEvent Event;
     }
 
-    internal AIDriver[] GetDrivers(RaceTrack lONGBEACH_GRAND_PRIX)
+    internal AIDriver[] GetDrivers(RaceTrack track)
     {
         var regions = Script.Regions.Where(t => t.Divisions.Count(k => k.Races.Count(l => l == RaceTrack.LONGBEACH_GRAND_PRIX) > 0) > 0).ToArray();
 
