@@ -175,8 +175,8 @@ public class NotificationsGUI : MonoBehaviour
         switch ( notification.Type )
         {
             case NotificationType.GameRequest:
-                var roomId = Convert.ToInt32( notification.Data );
-                Session.JoinPrivateGame( roomId, status =>
+                var gameId = Convert.ToInt32( notification.Data );
+                Session.JoinPrivateGame( gameId, status =>
                 {
                     if ( status )
                     {

@@ -82,9 +82,7 @@ namespace Networking
 
         private void User_OnUserMessage(string userId, params object[] data)
         {
-            var j = Convert.ToInt32(data[0]);
-
-            switch ((NotificationType)j)
+            switch ((NotificationType)Convert.ToInt32(data[0]))
             {
                 case NotificationType.Friend:
                     this.NotifyUserFriendRequest(userId, ConnectionManager.UserId, (FriendNotificationType)Convert.ToInt32(data[1]));
@@ -226,7 +224,7 @@ namespace Networking
             
             UserManager.GetPlayerStatus(userId, false, (status) =>
             {
-                int startTime = hostTime + 60 - 10;
+                int startTime = hostTime + SessionManager.SessionWaitTime - SessionManager.PrivateSessionWaitOffset;
                 int timeBeforeStart = startTime - ConnectionManager.ApplicationTime;
 
                 Debug.Log("Time before start " + timeBeforeStart);

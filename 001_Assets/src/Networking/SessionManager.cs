@@ -634,11 +634,11 @@ namespace Networking
 			{
 				var tracks = new List<RaceTrack>();
 
-				var allRooms = room == null ? new List<RaceTrack>() : room.PublicProperties.GetTracks();
+				var allTracks = room == null ? new List<RaceTrack>() : room.PublicProperties.GetTracks();
 
-				for (int i = NextRace; i < allRooms.Count; i++)
+				for (int i = NextRace; i < allTracks.Count; i++)
 				{
-					tracks.Add(allRooms[i]);
+					tracks.Add(allTracks[i]);
 				}
 
 				return tracks;

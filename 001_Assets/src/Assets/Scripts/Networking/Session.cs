@@ -30,14 +30,14 @@ public static class Session
         manager.AddDataReceiver(id, multyplayerControler);
     }
 
-    public static void UserReady(Action ready, Action<object> p2)
+    public static void UserReady(Action ready, Action<object> onAllPlayersFinished)
     {
         Initialise();
         manager.UserReady(ready, delegate(List<PlayerResult> list, bool allRacesFinished)
         {
             UnityEngine.Debug.Log("all players finished, allRacesFinished: " + allRacesFinished);
-            if (p2 != null)
-                p2(list);
+            if (onAllPlayersFinished != null)
+                onAllPlayersFinished(list);
         });
     }
 
