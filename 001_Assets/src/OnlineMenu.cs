@@ -412,19 +412,19 @@ public class OnlineMenu : Menu
     public void OnDivisionValueChanged()
     {
         var divisionName = GetDropdownText(DropdownDivision);
-        int division;
-        var region = TrackData.Script.GetRegionByDivisionName(divisionName, out division)?.Name;
+        int regionIndex;
+        var region = TrackData.Script.GetRegionByDivisionName(divisionName, out regionIndex)?.Name;
         if (region != null)
         {
             PopulateRegions(region);
         }
         else
         {
-            division = GetDropdownValue(DropdownRegion);
+            regionIndex = GetDropdownValue(DropdownRegion);
         }
 
         Division = GetDropdownValue(DropdownDivision);
-        PopulateRaceTracks(division, Division);
+        PopulateRaceTracks(regionIndex, Division);
     }
 
     public void OnRaceTrackValueChanged()
@@ -577,15 +577,15 @@ public class OnlineMenu : Menu
 
     public void PopulateRaceTracks(int region, int division)
     {
-        var rr = TrackData.Script.GetTracks(region, division);
-        rr.ForEach(t =>
+        var raceData = TrackData.Script.GetTracks(region, division);
+        raceData.ForEach(t =>
         {
             if (t == null)
             {
                 Debug.Log("NULL TRACK!");
             }
         });
-        var tracks = rr.Where(t => t != null)
+        var tracks = raceData.Where(t => t != null)
             .Select(t => t.SingleRaceName);
         var selectedTrack = GetDropdownText(DropdownRaceTrack);
         if (!tracks.Any(t => t.Equals(selectedTrack, StringComparison.OrdinalIgnoreCase)))
@@ -750,10 +750,10 @@ public class OnlineMenu : Menu
         {
             DialogBox.ShowOneButtonDialog("Notification", "Searching for race...", () => { Session.CancelSearch(); }, "Cancel");
 
-            Session.JoinPublicGame(Region, Division, SelectedTrack, b =>
+            Session.JoinPublicGame(Region, Division, SelectedTrack, joined =>
             {
                 DialogBox.CloseCurrentDialog();
-                if (b)
+                if (joined)
                 {
                     LoadLevel("OnlineMatchingMenu");
                     Session.SetVehicle(PlayerData.SelectedVehicle);

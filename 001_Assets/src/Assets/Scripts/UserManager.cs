@@ -201,8 +201,8 @@ static public class UserManager {
 			Debug.Log ("Load data: " + data.LastOpResult.Success);
 			
 			if (data.Result != null) {
-				foreach(var og in data.Result) {
-					var loadedItem = og.GetItem();
+				foreach(var stored in data.Result) {
+					var loadedItem = stored.GetItem();
 					Debug.Log ("Data: "+ (loadedItem != null ? loadedItem.PlayerId : "null"));
 				}
 			}
@@ -443,15 +443,15 @@ static public class UserManager {
 			return;
 		}
 		
-		var slist = new List<IEnumerator>();
+		var coroutines = new List<IEnumerator>();
 		
 		if (waitForConnect) {
-			slist.Add(ConnectionManager.WaitUntilConnected());
+			coroutines.Add(ConnectionManager.WaitUntilConnected());
 		}
 		
 		var imageStorage = new Data<BinaryData>();
-		var dgqb = imageStorage.GetQueryBuilder();
-		dgqb.AddCriterion(Expression.Lambda<Func<BinaryData, string>>(Expression.Field(pe, typeof(DataBase).GetField ("_id", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)), pe), SearchOp.Equals, pictureId);
+		var dqb = imageStorage.GetQueryBuilder();
+		dqb.AddCriterion(Expression.Lambda<Func<BinaryData, string>>(Expression.Field(pe, typeof(DataBase).GetField ("_id", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)), pe), SearchOp.Equals, pictureId);
 		
 		Action completed = () => {
 			byte[] bytes = null;
@@ -467,9 +467,9 @@ static public class UserManager {
 			
 		};
 		
-		slist.Add(imageStorage.Find(dgqb));
+		coroutines.Add(imageStorage.Find(dqb));
 		
-		Coroutiner.RunCoroutine(slist.ToArray(), completed);
+		Coroutiner.RunCoroutine(coroutines.ToArray(), completed);
 	}
 	
 	static public void GetUsersOnlineCount( Action<int> callback ) {

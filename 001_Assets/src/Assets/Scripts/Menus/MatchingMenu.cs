@@ -101,7 +101,6 @@ public class MatchingMenu : Menu
             while (players.Count < Session.NumberOfPlayers)
             {
                 PlayerStatus player = new PlayerStatus();
-                player = new PlayerStatus();
                 player.UserId = "DummyUser" + id;
                 player.Name = "PLAYER NAME";
                 player.Status = false;
@@ -200,11 +199,11 @@ public class MatchingMenu : Menu
 
         foreach (int raceTrack in Session.Tracks)
         {            
-            var job = TrackData.Script.GetRaceTrackData((RaceTrack)raceTrack);
+            var raceTrackData = TrackData.Script.GetRaceTrackData((RaceTrack)raceTrack);
 
-            if (job != null)
+            if (raceTrackData != null)
             {
-                AddRaceTrack(job);
+                AddRaceTrack(raceTrackData);
             }
         }
 
@@ -480,30 +479,30 @@ public class MatchingMenu : Menu
         if (SettingsPanel.activeSelf)
         {
             DifficultyToggleGroup.gameObject.SetActive(false);
-            foreach (Toggle but in NumberOfLapsToggleGroup.GetComponentsInChildren<Toggle>())
+            foreach (Toggle toggle in NumberOfLapsToggleGroup.GetComponentsInChildren<Toggle>())
             {
-                if (but.gameObject.name == Session.NumberOfLaps.ToString())
+                if (toggle.gameObject.name == Session.NumberOfLaps.ToString())
                 {
-                    but.isOn = true;
+                    toggle.isOn = true;
                 }
                 else
                 {
-                    but.isOn = false;
+                    toggle.isOn = false;
                 }
             }
         }
         PenaltiesToggleGroup.transform.FindChild("On").GetComponent<Toggle>().isOn = Session.Penalties;
         PenaltiesToggleGroup.transform.FindChild("Off").GetComponent<Toggle>().isOn = !Session.Penalties;
 
-        foreach (Toggle but in NumberOfPlayersToggleGroup.GetComponentsInChildren<Toggle>())
+        foreach (Toggle toggle in NumberOfPlayersToggleGroup.GetComponentsInChildren<Toggle>())
         {
-            if (but.gameObject.name == Session.NumberOfPlayers.ToString())
+            if (toggle.gameObject.name == Session.NumberOfPlayers.ToString())
             {
-                but.isOn = true;
+                toggle.isOn = true;
             }
             else
             {
-                but.isOn = false;
+                toggle.isOn = false;
             }
         }
     }
