@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
 using Networking;
 using Networking.Models;
 using ServerlessBackend;
@@ -309,9 +308,7 @@ public class OnlineMenu : Menu
 
         var users = new Data<PlayerDataSerializable>();
         var query = users.GetQueryBuilder();
-        var t = Expression.Parameter(typeof(PlayerDataSerializable), "t");
-        query.AddSorting<ulong>(Expression.Lambda<Func<PlayerDataSerializable, ulong>>(Expression.Property(t, typeof(PlayerDataSerializable).GetMethod("get_Experience")), t),
-            SortOrder.Descending);
+        query.AddSorting<ulong>(t => t.Experience, SortOrder.Descending);
         query.AddPagination(new Pagination(0, 10));
         WorldRankingTable.transform.FindChild("LoadingText").gameObject.SetActive(true);
         Coroutiner.RunCoroutine(users.Find(query), () =>
@@ -344,12 +341,10 @@ public class OnlineMenu : Menu
                 ShowPanel(OnlineMenuPanel.RankingPanelMain);
                 break;
             case OnlineMenuPanel.RankingPanelExpanded:
-                var t = Expression.Parameter(typeof(PlayerDataSerializable), "t");
                 previousPanel = OnlineMenuPanel.RankingPanelMain;
                 ShowPanel(OnlineMenuPanel.RankingPanelExpanded);
                 ClearList(WorldRankingTable2.transform.FindChild("List").gameObject);
-                query.AddSorting<ulong>(Expression.Lambda<Func<PlayerDataSerializable, ulong>>(Expression.Property(t, typeof(PlayerDataSerializable).GetMethod("get_Experience")),
-                  t), SortOrder.Descending);
+                query.AddSorting<ulong>(t => t.Experience, SortOrder.Descending);
                 query.AddPagination(new Pagination(0, 10));
                 WorldRankingTable2.transform.FindChild("LoadingText").gameObject.SetActive(true);
                 Coroutiner.RunCoroutine(users.Find(query), () =>
@@ -363,12 +358,10 @@ public class OnlineMenu : Menu
                 });
                 break;
             case OnlineMenuPanel.RankingPanelMain:
-                var y = Expression.Parameter(typeof(PlayerDataSerializable), "t");
                 previousPanel = OnlineMenuPanel.MainPanel;
                 ShowPanel(OnlineMenuPanel.RankingPanelMain);
                 ClearList(WorldRankingTable.transform.FindChild("List").gameObject);
-                query.AddSorting<ulong>(Expression.Lambda<Func<PlayerDataSerializable, ulong>>(Expression.Property(y, typeof(PlayerDataSerializable).GetMethod("get_Experience")),
-                 y), SortOrder.Descending);
+                query.AddSorting<ulong>(t => t.Experience, SortOrder.Descending);
                 query.AddPagination(new Pagination(0, 10));
                 WorldRankingTable.transform.FindChild("LoadingText").gameObject.SetActive(true);
                 Coroutiner.RunCoroutine(users.Find(query), () =>
@@ -899,9 +892,7 @@ public class OnlineMenu : Menu
 
         var users = new Data<PlayerDataSerializable>();
         var query = users.GetQueryBuilder();
-        var t = Expression.Parameter(typeof(PlayerDataSerializable), "t");
-        query.AddSorting<ulong>(Expression.Lambda<Func<PlayerDataSerializable, ulong>>(Expression.Property(t, typeof(PlayerDataSerializable).GetMethod("get_Experience")), t),
-            SortOrder.Descending);
+        query.AddSorting<ulong>(t => t.Experience, SortOrder.Descending);
         query.AddPagination(new Pagination(0, 10));
         WorldRankingTable2.transform.FindChild("LoadingText").gameObject.SetActive(true);
         Coroutiner.RunCoroutine(users.Find(query), () =>
@@ -919,12 +910,9 @@ public class OnlineMenu : Menu
 
         var users2 = new Data<PlayerDataSerializable>();
         var query2 = users2.GetQueryBuilder();
-        var y = Expression.Parameter(typeof(PlayerDataSerializable), "t");
-        query2.AddSorting<ulong>(Expression.Lambda<Func<PlayerDataSerializable, ulong>>(Expression.Property(y, typeof(PlayerDataSerializable).GetMethod("get_Experience")), y),
-            SortOrder.Descending);
+        query2.AddSorting<ulong>(t => t.Experience, SortOrder.Descending);
 
-        query2.AddCriterion<string, string>(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(y, typeof(PlayerDataSerializable).GetMethod("get_Nationality")),
-            y), SearchOp.Equals, PlayerData.Nationality);
+        query2.AddCriterion<string, string>(t => t.Nationality, SearchOp.Equals, PlayerData.Nationality);
         query2.AddPagination(new Pagination(0, 10));
         CountryRankingTable.transform.FindChild("LoadingText").gameObject.SetActive(true);
         Coroutiner.RunCoroutine(users2.Find(query2), () =>
@@ -942,13 +930,9 @@ public class OnlineMenu : Menu
 
         var users3 = new Data<PlayerDataSerializable>();
         var query3 = users3.GetQueryBuilder();
-        var z = Expression.Parameter(typeof(PlayerDataSerializable), "t");
-        query3.AddSorting<ulong>(Expression.Lambda<Func<PlayerDataSerializable, ulong>>(Expression.Property(z, typeof(PlayerDataSerializable).GetMethod("get_Experience")), z),
-            SortOrder.Descending);
+        query3.AddSorting<ulong>(t => t.Experience, SortOrder.Descending);
 
-        var t3 = Expression.Parameter(typeof(PlayerDataSerializable), "t");
-        query3.AddCriterionIn<string, string>(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(t3, typeof(PlayerDataSerializable).GetMethod("get_PlayerId")),
-            t3), PlayerData.FriendIds);
+        query3.AddCriterionIn<string, string>(t => t.PlayerId, PlayerData.FriendIds);
         query3.AddPagination(new Pagination(0, 10));
         FriendRankingTable.transform.FindChild("LoadingText").gameObject.SetActive(true);
         Coroutiner.RunCoroutine(users3.Find(query3), () =>
@@ -988,9 +972,7 @@ public class OnlineMenu : Menu
 
         var users = new Data<PlayerDataSerializable>();
         var query = users.GetQueryBuilder();
-        var t = Expression.Parameter(typeof(PlayerDataSerializable), "t");
-        query.AddSorting<ulong>(Expression.Lambda<Func<PlayerDataSerializable, ulong>>(Expression.Property(t, typeof(PlayerDataSerializable).GetMethod("get_Experience")), t),
-            SortOrder.Descending);
+        query.AddSorting<ulong>(t => t.Experience, SortOrder.Descending);
         query.AddPagination(new Pagination(worldRankingPage, itemsPerPage));
         WorldRankingFullTable.transform.FindChild("LoadingText").gameObject.SetActive(true);
         WorldRankingPageText.GetComponent<Text>().text = "Page " + (worldRankingPage + 1);
@@ -1032,13 +1014,9 @@ public class OnlineMenu : Menu
 
         var users = new Data<PlayerDataSerializable>();
         var query = users.GetQueryBuilder();
-        var t = Expression.Parameter(typeof(PlayerDataSerializable), "t");
-        query.AddSorting<ulong>(Expression.Lambda<Func<PlayerDataSerializable, ulong>>(Expression.Property(t, typeof(PlayerDataSerializable).GetMethod("get_Experience")), t),
-            SortOrder.Descending);
+        query.AddSorting<ulong>(t => t.Experience, SortOrder.Descending);
 
-        var t2 = Expression.Parameter(typeof(PlayerDataSerializable), "t");
-        query.AddCriterion<string, string>(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(t2, typeof(PlayerDataSerializable).GetMethod("get_Nationality")),
-            t2), SearchOp.Equals, PlayerData.Nationality);
+        query.AddCriterion<string, string>(t => t.Nationality, SearchOp.Equals, PlayerData.Nationality);
         query.AddPagination(new Pagination(countryRankingPage, itemsPerPage));
         CountryRankingFullTable.transform.FindChild("LoadingText").gameObject.SetActive(true);
         CountryRankingPageText.GetComponent<Text>().text = "Page " + (countryRankingPage + 1);
@@ -1080,13 +1058,9 @@ public class OnlineMenu : Menu
 
         var users = new Data<PlayerDataSerializable>();
         var query = users.GetQueryBuilder();
-        var t = Expression.Parameter(typeof(PlayerDataSerializable), "t");
-        query.AddSorting<ulong>(Expression.Lambda<Func<PlayerDataSerializable, ulong>>(Expression.Property(t, typeof(PlayerDataSerializable).GetMethod("get_Experience")), t),
-            SortOrder.Descending);
+        query.AddSorting<ulong>(t => t.Experience, SortOrder.Descending);
 
-        var t2 = Expression.Parameter(typeof(PlayerDataSerializable), "t");
-        query.AddCriterionIn<string, string>(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(t2, typeof(PlayerDataSerializable).GetMethod("get_PlayerId")),
-            t2), PlayerData.FriendIds);
+        query.AddCriterionIn<string, string>(t => t.PlayerId, PlayerData.FriendIds);
         query.AddPagination(new Pagination(friendRankingPage, itemsPerPage));
         FriendRankingFullTable.transform.FindChild("LoadingText").gameObject.SetActive(true);
         FriendRankingPageText.GetComponent<Text>().text = "Page " + (friendRankingPage + 1);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Collections;
 using ServerlessBackend;
 using ServerlessBackend.Data;
@@ -12,8 +11,6 @@ using UnityEngine;
 
 static public class UserManager {
 	static public void IsRegistered( PlayerDataSerializable playerData, Action<UserManagerResult> callback ) {
-		ParameterExpression pe = Expression.Parameter(typeof (PlayerDataSerializable), "t");
-		
 		UserManagerResult userData = new UserManagerResult(playerData, UserManagerStatus.None, false);
 		
 		if (SBInit.GetUserId().Contains("@") && SBInit.GetUserId().Equals(playerData.PlayerId, StringComparison.OrdinalIgnoreCase)) {
@@ -36,7 +33,7 @@ static public class UserManager {
 		
 		var data = new Data<PlayerDataSerializable>();
 		DataQueryBuilder<PlayerDataSerializable> dqb = data.GetQueryBuilder();
-		dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.Equals, playerData.PlayerId);
+		dqb.AddCriterion(t => t.PlayerId, SearchOp.Equals, playerData.PlayerId);
 		
 		var pagination = new Pagination(0, 1);
 		dqb.AddPagination(pagination);
@@ -131,8 +128,6 @@ static public class UserManager {
 	}
 	
 	static void GetPlayerDataSerializable(string email, Action<UserManagerResult> callback, bool useFacebook = false ) {
-		ParameterExpression pe = Expression.Parameter(typeof (PlayerDataSerializable), "t");
-		
 		if (!email.Contains("@")) {
 			callback(new UserManagerResult(null, UserManagerStatus.Error, useFacebook));
 			return;
@@ -140,7 +135,7 @@ static public class UserManager {
 		
 		var data = new Data<PlayerDataSerializable>();
 		DataQueryBuilder<PlayerDataSerializable> dqb = data.GetQueryBuilder();
-		dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.Equals, email);
+		dqb.AddCriterion(t => t.PlayerId, SearchOp.Equals, email);
 		
 		var pagination = new Pagination(0, 1);
 		dqb.AddPagination(pagination);
@@ -171,8 +166,6 @@ static public class UserManager {
 	}
 	
 	static public void LoadPlayerData( Action<PlayerDataSerializable> callback ) {
-		ParameterExpression pe = Expression.Parameter(typeof (PlayerDataSerializable), "t");
-
 		var userId = ConnectionManager.UserId;
 		var sbUserId = SBInit.GetUserId();
 		
@@ -192,7 +185,7 @@ static public class UserManager {
 		
 		var data = new Data<PlayerDataSerializable>();
 		var dqb = data.GetQueryBuilder();
-		dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.Equals, email);
+		dqb.AddCriterion(t => t.PlayerId, SearchOp.Equals, email);
 		
 		var pagination = new Pagination(0, 1);
 		dqb.AddPagination(pagination);
@@ -326,10 +319,9 @@ static public class UserManager {
 		else {
 			//we use  data <PlayerDataSerializable> because offline player names are stored there:
 			
-			ParameterExpression pe = Expression.Parameter(typeof(PlayerDataSerializable), "t");
 			var data = new Data<PlayerDataSerializable>();
 			DataQueryBuilder<PlayerDataSerializable> dqb = data.GetQueryBuilder();
-			dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.Equals, userId);
+			dqb.AddCriterion(t => t.PlayerId, SearchOp.Equals, userId);
 			
 
 			Coroutiner.RunCoroutine(new IEnumerator[] { ConnectionManager.WaitUntilConnected(), data.Find(dqb) }, () => {
@@ -413,11 +405,10 @@ static public class UserManager {
 		var dataList = new List<Data<PlayerDataSerializable>>();
 		
 		foreach(var userId in userIds) {
-			ParameterExpression pe = Expression.Parameter(typeof(PlayerDataSerializable), "t");
 			var data = new Data<PlayerDataSerializable>();
 			dataList.Add(data);
 			DataQueryBuilder<PlayerDataSerializable> dqb = data.GetQueryBuilder();
-			dqb.AddCriterion(Expression.Lambda<Func<PlayerDataSerializable, string>>(Expression.Property(pe, typeof(PlayerDataSerializable).GetMethod ("get_PlayerId", new Type[] {})), pe), SearchOp.Equals, userId);
+			dqb.AddCriterion(t => t.PlayerId, SearchOp.Equals, userId);
 						
 			Coroutiner.RunCoroutine(new IEnumerator[] { ConnectionManager.WaitUntilConnected(), data.Find(dqb) }, () =>	{
 				if (data.LastOpResult.Success && data.Result.Count > 0) {
@@ -436,8 +427,6 @@ static public class UserManager {
 	}
 	
 	static public void LoadPlayerPicture(bool waitForConnect, string pictureId, Action<byte[]> callback ) {
-		ParameterExpression pe = Expression.Parameter(typeof (BinaryData), "t");
-
 		if (string.IsNullOrEmpty(pictureId)) {
 			callback(null);
 			return;
@@ -451,7 +440,7 @@ static public class UserManager {
 		
 		var imageStorage = new Data<BinaryData>();
 		var dqb = imageStorage.GetQueryBuilder();
-		dqb.AddCriterion(Expression.Lambda<Func<BinaryData, string>>(Expression.Field(pe, typeof(DataBase).GetField ("_id", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)), pe), SearchOp.Equals, pictureId);
+		dqb.AddCriterion(t => t._id, SearchOp.Equals, pictureId);
 		
 		Action completed = () => {
 			byte[] bytes = null;
