@@ -352,10 +352,10 @@ namespace ServerlessBackend.Rooms {
 
                 if (deserializedOut != null) {
                     foreach (ServerRoomInfo elem in deserializedOut) {
-                        var texelem = new RoomInfo<TPublic, TPrivate>();
-                        texelem.Parse(elem);
+                        var roomInfo = new RoomInfo<TPublic, TPrivate>();
+                        roomInfo.Parse(elem);
 
-                        Result.Add(texelem);
+                        Result.Add(roomInfo);
                     }
                 }
             } catch (Exception ex) {
@@ -455,8 +455,8 @@ namespace ServerlessBackend.Rooms {
                     break;
                 case BroadcastType.ReceiveRoomVisible:
                     try {
-                        int visibili = int.Parse((string)data[0]);
-                        IsVisible = visibili == 1;
+                        int visibility = int.Parse((string)data[0]);
+                        IsVisible = visibility == 1;
                         if (OnRoomVisibilityChanged != null) {
                             OnRoomVisibilityChanged(this, userId);
                         }

@@ -278,9 +278,9 @@ namespace ServerlessBackend.Users
                 {
                     foreach (var user in dbUsers)
                     {
-                        var u = new UserInfo<TProperties>();
-                        u.Parse(user);
-                        Result.Add(u);
+                        var userInfo = new UserInfo<TProperties>();
+                        userInfo.Parse(user);
+                        Result.Add(userInfo);
                     }
                 }
             }
