@@ -80,32 +80,32 @@ namespace ServerlessBackend.Search {
             prefix = prefix + t.Name + ".";
 
             foreach (FieldInfo field in fields) {
-                var val = prefix + field.Name;
+                var key = prefix + field.Name;
                 var type = field.FieldType;
 
-                if (IsPrimitive(type) && newDict.ContainsKey(val)) {
-                    object elmt = ConvertToType(newDict[val], type);
+                if (IsPrimitive(type) && newDict.ContainsKey(key)) {
+                    object elmt = ConvertToType(newDict[key], type);
 
                     field.SetValue(obj, elmt);
-                    newDict.Remove(val);
-                } else if (!IsPrimitive(type) && newDict.Keys.Any(k => k.StartsWith(val + type.Name + "."))) {
+                    newDict.Remove(key);
+                } else if (!IsPrimitive(type) && newDict.Keys.Any(k => k.StartsWith(key + type.Name + "."))) {
                     object member = field.GetValue(obj) ?? Activator.CreateInstance(type);
-                    FromDictionary(member, val, newDict);
+                    FromDictionary(member, key, newDict);
                     field.SetValue(obj, member);
                 }
             }
 
             foreach (PropertyInfo prop in properties) {
-                var val = prefix + prop.Name;
+                var key = prefix + prop.Name;
                 var type = prop.PropertyType;
 
-                if (IsPrimitive(type) && newDict.ContainsKey(val)) {
-                    object elmt = ConvertToType(newDict[val], type);
+                if (IsPrimitive(type) && newDict.ContainsKey(key)) {
+                    object elmt = ConvertToType(newDict[key], type);
                     prop.SetValue(obj, elmt, null);
-                    newDict.Remove(val);
-                } else if (!IsPrimitive(type) && newDict.Keys.Any(k => k.StartsWith(val + type.Name + "."))) {
+                    newDict.Remove(key);
+                } else if (!IsPrimitive(type) && newDict.Keys.Any(k => k.StartsWith(key + type.Name + "."))) {
                     object member = prop.GetValue(obj, null) ?? Activator.CreateInstance(type);
-                    FromDictionary(member, val, newDict);
+                    FromDictionary(member, key, newDict);
                     prop.SetValue(obj, member, null);
                 }
             }
