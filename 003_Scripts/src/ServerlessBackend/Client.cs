@@ -308,8 +308,7 @@ namespace ServerlessBackend
         {
             connected = true;
 
-            var ch = new ServerlessBackend.Common.CommonHub();
-            ch.RegisterCallbacks();
+            new ServerlessBackend.Common.CommonHub().RegisterCallbacks();
 
             Log("SB Connected!", 2);
         }
